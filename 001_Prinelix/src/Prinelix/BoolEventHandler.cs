@@ -1,0 +1,7 @@
+namespace Prinelix
+{
+    /// <summary>
+    /// Provides a wrapper for the bool event handler.
+    /// </summary>
+    public delegate void BoolEventHandler(bool value);
+}

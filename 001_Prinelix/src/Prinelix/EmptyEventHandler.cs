@@ -1,0 +1,7 @@
+namespace Prinelix
+{
+    /// <summary>
+    /// Provides a wrapper for the empty event handler.
+    /// </summary>
+    public delegate void EmptyEventHandler();
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Prinelix
+{
+    /// <summary>
+    /// Provides a wrapper for the GameObjectEventHandler.
+    /// </summary>
+    public delegate void GameObjectEventHandler(GameObject go);
+}

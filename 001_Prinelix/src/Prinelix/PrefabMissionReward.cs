@@ -1,0 +1,28 @@
+using UnityEngine;
+using Prinelix.UI;
+
+namespace Prinelix
+{
+	public class PrefabMissionReward : MissionRewardBase
+	{
+		[SerializeField] private BaseObject _rewardPrefab = null;
+		[SerializeField] private int _quantity = 0;
+
+		/// <summary>
+		/// Requires _rewardPrefab to be assigned.
+		/// </summary>
+		public override string Name { get { return _rewardPrefab.DisplayName; } }
+		public override int Quantity { get { return _quantity; } }
+
+		public override Sprite GetIcon()
+		{
+			return Icons.GetSmallIcon(_rewardPrefab.CraftingType.AttributeType, _rewardPrefab.CraftingType.InteractiveType);
+		}
+
+		public override void DoReward()
+		{
+			// Spawns exactly one instance no matter what _quantity is.
+			var reward = Instantiate(_rewardPrefab);
+		}
+	}
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace Prinelix
+{
+    public class SnapHeightToTerrain : PlacementModifier
+    {
+        /// <summary>
+        /// Leaves the height unchanged when there is no active terrain.
+        /// </summary>
+        public override void ModifyPlacement(ref Placement placement, IPlacementSettings settings)
+        {
+            var terrain = Terrain.activeTerrain;
+            if (terrain == null)
+                return;
+            
+            placement.Position.y = terrain.SampleHeight(placement.Position);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Prinelix
+{
+	public class RaftVehicleAudio : VehicleAudio<VehicleMovementBase>
+	{
+	}
+}

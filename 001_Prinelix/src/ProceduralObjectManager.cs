@@ -1,0 +1,18 @@
+using FullInspector;
+using System.Collections.Generic;
+using Zone;
+
+/// <summary>
+/// Pairs one biome with the objects listed for it.
+/// </summary>
+public class BiomeCategory
+{
+    public BiomeType Biome;
+
+    public List<ZoneObjects> ProceduralObjects;
+}
+
+public class ProceduralObjectManager : BaseBehavior
+{
+    public List<BiomeCategory> BiomeGeneration;
+}

@@ -1,0 +1,9 @@
+public enum UsingConstraint
+{
+    /// <summary>
+    /// None is zero, meaning no constraint.
+    /// </summary>
+    None,
+    Floating,
+    Underwater
+}

@@ -1,0 +1,40 @@
+using UnityEngine;
+using Prinelix;
+using UnityEngine.UI;
+using Prinelix.Save;
+using Newtonsoft.Json;
+using Prinelix.WorldPersistence;
+using UnityEngine.Rendering;
+using Prinelix.Events;
+using Newtonsoft.Json.Converters;
+using Prinelix.Serialization.Objects;
+using Newtonsoft.Json.Linq;
+using UnityEngine.Rendering.PostProcessing;
+using Prinelix.UI;
+
+namespace StrandedMod
+{
+    /// <summary>
+    /// The "Quick Save" key saves only while in the world or paused. Once the save completes, the
+    /// current notification is dismissed before the confirmation is raised.
+    /// </summary>
+    public class QuickSave : MonoBehaviour
+    {
+        void Update()
+        {
+            if (Game.State != GameState.InWorld && Game.State != GameState.Paused)
+            {
+                return;
+            }
+
+            if (Input.GetKeyDown(KeyBindings.AssignedKeys["Quick Save"]))
+            {
+                SaveManager.Save(() =>
+                {
+                    Singleton<NotificationSystem>.Instance.KillCurrentNotification();
+                    EventManager.RaiseEvent(new NewNotificationEvent(new Notification("Game saved successfully", 2, true)));
+                });
+            }
+        }
+    }
+}
