@@ -142,7 +142,7 @@ public class Boss_Eel : SwimCreature
         Vector2 WayPointNewPos =
             ClampPositionToCircle(new Vector2(Player.transform.position.x, Player.transform.position.z), CircleRadius,
                 new Vector2(WayPointPos.x, WayPointPos.z));
-        MovementPosition = WayPointNewPos;
+        MovementPosition = new Vector3(WayPointNewPos.x, WayPointPos.y, WayPointNewPos.y);
         MovementPosition = ClampToBounds(MovementPosition);
         yield break;
     }
@@ -265,7 +265,7 @@ public class Boss_Eel : SwimCreature
         // blocks the attack. Hits on the player or on the eel itself are ignored.
         if (Physics.SphereCast(transform.position, _colliderWidth, testRay, out rayHitInfo, testRay.magnitude, ColisionMask, QueryTriggerInteraction.Ignore))
         {
-            if (rayHitInfo.collider.gameObject.transform != Player && rayHitInfo.collider.gameObject.transform != transform)
+            if (rayHitInfo.collider.gameObject.transform != Player.transform && rayHitInfo.collider.gameObject.transform != transform)
             {
                 canSeePlayer = false;
             }
@@ -394,6 +394,7 @@ public class Boss_Eel : SwimCreature
         PlayerTarget.beingPursude = true;
         _currentAttackTarget = PlayerTarget;
         _jumped = false;
+        _jumpTimer = 0f;
         MovementPosition = NewJumpWaypoint();
         yield break;
     }
@@ -458,8 +459,7 @@ public class Boss_Eel : SwimCreature
             }
         }
 
-        // Safety timeout for a jump that never arrives. _jumpTimer is never reset in the shown
-        // code.
+        // Safety timeout for a jump that never arrives; the timer restarts with each jump.
         _jumpTimer += Time.deltaTime;
         if (_jumpTimer > 10f)
         {

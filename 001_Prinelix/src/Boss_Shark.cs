@@ -153,7 +153,7 @@ public class Boss_Shark : SwimCreature
 	{
 		Vector3 nextWayPoint = transform.position + transform.forward * WaypointDistance;
 		Vector2 point = ClampPositionToCircle(new Vector2(Player.transform.position.x, Player.transform.position.z), CircleRadius, new Vector2(nextWayPoint.x, nextWayPoint.z));
-		MovementPosition = point;
+		MovementPosition = new Vector3(point.x, nextWayPoint.y, point.y);
 		MovementPosition = ClampToBounds(MovementPosition, true, true);
 
 		yield break;
@@ -292,7 +292,7 @@ public class Boss_Shark : SwimCreature
 		if (Physics.SphereCast(transform.position, _colliderWidth, vel, out hit, vel.magnitude, (int)ColisionMask, QueryTriggerInteraction.Ignore))
 		{
 			// Hits on the player or on the shark itself do not block the path.
-			if (hit.collider.gameObject.transform != Player && hit.collider.gameObject.transform != transform)
+			if (hit.collider.gameObject.transform != Player.transform && hit.collider.gameObject.transform != transform)
 			{
 				clear = false;
 			}

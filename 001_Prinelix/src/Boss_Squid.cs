@@ -223,7 +223,7 @@ public class Boss_Squid : SwimCreature
 			if (Physics.SphereCast(transform.position, _colliderWidth, toPlayer, out hit, toPlayer.magnitude, ColisionMask, QueryTriggerInteraction.Ignore))
 			{
 				// Anything hit other than the player or the squid itself blocks the path.
-				if (hit.collider.gameObject.transform != Player && hit.collider.gameObject.transform != transform)
+				if (hit.collider.gameObject.transform != Player.transform && hit.collider.gameObject.transform != transform)
 				{
 					TargetUnimpeded = false;
 				}

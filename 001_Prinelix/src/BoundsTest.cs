@@ -21,7 +21,7 @@ public class BoundsTest : MonoBehaviour
     {
         // Recomputed every gizmo draw, so moving or resizing the object updates the preview at
         // once.
-        var oobb = new Prinelix.OOBB(this.transform, _collider.size);
+        var oobb = new Prinelix.Crafting.OOBB(this.transform, _collider.size);
 
         float hw = oobb.Size.x / 2;
         float hd = oobb.Size.y / 2;
@@ -59,7 +59,7 @@ public class BoundsTest : MonoBehaviour
         
     }
 
-    public void Test(Prinelix.OOBB oobb)
+    public void Test(Prinelix.Crafting.OOBB oobb)
     {
         // Only box colliders within 3 units of this object's position are tested, and this
         // object's own collider is excluded so it never reports itself.
@@ -70,7 +70,7 @@ public class BoundsTest : MonoBehaviour
 
         foreach (var item in colliders)
         {
-            var oobb2 = new Prinelix.OOBB(item.transform, item.size);
+            var oobb2 = new Prinelix.Crafting.OOBB(item.transform, item.size);
 
             if (oobb2.Intersects(oobb))
             {

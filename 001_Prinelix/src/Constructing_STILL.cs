@@ -4,6 +4,7 @@ using UnityEngine;
 using Prinelix;
 using Prinelix.Serialization.Json;
 using Prinelix.Crafting;
+using Prinelix.Utilities;
 
 /// <summary>
 /// A still that gains one unit of water per game hour, up to MAX_WATER, and pours it into bottles,

@@ -3,7 +3,7 @@ using SharpNeatLib.Maths;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Zone;
+using static Zone;
 
 public class DetailSpawnerManager : MonoBehaviour
 {

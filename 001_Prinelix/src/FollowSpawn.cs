@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Zone;
+using static Zone;
 
 /// <summary>
 /// Keeps a 3x3 set of 20-unit cells centred on the player and fills each cell with pooled detail
@@ -429,8 +429,8 @@ public class FollowSpawn : MonoBehaviour
         }
     }
     /// <summary>
-    /// Returns to the pool every child of each cell's Grid transform that lies within radius of the
-    /// given position.
+    /// Returns to the pool every child of each cell's Objects transform that lies within radius of
+    /// the given position.
     /// </summary>
     public void ClearPatch(Vector3 position, float radius)
     {
@@ -443,8 +443,10 @@ public class FollowSpawn : MonoBehaviour
             {
                 SpawnGrid grid = grids[i, j];
 
-                foreach (Transform child in grid.Grid)
+                // Walked backwards, since returning a child to the pool unparents it.
+                for (int c = grid.Objects.childCount - 1; c >= 0; c--)
                 {
+                    Transform child = grid.Objects.GetChild(c);
                     if (Vector3.Distance(child.position, position) <= radius)
                     {
                         ObjectPoolManager.DestroyPooled(child.gameObject);

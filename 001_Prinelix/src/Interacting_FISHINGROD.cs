@@ -692,7 +692,7 @@ public class Interacting_FISHINGROD : ConstructionObject, IChargeable, IUseable,
         if(detachBobber) this._activeBobber = null;
         if (this._fishProxy != null)
         {
-            PrinelixTeam.Destroy(this._fishProxy.gameObject);
+            BravaNia.Destroy(this._fishProxy.gameObject);
             this._fishProxy = null;
         }
         _currentFishable = null;

@@ -5,7 +5,7 @@ using Prinelix.Serialization.Json;
 using Prinelix.Utilities;
 using UnityEngine.Events;
 
-public class InteractiveObject_RAGDOLL : InteractiveObject, IRagdoll
+public class InteractiveObject_RAGDOLL : InteractiveObject, IRagdoll, ISkinnable
 {
     [Header("SKINNING")]
     [SerializeField]

@@ -457,8 +457,8 @@ public class PrivateJet : MonoBehaviour
         Singleton<Fader>.Instance.ResetFade(FadeDirection.In);
         Physics.gravity = new Vector3(0f, -9.81f, 0f);
         QualitySettings.pixelLightCount = _originalPixelLights;
-        PrinelixTeam.Destroy(_sceneContainer);
-        Game.State = GameState.Ingame;
+        BravaNia.Destroy(_sceneContainer);
+        Game.State = GameState.InGame;
         // Loads level 2 additively; nothing loads if no MainMenuPresenter exists.
         UnityEngine.Object.FindObjectOfType<MainMenuPresenter>()?.LoadLevel(2, LoadSceneMode.Additive);
     }

@@ -61,7 +61,7 @@ public class PrivateJet_Assetloader : MonoBehaviour
             StopCoroutine(_loadSequence);
             _loadSequence = null;
         }
-        PrinelixTeam.Destroy(_introAssets);
+        BravaNia.Destroy(_introAssets);
         Singleton<AssetBundleManager>.Instance?.UnloadAssetBundle(BUNDLE_NAME);
     }
 

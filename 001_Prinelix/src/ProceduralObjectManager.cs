@@ -1,6 +1,6 @@
 using FullInspector;
 using System.Collections.Generic;
-using Zone;
+using static Zone;
 
 /// <summary>
 /// Pairs one biome with the objects listed for it.

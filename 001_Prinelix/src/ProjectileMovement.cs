@@ -1,6 +1,6 @@
 using UnityEngine;
 using Prinelix;
-using Prinelix.Crafting.UI;
+using Prinelix.UI.Crafting;
 using Prinelix.Crafting;
 using Prinelix.Events;
 using Prinelix.Utilities;

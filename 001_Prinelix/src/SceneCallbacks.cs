@@ -29,7 +29,7 @@ public class SceneCallbacks : MonoBehaviour
     private void SceneManager_SceneLoaded(Scene scene, LoadSceneMode mode)
     {
         // Time is set without firing time events and held paused until something resumes it.
-        if (Game.State == GameState.NEW_GAME && scene.buildIndex == 1)
+        if (Game.State == GameState.New && scene.buildIndex == 1)
         {
             GameTime.Instance.MilitaryTime_NoEvents = 20f;
             GameTime.Instance.Paused = true;
@@ -53,7 +53,7 @@ public class SceneCallbacks : MonoBehaviour
 
             DoTutorial();
         }
-        else if (Game.State == GameState.LOAD_GAME && scene.buildIndex == 2)
+        else if (Game.State == GameState.Load && scene.buildIndex == 2)
         {
             PlayerRegistry.CreatePlayers();
         }

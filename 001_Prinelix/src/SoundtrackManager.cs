@@ -59,7 +59,7 @@ public class SoundtrackManager : Prinelix.Singleton<SoundtrackManager> {
     {
         switch(Prinelix.Game.State)
         {
-            case Prinelix.GameState.Menu:
+            case Prinelix.GameState.MainMenu:
                 _currentTrackType = TrackType.MENU_AMBIENCE;
                 break;
             case Prinelix.GameState.Intro:
@@ -68,13 +68,13 @@ public class SoundtrackManager : Prinelix.Singleton<SoundtrackManager> {
             case Prinelix.GameState.Outro:
                 _currentTrackType = TrackType.INGAME_AMBIENCE;
                 break;
-            case Prinelix.GameState.Gameplay:
+            case Prinelix.GameState.InGame:
                 _currentTrackType = TrackType.INGAME_AMBIENCE;
                 break;
         }
         // Only the menu starts music here. In-game music starts on the first UpdateSoundtrack
         // tick.
-        if (Prinelix.Game.State == Prinelix.GameState.Menu)
+        if (Prinelix.Game.State == Prinelix.GameState.MainMenu)
         {
             _currentTrackType = TrackType.MENU_AMBIENCE;
             StopCoroutine("IntroduceMusic");
@@ -95,7 +95,7 @@ public class SoundtrackManager : Prinelix.Singleton<SoundtrackManager> {
 
     void UpdateSoundtrack()
     {
-        if (Prinelix.Game.State == Prinelix.GameState.Gameplay || Prinelix.Game.State == Prinelix.GameState.Outro)
+        if (Prinelix.Game.State == Prinelix.GameState.InGame || Prinelix.Game.State == Prinelix.GameState.Outro)
         {
             bool danger = false;
             // Once the danger track is playing, no new check is made, so danger stays false on

@@ -62,8 +62,8 @@ public class StrandedWorld : Singleton<StrandedWorld>, IDynamicParentProvider, I
 		// play they get no parent here.
 		switch (Prinelix.Game.State)
 		{
-			case GameState.CREATING_WORLD:
-			case GameState.LOADING:
+			case GameState.New:
+			case GameState.Load:
 				return SaveDynamicContainer;
 			default:
 				return null;
@@ -311,7 +311,7 @@ public class StrandedWorld : Singleton<StrandedWorld>, IDynamicParentProvider, I
 	private void LoadObjects()
 	{
 		_zoneSavedObjectsLookup.Clear();
-		if (Prinelix.Game.State == GameState.LOADING)
+		if (Prinelix.Game.State == GameState.Load)
 		{
 			JObject saveData = SaveManager.LoadSaveFile();
 			if (saveData != null && !saveData.IsNull())
@@ -383,7 +383,7 @@ public class StrandedWorld : Singleton<StrandedWorld>, IDynamicParentProvider, I
 				}
 			}
 		}
-		else if (Prinelix.Game.State == GameState.CREATING_WORLD)
+		else if (Prinelix.Game.State == GameState.New)
 		{
 			int index = 0;
 			for (int i = 0; i < WORLD_ZONES; i++)

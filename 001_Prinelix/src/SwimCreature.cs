@@ -1,4 +1,5 @@
 using Prinelix;
+using Prinelix.Crafting;
 using Prinelix.Utilities;
 using System.Collections;
 using UnityEngine;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using Prinelix;
-using Prinelix.Game;
 using Prinelix.Utilities;
 using Prinelix.Rendering;
 using Prinelix.Terrain;
@@ -341,7 +340,7 @@ public class Zone : MonoBehaviour, IImposterController
             if (field != null)
             {
                 string prefabId = field.GetValue<string>();
-                IGenerationObject genObjController = Prefabs.GetPrefab(prefabId) as IGenerationObject;
+                IGenerateBillboardableObjects genObjController = Prefabs.GetPrefab(prefabId) as IGenerateBillboardableObjects;
                 if (genObjController != null)
                 {
                     JObject transformData = zoneObject.GetField(typeof(Transform).Name);

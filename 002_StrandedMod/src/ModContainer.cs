@@ -230,7 +230,7 @@ namespace StrandedMod
         
         private void Update()
         {
-            if (Game.State != GameState.Play && Game.State != GameState.Develop) return;
+            if (Game.State != GameState.InGame && Game.State != GameState.Develop) return;
             // While the developer console is open, keys typed there must not reach the hotkeys
             // below.
             if (Singleton<DeveloperConsolePresenter>.Instance != null && Singleton<DeveloperConsolePresenter>.Instance.IsOpen) return;

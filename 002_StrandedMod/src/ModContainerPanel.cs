@@ -57,7 +57,7 @@ namespace StrandedMod
             Button fastTravelButton = transform.SearchTransform<Button>("FastTravelButton");
             Button weatherButton = transform.SearchTransform<Button>("WeatherButton");
 
-            if (Game.State == GameState.Play || Game.State == GameState.Develop)
+            if (Game.State == GameState.InGame || Game.State == GameState.Develop)
             {
                 playerHudButton.gameObject.SetActive(true);
                 spawnMenuButton.gameObject.SetActive(true);
@@ -83,7 +83,7 @@ namespace StrandedMod
             {
                 // Repeats the input restore from ModContainer.Hide, because this path deactivates
                 // the window without calling it.
-                if (Game.State == GameState.Play || Game.State == GameState.Develop)
+                if (Game.State == GameState.InGame || Game.State == GameState.Develop)
                 {
                     RewiredUtilities.SetAndCacheMapsEnabled(Singleton<DeveloperMode>.Instance.Player.Input, true, 0);
                     RewiredUtilities.SetAndCacheMapsEnabled(Singleton<DeveloperMode>.Instance.Player.Input, false, 4);

@@ -37,7 +37,7 @@ namespace StrandedMod
             var game = Game.State;
 
             // Updates only while playing or paused, so the bars keep their last values in menus.
-            if (game != GameState.Playing && game != GameState.Paused) return;
+            if (game != GameState.InGame && game != GameState.Pause) return;
 
             var player = DeveloperMode.Instance;
 

@@ -25,7 +25,7 @@ namespace StrandedMod
 		{
 			// Wait until the game has loaded, the player statistics exist and tweaks are enabled
 			// in settings.
-			if(Game.State == GameState.LOADING)
+			if(Game.State == GameState.Load)
 				return;
 
 			if(DeveloperMode.Instance == null)
@@ -118,7 +118,7 @@ namespace StrandedMod
 
 		private void LateUpdate()
 		{
-			if(Game.State == GameState.LOADING || PlayerRegistry.LocalPlayer == null || PlayerRegistry.LocalPlayer.Movement == null || Singleton<CetoSettings>.Instance == null)
+			if(Game.State == GameState.Load || PlayerRegistry.LocalPlayer == null || PlayerRegistry.LocalPlayer.Movement == null || Singleton<CetoSettings>.Instance == null)
 				return;
 
 			if(!ModSettingsManager.ModSettings.GeneralSettings.PlayerTweaks)

@@ -22,7 +22,7 @@ namespace StrandedMod
     {
         void Update()
         {
-            if (Game.State != GameState.InWorld && Game.State != GameState.Paused)
+            if (Game.State != GameState.InGame && Game.State != GameState.Pause)
             {
                 return;
             }

@@ -11,7 +11,7 @@ public class Testing : MonoBehaviour
     /// </summary>
     private void LateUpdate()
     {
-        if (Game.State == GameState.NONE)
+        if (Game.State == GameState.None)
             return;
 
         if (Singleton<CetoSettings>.Instance == null)

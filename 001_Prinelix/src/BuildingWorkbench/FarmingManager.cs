@@ -1,4 +1,5 @@
 using FullInspector;
+using Prinelix.Crafting;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using Prinelix.Events;
-using Options;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

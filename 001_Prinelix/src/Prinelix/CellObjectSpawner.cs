@@ -291,7 +291,8 @@ namespace Prinelix
                         float xSign = _random.NextDouble() > 0.5 ? -1 : 1;
                         float xOffset = (float)_random.NextDouble() * cellObjectSettings.XPositionJitter * xSign;
 
-                        float zOffset = (float)_random.NextDouble() * cellObjectSettings.ZPositionJitter * xSign;
+                        float zSign = _random.NextDouble() > 0.5 ? -1 : 1;
+                        float zOffset = (float)_random.NextDouble() * cellObjectSettings.ZPositionJitter * zSign;
 
                         // Next(100) returns 0 to 99. Rarity 49 keeps about half the slots, and
                         // Rarity 99 or more keeps them all.

@@ -80,7 +80,7 @@ namespace Prinelix
 
 		void ICellObject.Destroy()
 		{
-			PrinelixTeam.Destroy(gameObject);
+			BravaNia.Destroy(gameObject);
 		}
 
 		public void Free()

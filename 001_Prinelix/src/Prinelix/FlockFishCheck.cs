@@ -10,7 +10,7 @@ namespace Prinelix
         /// </summary>
         public override bool ValidatePlacement(Placement placement, IPlacementSettings settings)
         {
-            var terrain = Terrain.activeTerrain;
+            var terrain = UnityEngine.Terrain.activeTerrain;
             if (terrain == null)
                 return true;
 

@@ -113,7 +113,7 @@ namespace Prinelix
 			{
 				// A dead bird loaded from a save drops its flock behaviour and gets the same
 				// physics flags Kill sets, without re-parenting.
-				PrinelixTeam.Destroy(_flockChild);
+				BravaNia.Destroy(_flockChild);
 
 				NonKinematic = true;
 				CanDrag = true;

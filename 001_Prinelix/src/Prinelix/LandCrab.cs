@@ -255,7 +255,7 @@ public class LandCrab : LandAnimal
 			_lastAttack = 0f;
 			// Damage goes to the local player, not the nearest player checked above.
 			PlayerRegistry.LocalPlayer.Statistics.ApplyDamage(5f, base.transform.position, "Crab");
-			Singleton<global::AudioManager>.Instance.PlaySound(_attackSounds[UnityEngine.Random.Range(0, _attackSounds.Length)], 0.7f);
+			Singleton<AudioManager>.Instance.PlaySound(_attackSounds[UnityEngine.Random.Range(0, _attackSounds.Length)], 0.7f);
 			if (anim != null)
 			{
 				anim.CrossFade("Attack", 0.01f);
@@ -276,7 +276,7 @@ public class LandCrab : LandAnimal
 		_rigidbody.constraints = RigidbodyConstraints.None;
 		CurrentState = LandAnimalState.Dying;
 		anim.CrossFade("Death");
-		PrinelixTeam.Destroy(this);
+		BravaNia.Destroy(this);
 	}
 
 	public void TakeDamage()

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -10,6 +11,7 @@ namespace Prinelix
     public abstract class MissionTrigger : MonoBehaviour
     {
         public bool Enabled { get; protected set; } = false;
+        public event Action Triggered;
         [SerializeField]
         protected UnityEvent _triggered;
         [SerializeField]
@@ -27,10 +29,13 @@ namespace Prinelix
         {
             // Only listeners added at runtime are removed; listeners set in the inspector remain.
             _triggered.RemoveAllListeners();
+            Triggered = null;
         }
 
         protected virtual void OnTriggered()
         {
+            // While disabled, Triggered is swallowed rather than queued.
+            if (Enabled && Triggered != null) Triggered();
             _triggered?.Invoke();
         }
 
@@ -43,5 +48,14 @@ namespace Prinelix
         {
             Enabled = false;
         }
+    }
+
+    public class ProximityMissionTrigger : MissionTrigger
+    {
+        #region Unity Events
+        private void Update()
+        {
+        }
+        #endregion
     }
 }

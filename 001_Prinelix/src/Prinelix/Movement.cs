@@ -19,7 +19,7 @@ namespace Prinelix
         /// The Underwater and Floating bits are rebuilt from the water state on each read. Other
         /// serialized bits are kept as they are.
         /// </summary>
-        public UsingConstraint UsingContraints
+        public UsingConstraint UsingConstraints
         {
             get
             {
@@ -1127,9 +1127,9 @@ namespace Prinelix
 
         void Crouch()
         {
-            // In hold mode a press is kept until Crouch reads it. Standing up only happens when
+            // In toggle mode a press is kept until Crouch reads it. Standing up only happens when
             // the space overhead is clear.
-            if (!_crouchToggle)
+            if (_crouchToggle)
             {
                 if (_crouchButtonDown)
                 {
@@ -1151,8 +1151,8 @@ namespace Prinelix
             }
             else
             {
-                // In toggle mode, as handled here, crouch follows the held button and stands up
-                // whenever the head is clear.
+                // In hold mode crouch follows the held button and stands up whenever the head is
+                // clear.
                 if (_crouchButtonDown)
                 {
                     crouched = true;
@@ -1168,9 +1168,9 @@ namespace Prinelix
         bool _crouchButtonDown;
         void ToggleCrouch()
         {
-            if (!_crouchToggle)
+            if (_crouchToggle)
             {
-                if (_player.Input.GetButton(5))
+                if (_player.Input.GetButtonDown(5))
                 {
                     _crouchButtonDown = true;
                 }

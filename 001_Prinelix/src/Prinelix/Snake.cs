@@ -398,7 +398,7 @@ public class Snake : LandAnimal
 		_rigidbody.mass = 1f;
 		_rigidbody.constraints = RigidbodyConstraints.None;
 		_animator.CrossFade("Die", 0.2f);
-		PrinelixTeam.Destroy(this);
+		BravaNia.Destroy(this);
 	}
 
 	public void TakeDamage()

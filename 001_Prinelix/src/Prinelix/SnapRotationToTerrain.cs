@@ -11,7 +11,7 @@ namespace Prinelix
         /// </summary>
         public override void ModifyPlacement(ref Placement placement, IPlacementSettings settings)
         {
-            var terrain = Terrain.activeTerrain;
+            var terrain = UnityEngine.Terrain.activeTerrain;
             if (terrain == null)
                 return;
 

@@ -113,7 +113,7 @@ namespace StrandedMod.ExtraPrefabs
 
             // Changes the layer on the shared particle asset, so every spawned hit effect is on
             // the particle layer.
-            HitParticle.SetLayerRecursively(Layers.PARTICLES);
+            HitParticle.transform.SetLayerRecursively(Layers.PARTICLES);
         }
 
         public override void UseOnObject(IPlayer player, IBase obj) => this.Use(player);

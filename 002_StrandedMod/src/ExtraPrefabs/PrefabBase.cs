@@ -53,7 +53,7 @@ namespace StrandedMod.ExtraPrefabs
             if (!_mediumIcons.ContainsKey(current.CraftingType))
                 _mediumIcons.Add(current.CraftingType, current.Icon);
 
-            obj.SetLayerRecursively(Layers.INTERACTIVE_OBJECTS);
+            obj.transform.SetLayerRecursively(Layers.INTERACTIVE_OBJECTS);
 
             AudioManager.AudioCombo newCombo = new AudioManager.AudioCombo();
             // Copies the clips of the game's existing combo for the same InteractiveType.

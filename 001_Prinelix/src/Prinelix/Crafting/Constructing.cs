@@ -114,7 +114,7 @@ namespace Prinelix.Crafting
             set { _proximityDistance = value; }
         }
 
-        private Placement _previousPlacement;
+        private Placement _previousPlacement = new Placement();
 
         [SerializeField]
         private GameObject _ghostObject;
@@ -473,7 +473,7 @@ namespace Prinelix.Crafting
             transform.CheckForProjectilesInChildren();
             gameObject.SetActive(false);
 
-            PrinelixTeam.Destroy(gameObject);
+            BravaNia.Destroy(gameObject);
 
             if ( _gib != null )
             {

@@ -40,7 +40,7 @@ namespace Prinelix.Crafting
 
         string IInteractable.GetInteractionDescription(IBase obj)
         {
-            if (PrinelixTeam.IsNullOrDestroyed(obj))
+            if (BravaNia.IsNullOrDestroyed(obj))
             {
                 return string.Empty;
             }
@@ -102,7 +102,7 @@ namespace Prinelix.Crafting
 
         public bool Attach(IBase obj, Action onAttached = null)
         {
-            if (!PrinelixTeam.IsNullOrDestroyed(_attached))
+            if (!BravaNia.IsNullOrDestroyed(_attached))
             {
                 return false;
             }
@@ -144,7 +144,7 @@ namespace Prinelix.Crafting
 
         private void Detach()
         {
-            if (!PrinelixTeam.IsNullOrDestroyed(_attached))
+            if (!BravaNia.IsNullOrDestroyed(_attached))
             {
                 _attached.Detached -= Attachable_Detached;
                 _attached = null;
@@ -169,7 +169,7 @@ namespace Prinelix.Crafting
         private bool CanAttach(IAttachable attachable)
         {
             // An empty or missing mask accepts any interactive type.
-            return !PrinelixTeam.IsNullOrDestroyed(attachable)
+            return !BravaNia.IsNullOrDestroyed(attachable)
                 && attachable.CanAttach
                 && (this._attachingMask == null || this._attachingMask.Count == 0 || this._attachingMask.Contains(attachable.CraftingType.InteractiveType));
         }
@@ -178,7 +178,7 @@ namespace Prinelix.Crafting
         {
             var result = base.Save();
             
-            if (!PrinelixTeam.IsNullOrDestroyed(_attached))
+            if (!BravaNia.IsNullOrDestroyed(_attached))
             {
                 // The item is saved by reference id and relinked on load.
                 result.AddField("Attached", _attached.ReferenceId);

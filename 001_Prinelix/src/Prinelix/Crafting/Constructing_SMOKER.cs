@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Prinelix.Serialization;
 using Prinelix.Serialization.Json;
 using Prinelix.UI;
 using Prinelix.Utilities;
@@ -120,7 +121,7 @@ namespace Prinelix.Crafting
             InteractiveObject_FOOD food = obj as InteractiveObject_FOOD;
             if (food != null && food.Smoking != null)
             {
-                PlayerRegistry.LocalPlayer.Holder.DropCurrent();
+                player.Holder.DropCurrent();
                 Attach(food, position);
                 return true;
             }

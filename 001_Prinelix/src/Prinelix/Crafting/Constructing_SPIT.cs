@@ -1,3 +1,4 @@
+using Prinelix.Serialization;
 using Prinelix.Serialization.Json;
 using Prinelix.Utilities;
 using MEC;
@@ -162,7 +163,7 @@ namespace Prinelix.Crafting
             InteractiveObject_FOOD food = obj as InteractiveObject_FOOD;
             if (food != null)
             {
-                PlayerRegistry.LocalPlayer.Holder.DropCurrent();
+                player.Holder.DropCurrent();
                 Attach(food);
                 return true;
             }

@@ -5,7 +5,7 @@ using Prinelix.Serialization.Json;
 
 namespace Prinelix.Crafting
 {
-	public class Constructing_VEHICLE : Constructing, IVehicle
+	public class Constructing_VEHICLE : Constructing, IInteractable, IVehicle
 	{
 		[SerializeField]
 		private bool _canInteract;

@@ -84,7 +84,7 @@ namespace Prinelix.Crafting
 				{
 					ConnectorCheck check = _myConnector.Checks[i];
 
-					result = check.Check(placement);
+					result = check.Check(placement, _myConnector);
 
 					if (!result)
 					{

@@ -347,6 +347,17 @@ namespace Prinelix.Crafting
             RepositionSticks();
         }
 
+        // Applies a span of burned hours in one step: fuel as in RemoveFuel, cooking at the
+        // per-hour rate, then FireBurned for the spit and smoker.
+        private void BurnManual(float hours)
+        {
+            if (!StrandedMod.Settings.ModSettingsManager.ModSettings.GeneralSettings.InfiniteCampfire)
+                _fuelHours = Mathf.Max(0f, _fuelHours - _efficiency * hours);
+            for (int i = 0; i < _cookables.Count; i++)
+                _cookables[i].BurnManual(_burningPerHour * hours);
+            OnFireBurned(hours);
+        }
+
         /// <summary>
         /// Duplicates are rejected; returns whether the food was newly added.
         /// </summary>

@@ -14,7 +14,7 @@ namespace Prinelix.Crafting
 		[SerializeField, PREFAB_PROCESSOR_GetComponent]
 		private Rigidbody _rigidbody;
 
-		private List<Constructing> _constructions;
+		private List<Constructing> _constructions = new List<Constructing>();
 		public IList<Constructing> Constructions { get { return _constructions; } }
 
 		public Rigidbody rigidbody { get { return _rigidbody; } }

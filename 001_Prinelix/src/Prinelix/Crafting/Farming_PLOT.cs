@@ -1,3 +1,4 @@
+using BuildingWorkbench;
 using Prinelix.Serialization.Json;
 using Prinelix.Utilities;
 using UnityEngine;

@@ -415,12 +415,7 @@ namespace Prinelix.Crafting
                     Debug.LogError("Holder::Save:: Error saving current object.\n\nName: " + _currentObject.gameObject.name + "\nReference Id: " + _currentObject.ReferenceId);
                 }
             }
-            else
-            {
-                // Written as a string marker for empty hands; Load still finds a field and passes
-                // it to the prefab loader.
-                o.AddField("CurrentObject", "Empty");
-            }
+            // Empty hands write no field, so Load has nothing to pass to the prefab loader.
 
             return o;
         }

@@ -13,7 +13,7 @@ namespace Prinelix.Crafting
     /// Runs the hold-to-use interaction: collects actions for the looked-at object and decides
     /// between a held action and a tap.
     /// </summary>
-    public class Interacter : MonoBehaviour, IGameInputHandler, INeedPlayerComponent
+    public class Interacter : MonoBehaviour, IGameInputHandler, INeedPlayerComponent, IInteracter
     {
         private List<IGameAction> _interactionActions = new List<IGameAction>();
 

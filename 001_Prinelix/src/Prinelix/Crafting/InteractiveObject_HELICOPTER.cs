@@ -3,7 +3,7 @@ using UnityEngine.Events;
 
 namespace Prinelix.Crafting
 {
-	public class InteractiveObject_HELICOPTER : InteractiveObject, IVehicle
+	public class InteractiveObject_HELICOPTER : InteractiveObject, IInteractable, IVehicle
 	{
 		[SerializeField]
 		private Transform _operatingPosition;
@@ -80,7 +80,7 @@ namespace Prinelix.Crafting
 			return false;
 		}
 
-		public bool InteractWithObject(IPlayer player, IBase obj)
+		public override bool InteractWithObject(IPlayer player, IBase obj)
 		{
 			return Interact(player);
 		}
@@ -92,7 +92,7 @@ namespace Prinelix.Crafting
 			CanInteract = true;
 		}
 
-		public bool CanInteract { get; set; } = true;
+		public override bool CanInteract { get; set; } = true;
 
 		GameObject IBase.gameObject
 		{

@@ -9,7 +9,7 @@ namespace Prinelix.Crafting {
     /// Deploying drops the anchor 10 units against Wind.Direction and 1.1 below the raft's parent.
     /// While it is out, raft wind is off and dampening is 0.7.
     /// </summary>
-    public class Interactive_SEA_ANCHOR : MonoBehaviour, IInteractable, IQueryWaves {
+    public class Interactive_SEA_ANCHOR : MonoBehaviour, IInteractable, IQueryWaves, ISaveable {
         private const float DISTANCE_TO_DEPLOY = 10f;
         /// <summary>
         /// Terrain height at the drop point must be at most -5. A height of -3 is too shallow;

@@ -68,9 +68,9 @@ namespace Prinelix.Crafting
                 _useable = _player.Holder.CurrentObject as IUseable;
                 if (!_useable.IsNullOrDestroyed() && _useable.CanUse && _useable.ValidatePrimary(_controller.Raycaster.CurrentObject))
                 {
-                    // The action is refused when the movement constraints include every flag the
-                    // item requires, because HasFlag tests all of them.
-                    if (!_player.Movement.UsingContraints.HasFlag(_useable.UsingConstraints))
+                    // The action is refused when the movement constraints share any flag with the
+                    // item's: the extension HasFlag tests any bit, so None is never refused.
+                    if (!ExtensionMethods.HasFlag(_player.Movement.UsingConstraints, _useable.UsingConstraints))
                     {
                         DoPrimaryAction(_useable);
                     }
@@ -82,7 +82,7 @@ namespace Prinelix.Crafting
                 var chargeable = _player.Holder.CurrentObject as IChargeable;
                 if (!chargeable.IsNullOrDestroyed() && chargeable.CanUseSecondary && chargeable.ValidateSecondary(_controller.Raycaster.CurrentObject))
                 {
-                    if (!_player.Movement.UsingContraints.HasFlag(chargeable.UsingConstraints))
+                    if (!ExtensionMethods.HasFlag(_player.Movement.UsingConstraints, chargeable.UsingConstraints))
                     {
                         DoSecondaryAction(chargeable);
                     }

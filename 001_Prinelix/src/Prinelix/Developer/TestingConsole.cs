@@ -84,11 +84,11 @@ namespace Prinelix.Developer {
 
                 RewiredUtilities.SetAndCacheMapsEnabled(ReInput.players.GetPlayer(0),
                                                         false,
-                                                        8);
+                                                        16);
 
                 RewiredUtilities.SetAndCacheMapsEnabled(RewiredUtilities.Players,
                                                         true,
-                                                        16);
+                                                        0);
 
                 Cursor.lockState = _cursorLockMode;
                 Cursor.visible = _cursorVisibility;

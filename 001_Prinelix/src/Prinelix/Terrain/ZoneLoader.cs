@@ -260,7 +260,7 @@ namespace Prinelix.Terrain {
             // percentage, so 25 gives a 25% chance per attempt.
             for (var i = 0; i < zoneObjects.spawnAmount; i++) {
                 var randomCheck = (float)_random.NextDouble();
-                if (randomCheck < (zoneObjects.spawnChance / 100)) {
+                if (randomCheck < (zoneObjects.spawnChance / 100f)) {
                     int chosenObjectIndex = 0;
 
                     if (zoneObjects.objects.Length != 0) {
@@ -320,9 +320,9 @@ namespace Prinelix.Terrain {
             // indices 0, 4, ..., 248. The factor has to be positive or the loop never advances.
             for (var i = 0; i < (INDEX_SIZE - detailAmountFactor); i += detailAmountFactor) {
                 for (var j = 0; j < (INDEX_SIZE - detailAmountFactor); j += detailAmountFactor) {
-                    // A maxObjectCount of 0 means no limit, because objectCount only increases
-                    // when the limit is nonzero.
-                    if (objectCount >= zoneObjects.maxObjectCount) {
+                    // A maxObjectCount of 0 means no limit; objectCount only increases when the
+                    // limit is nonzero.
+                    if (zoneObjects.maxObjectCount != 0 && objectCount >= zoneObjects.maxObjectCount) {
                         return;
                     }
 
@@ -331,7 +331,7 @@ namespace Prinelix.Terrain {
                     // Values are drawn before the filters are checked, so changing a filter also
                     // changes which random numbers later points get.
                     var randomCheck = (float)_random.NextDouble();
-                    if (randomCheck < (zoneObjects.spawnChance / 100)) {
+                    if (randomCheck < (zoneObjects.spawnChance / 100f)) {
                         if ((zoneObjects.occupyPoint &&
                              !gp.Occupied) ||
                             !zoneObjects.occupyPoint) {

@@ -8,7 +8,7 @@ namespace Prinelix.Utilities
 		/// Square a float value.
 		/// </summary>
 		/// <param name="value">Value.</param>
-		public static float Sqr(float value)
+		public static float Sqr(this float value)
 		{
 			return value * value;
 		}
@@ -19,7 +19,7 @@ namespace Prinelix.Utilities
 		/// <param name="value">Value.</param>
 		/// <param name="min">Minimum.</param>
 		/// <param name="max">Max.</param>
-		public static float Normalize(float value, float min, float max)
+		public static float Normalize(this float value, float min, float max)
 		{
 			// Example: 5 between 0 and 10 gives 0.5; equal min and max divide by zero.
 			return (value - min) / (max - min);

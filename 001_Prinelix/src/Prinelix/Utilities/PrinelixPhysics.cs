@@ -74,7 +74,7 @@ namespace Prinelix.Utilities
 				.ToList();
 		}
 
-		public static T GetComponentRaycast<T>(Ray ray, float distance, int layermask, RaycastHitGetBody getBody = RaycastHitGetBody.Collider) where T : Component
+		public static T GetComponentRaycast<T>(this Ray ray, float distance, int layermask, RaycastHitGetBody getBody = RaycastHitGetBody.Collider) where T : Component
 		{
 			RaycastHit hit;
 			if (Physics.Raycast(ray, out hit, distance, layermask))

@@ -85,7 +85,7 @@ namespace Prinelix.UI.Crafting
 
 		private void CreateMaterials(ICraftingMaterialsProvider materialsProvider)
 		{
-			PrinelixTeam.DestroyAllChildren(_view.MaterialsContainer.transform);
+			BravaNia.DestroyAllChildren(_view.MaterialsContainer.transform);
 
 			int distinctMaterialCount = 0;
 			int validMaterialCount = 0;

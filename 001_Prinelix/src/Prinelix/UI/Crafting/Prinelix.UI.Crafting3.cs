@@ -132,7 +132,7 @@ namespace Prinelix.UI.Crafting
 
             // Without the effects component, a null controller lets Show and Hide call it with no
             // null checks.
-            _menuEffects = _player.PlayerCamera.Camera.GetComponent<PostEffects.MainMenuEffectsController>() ?? NullObject<PostEffects.NullMenuEffectsController>.Instance;
+            _menuEffects = (PostEffects.IMenuEffectsController)_player.PlayerCamera.Camera.GetComponent<PostEffects.MainMenuEffectsController>() ?? NullObject<PostEffects.NullMenuEffectsController>.Instance;
 		}
 
 		private void OnDestroy()
