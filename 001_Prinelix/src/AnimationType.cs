@@ -73,5 +73,11 @@ public enum AnimationType
     ROD_PRIMARY,
     ROD_SECONDARY_IDLE,
     ROD_SECONDARY,
-    ROD_RELOAD
+    ROD_RELOAD,
+    AxeIdle,
+    AxeUse,
+    PistolReload,
+    ATTACK_SECONDARY_1_HOLD,
+    ATTACK_SECONDARY_3_HOLD,
+    ATTACK_SECONDARY_4_HOLD
 }

@@ -106,5 +106,8 @@ namespace Prinelix
 
         [Description("Sardine")]
         Sardine,
+
+        [Description("Tools")]
+        Tools,
     }
 }

@@ -1,0 +1,7 @@
+namespace Prinelix.Events
+{
+    // Something raised through EventManager.
+    public interface IEvent
+    {
+    }
+}

@@ -1,0 +1,55 @@
+// Engine stand-in (UnityEngine): AsyncOperation, a load that completes during the next frame's update
+// (scene loads wait while allowSceneActivation is false).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class AsyncOperation : YieldInstruction
+    {
+        static readonly List<AsyncOperation> s_pending = new List<AsyncOperation>();
+        internal Action _work;
+        readonly int _frame;
+        bool _done;
+        Action<AsyncOperation> _completed;
+
+        public AsyncOperation() : this(null) { }
+        internal AsyncOperation(Action work)
+        {
+            _work = work;
+            _frame = Time.frameCount;
+            s_pending.Add(this);
+        }
+
+        public bool isDone => _done;
+        public float progress => _done ? 1f : Time.frameCount > _frame ? 0.9f : 0f;
+        public bool allowSceneActivation { get; set; } = true;
+        public int priority { get; set; }
+
+        public event Action<AsyncOperation> completed
+        {
+            add { if (_done) value(this); else _completed += value; }
+            remove { _completed -= value; }
+        }
+
+        internal void Complete()
+        {
+            if (_done) return;
+            s_pending.Remove(this);
+            try { _work?.Invoke(); }
+            catch (Exception e) { Debug.LogException(e); }
+            _work = null;
+            _done = true;
+            try { _completed?.Invoke(this); }
+            catch (Exception e) { Debug.LogException(e); }
+        }
+
+        internal static void Advance()
+        {
+            foreach (var op in s_pending.ToArray())
+                if (op._frame < Time.frameCount && op.allowSceneActivation) op.Complete();
+        }
+
+        internal static void Clear() => s_pending.Clear();
+    }
+}
