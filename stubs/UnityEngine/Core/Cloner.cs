@@ -33,6 +33,27 @@ namespace UnityEngine
             return best.Invoke(args);
         }
 
+        // As the engine's serializer does for a new script: empty lists and arrays, and new [Serializable]
+        // objects (UnityEvents and the like) where a serialized field is still null.
+        internal static void FillSerializedDefaults(object o, int depth)
+        {
+            if (depth > 3 || o.GetType().Assembly == Engine) return;
+            foreach (var f in FieldsOf(o.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.GetValue(o) != null || typeof(Object).IsAssignableFrom(t) || t.IsInterface || t.IsAbstract || t.IsValueType) continue;
+                object v = null;
+                if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
+                else if (t != typeof(string) && t.IsSerializable && t.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    v = Activator.CreateInstance(t);
+                    FillSerializedDefaults(v, depth + 1);
+                }
+                if (v != null) f.SetValue(o, v);
+            }
+        }
+
         static FieldInfo[] FieldsOf(Type type)
         {
             lock (s_fields)

@@ -66,6 +66,7 @@ namespace UnityEngine
                 foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                     if (req != null && !req.IsAbstract && GetComponent(req) == null) AddComponent(req);
             var c = (Component)Cloner.NewInstance(type);
+            Cloner.FillSerializedDefaults(c, 0);
             c._go = this;
             _components.Add(c);
             if (!_isAsset)
