@@ -10,7 +10,6 @@ namespace UnityEngine
 
     public class ControllerColliderHit
     {
-        public CharacterController controller { get; internal set; }
         public Collider collider { get; internal set; }
         public Vector3 normal { get; internal set; }
     }
@@ -60,7 +59,7 @@ namespace UnityEngine
                         pushed = true;
                         pos += n.y >= walk ? Vector3.up * (depth / n.y) : n * depth;
                         flags |= n.y > 0.05f ? CollisionFlags.Below : n.y < -0.05f ? CollisionFlags.Above : CollisionFlags.Sides;
-                        if (!hits.Exists(h => h.collider == other)) hits.Add(new ControllerColliderHit { controller = this, collider = other, normal = n });
+                        if (!hits.Exists(h => h.collider == other)) hits.Add(new ControllerColliderHit { collider = other, normal = n });
                     }
                     if (!pushed) break;
                 }

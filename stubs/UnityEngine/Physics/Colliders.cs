@@ -107,9 +107,5 @@ namespace UnityEngine
         internal override Shape GetShape() => Shape.Heightfield(transform.position, terrainData);
     }
 
-    public class PhysicMaterial : Object
-    {
-        public PhysicMaterial() { }
-        public PhysicMaterial(string name) { this.name = name; }
-    }
+    public class PhysicMaterial : Object { }
 }

@@ -48,13 +48,6 @@ namespace UnityEngine
                 for (int x = 0; x < heights.GetLength(1) && xBase + x < res; x++) _heights[yBase + y, xBase + x] = Mathf.Clamp01(heights[y, x]);
         }
 
-        public float GetHeight(int x, int y)
-        {
-            int m = heightmapResolution - 1;
-            return _heights[Mathf.Clamp(y, 0, m), Mathf.Clamp(x, 0, m)] * size.y;
-        }
-
-        public float GetInterpolatedHeight(float x, float y) => HeightAt(x * size.x, y * size.z);
         public Vector3 GetInterpolatedNormal(float x, float y) => NormalAt(x * size.x, y * size.z);
         public float GetSteepness(float x, float y) => Vector3.Angle(GetInterpolatedNormal(x, y), Vector3.up);
 

@@ -55,11 +55,10 @@ namespace UnityEngine
             s_dirty = true;
         }
 
+        // Core marks c destroyed first; the lists drop destroyed entries when next used.
         internal static void Removed(Component c)
         {
-            if (c is Collider col) { s_all.Remove(col); WakeAll(); }
-            else if (c is Rigidbody rb) s_bodies.Remove(rb);
-            else if (c is Terrain t) s_terrains.Remove(t);
+            if (c is Collider) WakeAll();
             s_dirty = true;
         }
 
@@ -84,7 +83,11 @@ namespace UnityEngine
             foreach (var rb in s_bodies) rb.WakeUp();
         }
 
-        internal static Terrain ActiveTerrain() => s_terrains.Find(t => t != null && t.isActiveAndEnabled);
+        internal static Terrain ActiveTerrain()
+        {
+            s_terrains.RemoveAll(t => t._destroyed);
+            return s_terrains.Find(t => t.isActiveAndEnabled);
+        }
 
         internal static void IgnoreLayers(int a, int b, bool ignore)
         {
@@ -301,6 +304,7 @@ namespace UnityEngine
                 if (!owned.TryGetValue(rb, out var cols)) owned[rb] = cols = new List<Collider>();
                 cols.Add(c);
             }
+            s_bodies.RemoveAll(rb => rb._destroyed);
             foreach (var rb in s_bodies.ToArray())
                 if (rb && rb.gameObject.activeInHierarchy)
                     Integrate(rb, dt, owned.TryGetValue(rb, out var cols) ? cols : null);
