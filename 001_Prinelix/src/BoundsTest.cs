@@ -1,5 +1,4 @@
 using System.Linq;
-using DG.Tweening;
 using Prinelix;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using Prinelix;
 using Prinelix.Utilities;
-using Rewired.ControllerExtensions;
 
 public class InteractiveObject_BOAR : InteractiveObject
 {

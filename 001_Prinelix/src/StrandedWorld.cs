@@ -8,7 +8,6 @@ using Prinelix.Events;
 using System.Reflection;
 using Prinelix.Entities;
 using Prinelix.EntityControllers;
-using Prinelix.IO;
 using Prinelix.Serialization.Json;
 using Prinelix.Serialization;
 using Prinelix.Terrain;

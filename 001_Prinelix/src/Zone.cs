@@ -7,7 +7,6 @@ using Prinelix.Utilities;
 using Prinelix.Rendering;
 using Prinelix.Terrain;
 using Ceto;
-using Lettuce.PortableRuntime;
 using Prinelix.Serialization;
 using Prinelix.Serialization.Json;
 using Object = UnityEngine.Object;

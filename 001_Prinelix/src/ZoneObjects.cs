@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using FullInspector;
-using Pathfinding;
-using FullSerializer;
 using Random = UnityEngine.Random;
 
 /// <summary>

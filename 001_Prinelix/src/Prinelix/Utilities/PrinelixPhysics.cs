@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Smooth.Slinq;
-using Smooth.Slinq.UnityLinq;
 
 namespace Prinelix.Utilities
 {
