@@ -170,10 +170,9 @@ namespace StrandedMod
         private static IEnumerator InitializePhaseTwo()
         {
             yield return new WaitUntil(() => Singleton<CraftingCombinations>.Instance != null);
-            // The flag is private, so it is read through GetPrivateFieldValue. The unboxing cast
-            // throws if that returns null or a non-bool.
-            bool initialized = (bool) Singleton<CraftingCombinations>.Instance.GetPrivateFieldValue("_initialized");
-            yield return new WaitUntil(() => initialized);
+            // The flag is private, so it is read through GetPrivateFieldValue, each frame until it
+            // is set. The unboxing cast throws if that returns null or a non-bool.
+            yield return new WaitUntil(() => (bool) Singleton<CraftingCombinations>.Instance.GetPrivateFieldValue("_initialized"));
 
             StrandedModMain.ModContainer.AddComponent<QuickSave>();
             StrandedModMain.ModContainer.AddComponent<GodMode>();

@@ -44,6 +44,12 @@ namespace StrandedMod
         private void Awake()
         {
             transform.SearchTransform<Toggle>("PlayerHudShowHide").SwitchToggleText();
+            // The switch shows or hides the HUD and its number bar, which both start hidden.
+            transform.SearchTransform<Toggle>("PlayerHudShowHide").onValueChanged.AddListener(value =>
+            {
+                PlayerHudUi.SetActive(value);
+                InvRect.SetActive(value);
+            });
             // AddComponent, unlike GetOrAddComponent below, adds another PlayerHud each time this
             // Awake runs.
             PlayerHudUi.AddComponent<PlayerHud>();

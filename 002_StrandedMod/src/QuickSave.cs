@@ -1,15 +1,10 @@
 using UnityEngine;
 using Prinelix;
 using UnityEngine.UI;
-using Prinelix.Save;
 using Newtonsoft.Json;
-using Prinelix.WorldPersistence;
-using UnityEngine.Rendering;
 using Prinelix.Events;
 using Newtonsoft.Json.Converters;
-using Prinelix.Serialization.Objects;
 using Newtonsoft.Json.Linq;
-using UnityEngine.Rendering.PostProcessing;
 using Prinelix.UI;
 
 namespace StrandedMod

@@ -67,7 +67,11 @@ public class ToolTweaksPanel : MonoBehaviour
         });
 
         canUseToggle.onValueChanged.AddListener(CanUse);
-        canDamageToggle.onValueChanged.AddListener(CanUse);
+        canDamageToggle.onValueChanged.AddListener(value =>
+        {
+            if (Singleton<Inventory>.Instance == null || HoldingObject == null) return;
+            HoldingObject.CanDamage = value;
+        });
     }
 
     private void CanUse(bool value)

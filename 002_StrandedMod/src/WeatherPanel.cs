@@ -37,6 +37,10 @@ public class WeatherPanel : MonoBehaviour
 
         dayTimePanel.GetOrAddComponent<WeatherTimeScale>().DayTime = true;
         nightTimePanel.GetOrAddComponent<WeatherTimeScale>().DayTime = false;
+
+        // Found here, as OnEnable runs before Start. Toggle order follows the hierarchy.
+        var weatherSettingsPanel = transform.SearchTransform("WeatherSettingsPanel").gameObject;
+        toggles = weatherSettingsPanel.GetComponentsInChildren<Toggle>();
     }
 
     private void OnEnable()
@@ -64,11 +68,8 @@ public class WeatherPanel : MonoBehaviour
 
     private void Start()
     {
-        // Toggle order follows the hierarchy. Toggle 2 starts WeatherEvents[2] and toggle 3 starts
-        // WeatherEvents[1], so event indices do not follow toggle order.
-        var weatherSettingsPanel = transform.SearchTransform("WeatherSettingsPanel").gameObject;
-        toggles = weatherSettingsPanel.GetComponentsInChildren<Toggle>();
-
+        // Toggle 2 starts WeatherEvents[2] and toggle 3 starts WeatherEvents[1], so event indices do
+        // not follow toggle order.
         toggles[0].onValueChanged.AddListener(delegate(bool value)
         {
             if (value)

@@ -16,7 +16,6 @@ public class WeatherTimeScale : MonoBehaviour
     private void Awake()
     {
         toggles = GetComponentsInChildren<Toggle>();
-        Initialize();
     }
 
     /// <summary>
@@ -58,11 +57,12 @@ public class WeatherTimeScale : MonoBehaviour
     }
 
     /// <summary>
-    /// Listeners are added after Initialize has set the toggles, so the initial selection writes
-    /// nothing back to settings.
+    /// Initialize runs here, after the adder has set DayTime. Listeners are added after Initialize
+    /// has set the toggles, so the initial selection writes nothing back to settings.
     /// </summary>
     private void Start()
     {
+        Initialize();
         toggles[0].onValueChanged.AddListener(delegate(bool value)
         {
             // Switching off is ignored, so only the newly chosen toggle writes its multiplier.
