@@ -1,5 +1,4 @@
 using System;
-using Prinelix.Characters;
 using Prinelix.Serialization.Json;
 using Prinelix.Utilities;
 using UnityEngine;

@@ -1,4 +1,5 @@
 using Prinelix.Serialization.Json;
+using Prinelix.Crafting;
 using UnityEngine;
 using UnityEngine.Events;
 

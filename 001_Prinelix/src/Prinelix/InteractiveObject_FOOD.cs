@@ -3,6 +3,7 @@ using System.Linq;
 using Prinelix.Serialization;
 using Prinelix.Serialization.Json;
 using Prinelix.Utilities;
+using Prinelix.Crafting;
 using UnityEngine;
 
 namespace Prinelix

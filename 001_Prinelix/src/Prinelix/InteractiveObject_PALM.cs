@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using Prinelix.Serialization;
 using Prinelix.Serialization.Json;
 using Prinelix.Utilities;
+using Prinelix.Crafting;
 using UnityEngine;
 
 namespace Prinelix

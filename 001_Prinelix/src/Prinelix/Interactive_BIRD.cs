@@ -1,6 +1,6 @@
-using Prinelix.Characters;
 using Prinelix.Serialization.Json;
 using Prinelix.Utilities;
+using Prinelix.Crafting;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -14,7 +14,7 @@ namespace Prinelix
 		public bool Occupied { get; set; }
 
 		private LandingSpotController _landingSpotController = null;
-		[SerializeField] private FlockSpecies _species = null;
+		[SerializeField] private FlockSpecies _species = FlockSpecies.None;
 
 		protected virtual void OnLanded()
 		{

@@ -75,6 +75,17 @@ namespace UnityEngine
             return Coroutines.Start(this, routine);
         }
 
+        // By name: the named IEnumerator method of this script (private too), with at most one argument.
+        public Coroutine StartCoroutine(string methodName, object value = null)
+        {
+            var m = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
+            var c = StartCoroutine(routine);
+            if (c != null) c.methodName = methodName;
+            return c;
+        }
+
+        public void StopCoroutine(string methodName) => Coroutines.Stop(this, c => c.methodName == methodName);
         public void StopCoroutine(Coroutine routine) => Coroutines.Stop(this, c => c == routine);
         public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, c => c.routine == routine);
         public void StopAllCoroutines() => Coroutines.Stop(this, c => true);

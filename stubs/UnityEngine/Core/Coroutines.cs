@@ -51,6 +51,7 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
+        internal string methodName;
         internal Coroutines.Wait wait;
         internal object waitObj;
         internal float until;

@@ -1,4 +1,3 @@
-using Prinelix.Ocean;
 using UnityEngine;
 
 namespace Prinelix.Crafting

@@ -1,3 +1,4 @@
+using Prinelix.Serialization;
 using Prinelix.Serialization.Json;
 using Prinelix.Utilities;
 using System.Collections.Generic;

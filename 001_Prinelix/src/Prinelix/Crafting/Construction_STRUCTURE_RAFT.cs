@@ -1,4 +1,3 @@
-using Prinelix.Ocean;
 using Prinelix.Serialization.Json;
 using System.Linq;
 using UnityEngine;

@@ -1,0 +1,14 @@
+namespace Prinelix.Crafting
+{
+    public enum ConnectorType
+    {
+        WALL,
+        FLOOR,
+        DOOR,
+        RAFT,
+        RAFT_FLOOR,
+        VEHICLE_MAST,
+        VEHICLE_MOTOR,
+        OUTRIGGER
+    }
+}

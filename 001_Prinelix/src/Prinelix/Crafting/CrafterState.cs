@@ -1,0 +1,9 @@
+namespace Prinelix.Crafting
+{
+    public enum CrafterState
+    {
+        CRAFTING,
+        BUILDING,
+        FARMING
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Prinelix.Crafting
+{
+    public interface IFruitFactory
+    {
+        GameObject CreateFruit(PlantType type);
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Prinelix.Crafting
+{
+    public interface IHolder
+    {
+        event Action<IPickupable> Dropped;
+        event Action<IPickupable> PickedUp;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Prinelix.Crafting
+{
+    public interface IPlantDataProvider
+    {
+        PlantData RetrieveDataFor(PlantType type);
+    }
+}

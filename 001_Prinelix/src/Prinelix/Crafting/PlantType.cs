@@ -1,0 +1,7 @@
+namespace Prinelix.Crafting
+{
+    public enum PlantType
+    {
+        NONE
+    }
+}

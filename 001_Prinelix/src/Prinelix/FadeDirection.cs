@@ -1,0 +1,9 @@
+namespace Prinelix
+{
+    // In: the screen shows; Out: it is covered.
+    public enum FadeDirection
+    {
+        In,
+        Out
+    }
+}

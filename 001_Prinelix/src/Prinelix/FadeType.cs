@@ -1,0 +1,8 @@
+namespace Prinelix
+{
+    // The colour the screen fades to.
+    public enum FadeType
+    {
+        Black
+    }
+}

@@ -1,0 +1,95 @@
+using System;
+using Prinelix.Serialization.Json;
+using UnityEngine;
+
+namespace Prinelix
+{
+    // The game's clock. TIME_SCALE game seconds pass per (scaled) real second while not paused;
+    // HourTick fires each time the clock passes a whole hour, HourChanged when it is set forward.
+    public class GameTime : Singleton<GameTime>, IPersistentSaveable
+    {
+        public static float TIME_SCALE = 36f;
+
+        public static readonly DateTime START = new DateTime(2000, 6, 1, 9, 0, 0);
+
+        public static DateTime Now { get; private set; } = START;
+
+        // Real seconds a game minute or hour lasts at the current scale.
+        public static float OneGameMinute => 60f / TIME_SCALE;
+        public static float OneGameHour => 3600f / TIME_SCALE;
+
+        // Game hours that pass this frame.
+        public static float DeltaTimeHour => Instance != null && Instance.Paused ? 0f : Time.deltaTime * TIME_SCALE / 3600f;
+
+        public static float GetMinutesSince(DateTime time) => (float)(Now - time).TotalMinutes;
+        public static float GetHoursSince(DateTime time) => (float)(Now - time).TotalHours;
+        public static float GetDaysSince(DateTime time) => (float)(Now - time).TotalDays;
+
+        public static string GetFormattedTime() => Now.ToString("HH:mm");
+
+        public event EmptyEventHandler HourTick;
+        public event Action<float> HourChanged;
+
+        public bool Paused { get; set; }
+
+        public float NormalizedTime => MilitaryTime / 24f;
+
+        // Setting it moves the clock forward to that hour (the next day if it is earlier), with
+        // the time events; 31 is 07:00 the next day.
+        public float MilitaryTime
+        {
+            get => (float)Now.TimeOfDay.TotalHours;
+            set
+            {
+                float hours = value - MilitaryTime;
+                if (hours < 0f)
+                {
+                    hours += 24f * Mathf.Ceil(-hours / 24f);
+                }
+                Advance(hours);
+                HourChanged?.Invoke(hours);
+            }
+        }
+
+        // Sets the hour of the current day without any event.
+        public float MilitaryTime_NoEvents
+        {
+            get => MilitaryTime;
+            set => Now = Now.Date.AddHours(Mathf.Repeat(value, 24f));
+        }
+
+        private void Update()
+        {
+            if (!Paused)
+            {
+                Advance(Time.deltaTime * TIME_SCALE / 3600f);
+            }
+        }
+
+        private void Advance(float hours)
+        {
+            DateTime before = Now;
+            Now = Now.AddHours(hours);
+            if (Now.Date != before.Date || Now.Hour != before.Hour)
+            {
+                HourTick?.Invoke();
+            }
+        }
+
+        public JObject Save()
+        {
+            var data = new JObject();
+            data.AddField("Now", JSerializer.Serialize(Now));
+            return data;
+        }
+
+        public void Load(JObject data)
+        {
+            JObject now = data.GetField("Now");
+            if (now != null && !now.IsNull())
+            {
+                Now = JSerializer.Deserialize<DateTime>(now);
+            }
+        }
+    }
+}

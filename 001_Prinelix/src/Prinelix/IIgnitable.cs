@@ -1,0 +1,7 @@
+namespace Prinelix
+{
+    public interface IIgnitable
+    {
+        void Ignite();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Prinelix
+{
+    public interface ISlotStorageProvider<T>
+    {
+        ISlotStorage<T> GetSlotStorage();
+    }
+}

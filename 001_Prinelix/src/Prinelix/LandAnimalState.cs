@@ -1,0 +1,13 @@
+namespace Prinelix
+{
+    public enum LandAnimalState
+    {
+        Explore,
+        Idle,
+        Flee,
+        Hide,
+        Chase,
+        AttackStance,
+        Dying
+    }
+}

@@ -1,0 +1,8 @@
+namespace Prinelix
+{
+    public enum LandType
+    {
+        Ground,
+        Water
+    }
+}

@@ -1,0 +1,4 @@
+namespace Prinelix
+{
+    public delegate void RaycasterEventHandler(IBase obj);
+}

@@ -1,0 +1,7 @@
+namespace Prinelix
+{
+    public enum SkillType
+    {
+        None
+    }
+}

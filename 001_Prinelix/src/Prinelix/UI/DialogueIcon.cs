@@ -1,0 +1,7 @@
+namespace Prinelix.UI
+{
+    public enum DialogueIcon
+    {
+        None
+    }
+}

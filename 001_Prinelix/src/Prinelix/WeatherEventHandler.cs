@@ -1,0 +1,4 @@
+namespace Prinelix
+{
+    public delegate void WeatherEventHandler(WeatherEvent weather);
+}
