@@ -10,13 +10,15 @@ namespace Prinelix
     [RequireComponent(typeof(Rigidbody))]
     public class Buoyancy : MonoBehaviour, IQueryWaves
     {
+        private const float WATER_RESISTANCE = 10f;
+
         [SerializeField] private Transform[] _floatPoints;
         // Depth at which a float point gives its full lift.
         [SerializeField] private float _floatDepth = 0.5f;
         // Lift of all points fully under, in gravities: 2 holds the points at half the float depth.
         [SerializeField] private float _lift = 2f;
         [SerializeField] private float _dampening = 0.5f;
-        [SerializeField] private float _windForce = 0.3f;
+        [SerializeField] private float _windForce = 0.2f;
 
         private Rigidbody _rigidbody;
         private WaveQuery[] _waveQueries = new WaveQuery[0];
@@ -125,9 +127,14 @@ namespace Prinelix
             if (submerged <= 0f)
                 return;
 
-            float slow = Mathf.Clamp01(_currentDampening * submerged * Time.deltaTime);
-            _rigidbody.AddForce(-_rigidbody.velocity * slow, ForceMode.VelocityChange);
-            _rigidbody.AddTorque(-_rigidbody.angularVelocity * slow, ForceMode.VelocityChange);
+            // The water calms bobbing and rolling firmly; drifting and turning are slowed by the
+            // dampening, which a sea anchor raises.
+            float calm = Mathf.Clamp01(WATER_RESISTANCE * submerged * Time.deltaTime);
+            float drift = Mathf.Clamp01(_currentDampening * submerged * Time.deltaTime);
+            Vector3 velocity = _rigidbody.velocity;
+            Vector3 angularVelocity = _rigidbody.angularVelocity;
+            _rigidbody.AddForce(new Vector3(-velocity.x * drift, -velocity.y * calm, -velocity.z * drift), ForceMode.VelocityChange);
+            _rigidbody.AddTorque(new Vector3(-angularVelocity.x * calm, -angularVelocity.y * drift, -angularVelocity.z * calm), ForceMode.VelocityChange);
 
             if (_windEnabled)
             {

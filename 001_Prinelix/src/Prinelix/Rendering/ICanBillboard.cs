@@ -1,0 +1,7 @@
+namespace Prinelix.Rendering
+{
+    public interface ICanBillboard
+    {
+        IBillboardController BillboardController { get; }
+    }
+}
