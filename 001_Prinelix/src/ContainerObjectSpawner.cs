@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Prinelix;
-using Prinelix.Procedural;
 
 public class ContainerObjectSpawner : MonoBehaviour
 {

@@ -2,7 +2,6 @@
 
 using Prinelix;
 using Prinelix.Crafting;
-using Prinelix.Locators;
 using Prinelix.Utilities;
 using RootMotion.FinalIK;
 using UnityEngine;

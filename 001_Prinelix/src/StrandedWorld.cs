@@ -6,14 +6,11 @@ using System.Collections.Generic;
 using Prinelix;
 using Prinelix.Events;
 using System.Reflection;
-using Prinelix.Entities;
-using Prinelix.EntityControllers;
 using Prinelix.Serialization.Json;
 using Prinelix.Serialization;
 using Prinelix.Terrain;
 using Prinelix.UI;
 using Prinelix.Utilities;
-using Prinelix.Weather;
 using MEC;
 public class StrandedWorld : Singleton<StrandedWorld>, IDynamicParentProvider, IZoneDataProvider, ITerrainProvider, ICheckBounds, IPersistentSaveable
 {

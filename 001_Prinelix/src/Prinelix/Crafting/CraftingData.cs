@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Prinelix.Interactives;
 using Prinelix.Serialization;
 using Prinelix.Serialization.Json;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Prinelix.Animation;
 using Prinelix.Events;
 using Prinelix.Utilities;
 using UnityEngine;
