@@ -19,6 +19,7 @@ namespace Prinelix
 
         private WeatherEvent _currentWeatherEvent;
         private WeatherEvent _nextWeatherEvent;
+        private readonly HashSet<WeatherEvent> _started = new HashSet<WeatherEvent>();
         private float _lastHour;
         private bool _resetting;
 
@@ -45,7 +46,7 @@ namespace Prinelix
             foreach (WeatherEvent weather in _weatherEvents)
             {
                 weather.Started += Weather_Started;
-                weather.Stopped += Weather_Stopped;
+                weather.Stopped += () => Weather_Stopped(weather);
             }
             _lastHour = Singleton<GameTime>.Instance.MilitaryTime;
             ScheduleNext();
@@ -76,9 +77,11 @@ namespace Prinelix
             return from <= to ? hour > from && hour <= to : hour > from || hour <= to;
         }
 
-        // Called by an event as it begins.
+        // Called by an event as it begins; any other running event is stopped, so only the
+        // current one ever ends itself.
         public void SetWeatherEvent(WeatherEvent weather)
         {
+            ResetEvents(_weatherEvents.FindAll(other => other != weather && other.HasStarted).ToArray());
             _currentWeatherEvent = weather;
             _nextWeatherEvent = null;
         }
@@ -92,8 +95,8 @@ namespace Prinelix
             }
         }
 
-        // Ends the current event at once (an event calls it itself when it has faded out) and
-        // schedules the next.
+        // Ends the current event at once and schedules the next; the event calls it itself from
+        // its last step.
         public void ClearWeatherEvent()
         {
             WeatherEvent weather = _currentWeatherEvent;
@@ -102,7 +105,7 @@ namespace Prinelix
             {
                 return;
             }
-            if (weather != null && weather.HasStarted && GameTime.GetMinutesSince(weather.StartedTime) < weather.TotalEventMinutes)
+            if (weather != null && weather.HasStarted)
             {
                 ResetEvents(weather);
             }
@@ -145,8 +148,15 @@ namespace Prinelix
             _nextWeatherEvent.StartTime = Mathf.Repeat(Singleton<GameTime>.Instance.MilitaryTime + hours, 24f);
         }
 
+        // WeatherStarted once an event has built up (a start that comes after the event was
+        // stopped, as the clock jumped, is ignored); WeatherStopped once for each started one.
         private void Weather_Started(WeatherEvent weather)
         {
+            if (weather != _currentWeatherEvent)
+            {
+                return;
+            }
+            _started.Add(weather);
             if (Mathf.Approximately(weather.Humidity, 100))
             {
                 Rain++;
@@ -154,9 +164,12 @@ namespace Prinelix
             WeatherStarted?.Invoke(weather);
         }
 
-        private void Weather_Stopped()
+        private void Weather_Stopped(WeatherEvent weather)
         {
-            WeatherStopped?.Invoke();
+            if (_started.Remove(weather))
+            {
+                WeatherStopped?.Invoke();
+            }
         }
 
         public JObject Save()
@@ -191,7 +204,12 @@ namespace Prinelix
                 }
             }
             string next = data.GetField("Next")?.GetValue<string>();
-            if (_currentWeatherEvent == null)
+            if (_currentWeatherEvent != null)
+            {
+                // A resumed event doesn't start again, but will stop.
+                _started.Add(_currentWeatherEvent);
+            }
+            else
             {
                 _nextWeatherEvent = _weatherEvents.Find(weather => weather.name == next);
                 if (_nextWeatherEvent == null)

@@ -13,7 +13,8 @@ namespace Prinelix
             get
             {
                 float hours = (float)(GameTime.Now - GameTime.START).TotalHours;
-                float seed = (StrandedWorld.WORLD_SEED & 0xFFFF) * 0.01f;
+                // Off the noise's lattice lines, where it is flat.
+                float seed = (StrandedWorld.WORLD_SEED & 0xFFFF) * 0.01f + 0.5f;
                 float angle = Mathf.PerlinNoise(hours * VEER_PER_HOUR, seed) * 720f;
                 return Quaternion.Euler(0f, angle, 0f) * Vector3.forward;
             }

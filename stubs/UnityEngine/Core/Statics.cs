@@ -110,6 +110,12 @@ namespace UnityEngine
         public static int height { get; set; } = 1080;
     }
 
+    // The stand-in's device: a shader model 5.0 class machine.
+    public static class SystemInfo
+    {
+        public static int graphicsShaderLevel => 50;
+    }
+
     public static class PlayerPrefs
     {
         internal static readonly Dictionary<string, object> s_values = new Dictionary<string, object>();

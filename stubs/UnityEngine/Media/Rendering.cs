@@ -196,6 +196,14 @@ namespace UnityEngine
     public sealed class Shader : Object
     {
         internal static readonly Dictionary<string, object> s_globals = new Dictionary<string, object>();
+        static readonly Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
+
+        // Every shader name is known: the stand-in draws nothing, so a shader is just its name.
+        public static Shader Find(string name)
+        {
+            if (!s_shaders.TryGetValue(name, out var shader) || shader == null) s_shaders[name] = shader = new Shader { name = name };
+            return shader;
+        }
 
         public static void SetGlobalFloat(string name, float value) => s_globals[name] = value;
         public static float GetGlobalFloat(string name) => s_globals.TryGetValue(name, out var v) && v is float f ? f : 0f;
