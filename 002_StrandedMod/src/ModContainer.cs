@@ -184,7 +184,7 @@ namespace StrandedMod
             StrandedModMain.ModContainer.AddComponent<Ak47Spawn>();
             
             // Speed setup waits until the local player's statistics exist.
-            yield return new WaitUntil(() => PlayerRegistry.LocalPlayer.Statistics != null);
+            yield return new WaitUntil(() => PlayerRegistry.LocalPlayer?.Statistics != null);
             PlayerSpeedStats.InitializeSpeed();
 
             // Waits until at least one PlayerTweaksEvent exists, then calls Init on every one

@@ -6,7 +6,7 @@ namespace Prinelix
 {
     // An object created from the prefab catalogue and saved with the world. Its ReferenceId is made
     // when first asked for, is new for every copy of a prefab, and is kept through save and load.
-    public class SaveablePrefab : MonoBehaviour, ISaveablePrefab
+    public class SaveablePrefab : MonoBehaviour, ISaveablePrefab, IGenerationObject
     {
         [SerializeField] private string _prefabId;
         [SerializeField, HideInInspector] private string _referenceId;

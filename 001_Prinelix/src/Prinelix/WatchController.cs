@@ -146,7 +146,7 @@ namespace Prinelix
 				// Turns on the watch's controller maps and turns off the default ones, so the
 				// watch controls do not also drive the player.
 				RewiredUtilities.SetAndCacheMapsEnabled(_player.Input, true, ControllerMapPriority.UIWatch);
-				RewiredUtilities.SetAndCacheMapsEnabled(_player.Input, false, default);
+				RewiredUtilities.SetAndCacheMapsEnabled(_player.Input, false, ControllerMapPriority.Default);
 				_2dView.SetTemperatureUnits(Options.GeneralSettings.Temperature);
 				_2dView.Show();
 				_3dView.Show();
@@ -206,7 +206,7 @@ namespace Prinelix
 			if (_2dView.Visible)
 			{
 				RewiredUtilities.SetAndCacheMapsEnabled(_player.Input, false, ControllerMapPriority.UIWatch);
-				RewiredUtilities.SetAndCacheMapsEnabled(_player.Input, true, default);
+				RewiredUtilities.SetAndCacheMapsEnabled(_player.Input, true, ControllerMapPriority.Default);
 				_2dView.Hide();
 				_3dView.Hide();
 				_onHideView.Invoke();

@@ -4,8 +4,8 @@
 // "scale", "components": [ { "type", "fields": { name: value } } ], "children": [ ... ] } or another
 // Object type { "type": "Sprite", "name", "fields"? }. Field values: numbers, strings, bools, enum names,
 // arrays (vectors, colours, lists), objects ([Serializable] values), { "ref": "Path/To/Child",
-// "component"?: "Type" } for a reference inside the same tree, and a name for a blank sprite, texture or
-// clip. Loaded trees are templates: never active, Instantiate brings copies into the scene.
+// "component"?: "Type" } for a reference inside the same tree, { "asset": "bundle/name" } for an asset of
+// another file, and a name for a blank sprite, texture or clip. Loaded trees are templates: never active, Instantiate brings copies into the scene.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -105,6 +105,7 @@ namespace UnityEngine
             t = Nullable.GetUnderlyingType(t) ?? t;
             if (v == null || v.Type == JTokenType.Null) return null;
             if (v is JObject o && o["ref"] != null) return Ref(o, t, root);
+            if (v is JObject ao && ao["asset"] != null) return AssetRef((string)ao["asset"], t);
             if (t.IsEnum) return v.Type == JTokenType.String ? Enum.Parse(t, (string)v, true) : Enum.ToObject(t, (long)v);
             if (t == typeof(string) || t.IsPrimitive || t == typeof(decimal)) return v.ToObject(t);
             if (v.Type == JTokenType.String && typeof(Object).IsAssignableFrom(t)) return Placeholder((string)v, t);
@@ -146,16 +147,27 @@ namespace UnityEngine
             string path = (string)o["ref"];
             Transform tr = root == null ? null : path.Length == 0 ? root.transform : root.transform.Find(path);
             if (tr == null) { Debug.LogError("Reference '" + path + "' not found in '" + root?.name + "'."); return null; }
-            Type ct = o["component"] != null ? FindType((string)o["component"]) : typeof(Component).IsAssignableFrom(t) ? t : null;
+            Type ct = o["component"] != null ? FindType((string)o["component"]) : typeof(Component).IsAssignableFrom(t) || t.IsInterface ? t : null;
             if (ct != null) return tr._go.GetComponent(ct);
             return t == typeof(Transform) ? tr : tr._go;
+        }
+
+        // { "asset": "<bundle file under Resources>/<asset name>" }: an asset of another file, as a scene
+        // names a prefab. A bundle already loaded is used as it is.
+        static object AssetRef(string path, Type t)
+        {
+            string full = Path.GetFullPath(Path.Combine(Application.dataPath, "Resources", Path.GetDirectoryName(path)));
+            if (!AssetBundle.s_loaded.TryGetValue(full, out var bundle)) bundle = AssetBundle.LoadFromFile(full);
+            object asset = bundle != null ? As(bundle.LoadAsset(Path.GetFileName(path)), t) : null;
+            if (asset == null) Debug.LogError("Asset '" + path + "' not found.");
+            return asset;
         }
 
         // A loaded asset seen as the type asked for (a prefab asked for as one of its components).
         internal static Object As(Object asset, Type type)
         {
             if (asset == null || type.IsInstanceOfType(asset)) return asset;
-            if (asset is GameObject go && typeof(Component).IsAssignableFrom(type)) return go.GetComponent(type);
+            if (asset is GameObject go && (typeof(Component).IsAssignableFrom(type) || type.IsInterface)) return go.GetComponent(type);
             return null;
         }
 

@@ -10,12 +10,14 @@ namespace Prinelix.Crafting
 {
     // The recipe tree (categories, subcategories, combinations), read from
     // Resources/combinations.json in the data folder. Initialize reads it afresh, so every level starts
-    // with the shipped unlocks; a saved game then restores its own unlocks and crafted counts.
-    public class CraftingCombinations : Singleton<CraftingCombinations>, IPersistentSaveable
+    // with the shipped unlocks. The component stands in the game scene; it saves and restores a
+    // game's unlocks and crafted counts.
+    public class CraftingCombinations : MonoBehaviour, IPersistentSaveable
     {
         private const string DATA_PATH = "Resources/combinations.json";
 
         private static readonly List<CraftingCategory> _categories = new List<CraftingCategory>();
+        private static bool _read;
 
         private bool _initialized;
 
@@ -23,25 +25,15 @@ namespace Prinelix.Crafting
         {
             get
             {
-                CraftingCombinations instance = Instance;
-                if (instance && !instance._initialized)
+                if (!_read)
                 {
-                    instance.Read();
+                    Initialize();
                 }
                 return _categories;
             }
         }
 
         public static IEnumerable<CraftingCombination> Combinations => Categories.SelectMany(category => category.Subcategories).SelectMany(subcategory => subcategory.Combinations);
-
-        public static void Initialize()
-        {
-            CraftingCombinations instance = Instance;
-            if (instance)
-            {
-                instance.Read();
-            }
-        }
 
         public static void UnlockCombination(string name)
         {
@@ -64,11 +56,10 @@ namespace Prinelix.Crafting
 
         private void Awake()
         {
-            DontDestroyOnLoad(gameObject);
-            Read();
+            _initialized = true;
         }
 
-        private void Read()
+        public static void Initialize()
         {
             _categories.Clear();
             string path = Path.Combine(Application.dataPath, DATA_PATH);
@@ -86,9 +77,9 @@ namespace Prinelix.Crafting
             }
             else
             {
-                Debug.LogError("CraftingCombinations::Read:: No crafting combinations at [" + path + "].");
+                Debug.LogError("CraftingCombinations::Initialize:: No crafting combinations at [" + path + "].");
             }
-            _initialized = true;
+            _read = true;
         }
 
         // Each combination's unlock and crafted count, by name.

@@ -32,6 +32,13 @@ namespace Prinelix.UI
                 Bind();
         }
 
+        // The options are read once the scene's objects have started, so RewiredSceneHelper hears them.
+        private IEnumerator Start()
+        {
+            yield return null;
+            Options.Load();
+        }
+
         public override void SetView(ViewAdapterBase view)
         {
             if (_view != null)
