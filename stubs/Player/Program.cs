@@ -40,7 +40,7 @@ namespace Player
                         Run(int.Parse(arg));
                         continue;
                     case "click":
-                        if (!UIInput.Click(arg))
+                        if (!UIInput.Click(arg) && !ClickLabel(arg))
                             Console.WriteLine("Player: no active button named " + arg);
                         break;
                     case "hold":
@@ -58,6 +58,15 @@ namespace Player
             }
             Console.WriteLine("Player: stopped after " + frames + " frames.");
             return 0;
+        }
+
+        // A button may also be named by its label, e.g. "MOD SETTINGS".
+        private static bool ClickLabel(string text)
+        {
+            foreach (var label in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>())
+                if (label.isActiveAndEnabled && label.text == text && UIInput.Click(label.gameObject))
+                    return true;
+            return false;
         }
     }
 }

@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Prinelix;
+using Rewired.StandIn;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Prinelix.Tests
+{
+    // Each test starts as a fresh run of the program: an empty engine, a data folder of its own
+    // (the shipped Resources, no save, options or mod settings), and the process-wide state a new
+    // process would have.
+    public abstract class GameTest : IDisposable
+    {
+        protected readonly string DataPath;
+
+        protected GameTest()
+        {
+            string shipped = Path.Combine(AppContext.BaseDirectory, "Data", "Resources");
+            DataPath = Path.Combine(Path.GetTempPath(), "prinelix-tests", Guid.NewGuid().ToString("N"), "Data");
+            Directory.CreateDirectory(DataPath);
+            Directory.CreateSymbolicLink(Path.Combine(DataPath, "Resources"), shipped);
+            Engine.DataPath = DataPath;
+            Engine.LogWriter = TextWriter.Null;
+            Restart();
+        }
+
+        // What a new process of the program starts with; the data folder stays.
+        protected static void Restart()
+        {
+            Engine.Reset();
+            RewiredInput.Clear();
+            UnityEngine.Random.InitState(1);
+            StrandedMod.KeyBindings.AssignedKeys.Clear();
+        }
+
+        public void Dispose()
+        {
+            Engine.Reset();
+            Directory.Delete(Path.GetDirectoryName(DataPath), true);
+        }
+
+        protected static void Boot() => Engine.Boot(typeof(LevelLoader).Assembly);
+
+        protected static void RunUntil(Func<bool> done, int maxFrames = 3000)
+        {
+            for (int i = 0; i < maxFrames && !done(); i++)
+                Engine.Frame();
+            Assert.True(done(), "the condition was not met within " + maxFrames + " frames");
+        }
+
+        // Boots and starts a game from the main menu (New Game, or Continue), as a player would.
+        protected static IPlayer StartGame(string button = "NewGameButton")
+        {
+            Boot();
+            Engine.RunFrames(2);
+            Assert.True(UIInput.Click(button));
+            RunUntil(() => Game.State == GameState.InGame);
+            return PlayerRegistry.LocalPlayer;
+        }
+
+        protected static void Press(KeyCode key, int frames = 2)
+        {
+            InputState.PressKey(key);
+            Engine.RunFrames(frames);
+        }
+    }
+}
