@@ -1,4 +1,5 @@
 using Prinelix;
+using Prinelix.Serialization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -20,7 +21,9 @@ public static class GameScenes
 
         Object.Instantiate(Resources.Load<GameObject>("MainMenu"));
         Object.DontDestroyOnLoad(Object.Instantiate(Resources.Load<GameObject>("SoundtrackManager")));
-        Object.DontDestroyOnLoad(new GameObject("SceneCallbacks", typeof(SceneCallbacks)));
+        // The shipwreck start's raft and paddle are catalogue prefabs, so the catalogue is read first.
+        Prefabs.Initialize();
+        Object.DontDestroyOnLoad(Object.Instantiate(Resources.Load<GameObject>("SceneCallbacks")));
         Object.DontDestroyOnLoad(new GameObject("RewiredSceneHelper", typeof(RewiredSceneHelper)));
     }
 
@@ -30,6 +33,7 @@ public static class GameScenes
         {
             Object.Instantiate(Resources.Load<GameObject>("World")).name = "World";
             Object.Instantiate(Resources.Load<GameObject>("AudioManager")).name = "AudioManager";
+            Object.Instantiate(Resources.Load<GameObject>("Missions")).name = "Missions";
         }
     }
 }

@@ -77,7 +77,7 @@ public class Piscus_Creature : StateMachine<Piscus_Creature>
     [SerializeField] private float _maxExploreDepth;
     private float _clampedHeight;
     
-    private float _waypointDistance;
+    [SerializeField] private float _waypointDistance;
     private float _curWaypointHeight;
     [SerializeField] private float _waypointArrivalDist;
     private float _raycastDistance;

@@ -152,9 +152,8 @@ namespace StrandedMod
             });
             scubaTank.onValueChanged.AddListener (value => {
                 ModSettingsManager.ModSettings.GeneralSettings.ScubaTank = value;
-                // Unlike GodMode and QuickSave, Testing is fetched with GetComponent rather than
-                // added, so it must already be on the mod container.
-                StrandedModMain.ModContainer.GetComponent<Testing> ().enabled = value;
+                // Like GodMode and QuickSave, Testing is added if it is not on the mod container yet.
+                StrandedModMain.ModContainer.GetOrAddComponent<Testing> ().enabled = value;
             });
 
             // A toggle's position among the holder's child toggles, in hierarchy order, is the

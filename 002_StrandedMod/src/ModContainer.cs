@@ -165,7 +165,8 @@ namespace StrandedMod
 
         /// <summary>
         /// Each New Game or Continue click starts its own run, so every click adds the components
-        /// below again.
+        /// below again, but for QuickSave, GodMode and Testing, which the settings panel may already
+        /// have added (a second GodMode would undo each switch).
         /// </summary>
         private static IEnumerator InitializePhaseTwo()
         {
@@ -174,10 +175,10 @@ namespace StrandedMod
             // is set. The unboxing cast throws if that returns null or a non-bool.
             yield return new WaitUntil(() => (bool) Singleton<CraftingCombinations>.Instance.GetPrivateFieldValue("_initialized"));
 
-            StrandedModMain.ModContainer.AddComponent<QuickSave>();
-            StrandedModMain.ModContainer.AddComponent<GodMode>();
+            StrandedModMain.ModContainer.GetOrAddComponent<QuickSave>();
+            StrandedModMain.ModContainer.GetOrAddComponent<GodMode>();
             StrandedModMain.ModContainer.AddComponent<Spawner>();
-            StrandedModMain.ModContainer.AddComponent<Testing>();
+            StrandedModMain.ModContainer.GetOrAddComponent<Testing>();
             StrandedModMain.ModContainer.AddComponent<PlayerTweaks>();
             StrandedModMain.ModContainer.AddComponent<Building>();
             StrandedModMain.ModContainer.AddComponent<WeatherHelper>();

@@ -108,8 +108,9 @@ namespace StrandedMod
 
 			this.jumpHeight.GetComponentInChildren<UnityEngine.UI.Slider>().value = PlayerSpeedStats.OriginalJumpheight;
 			this.jumpHeight.GetComponentInChildren<UnityEngine.UI.Text>().text = "Jump Height".ColorUppercase("FFFFFF") + " : " + PlayerSpeedStats.OriginalJumpheight.ToString("0.00");
-			this.gravity.GetComponentInChildren<UnityEngine.UI.Slider>().value = PlayerSpeedStats.OriginalGravity;
-			// The slider holds the field's value, and the label shows its negation.
+			this.gravity.GetComponentInChildren<UnityEngine.UI.Slider>().value = -PlayerSpeedStats.OriginalGravity;
+			// The field is negative: the slider holds its negation, as the listener below expects, and
+			// so does the label.
 			this.gravity.GetComponentInChildren<UnityEngine.UI.Text>().text = "Gravity".ColorUppercase("FFFFFF") + " : " + -PlayerSpeedStats.OriginalGravity;
 			this.Initialize();
 		}

@@ -18,8 +18,8 @@ namespace StrandedMod
     {
         #region Variables
         /// <summary>
-        /// Set once the deferred wiring in Update has finished. From then on, Update and OnEnable
-        /// both return at once.
+        /// Set once the deferred wiring in Update has finished. From then on, Update returns at once
+        /// and OnEnable shows the player's conditions on the toggles.
         /// </summary>
         bool initialize;
         RectTransform playerStats;
@@ -152,7 +152,7 @@ namespace StrandedMod
 
             if (PlayerRegistry.LocalPlayer.Statistics == null) return;
 
-            if (initialize) return;
+            if (!initialize) return;
 
             if (poison != null)
             {

@@ -78,7 +78,9 @@ namespace StrandedMod
                 if (string.IsNullOrEmpty(combination.PrefabAssetPath))
                     continue;
                 var detail = new Detail { Name = combination.Name, Path = combination.PrefabAssetPath, Icon = combination.SpriteAssetPath };
-                (Resources.Load<Constructing>(combination.PrefabAssetPath) != null ? buildings : craftings).Add(detail);
+                // Found as the crafter finds it: in the prefab catalogue, else in the resources.
+                BaseObject prefab = Prefabs.GetPrefab(combination.PrefabAssetPath) as BaseObject ?? Resources.Load<BaseObject>(combination.PrefabAssetPath);
+                (prefab is Constructing ? buildings : craftings).Add(detail);
             }
 
             var placeables = new List<Detail>();

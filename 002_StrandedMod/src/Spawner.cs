@@ -73,11 +73,12 @@ namespace StrandedMod
                     }
 
                     // True sets the prefab's HealthPoints to its maximum when that maximum is
-                    // positive; false sets it to 0. Resources.Load returns the shared prefab, so
-                    // this affects later constructions from it.
+                    // positive; false sets it to 0. The prefab is found as the crafter finds it (the
+                    // catalogue, else Resources) and is shared, so this affects later constructions
+                    // from it.
                     if (MaxHealthDict.ContainsKey(CachedBuildingObject))
                     {
-                        var prefab = (IConstructable)Resources.Load<BaseObject>(CachedBuildingObject);
+                        var prefab = (IConstructable)(Prefabs.GetPrefab(CachedBuildingObject) as BaseObject ?? Resources.Load<BaseObject>(CachedBuildingObject));
 
                         float maxHealth = ((IBase)prefab).gameObject.GetComponent<Constructing>().MaximumHealthPoints;
 

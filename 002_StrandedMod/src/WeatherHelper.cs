@@ -81,6 +81,8 @@ public class WeatherHelper : MonoBehaviour
         if (NightTimeMultiplier != ModSettingsManager.ModSettings.WeatherSettings.NightTimeMultiplier)
             NightTimeMultiplier = ModSettingsManager.ModSettings.WeatherSettings.NightTimeMultiplier;
 
+        // Sunrise and sunset switch between the two multipliers.
+        dayNightCycle = Singleton<Atmosphere>.Instance.DayTime;
         if (previousCycle == dayNightCycle) return;
         UpdateTimeScale(Singleton<GameTime>.Instance.MilitaryTime);
         previousCycle = dayNightCycle;

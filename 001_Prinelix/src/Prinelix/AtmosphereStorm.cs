@@ -48,8 +48,17 @@ namespace Prinelix
                 weather.Started += Weather_Started;
                 weather.Stopped += () => Weather_Stopped(weather);
             }
+        }
+
+        // From the clock the scene starts with (a new game sets its hour after the world is made),
+        // unless a load came first.
+        private void Start()
+        {
             _lastHour = Singleton<GameTime>.Instance.MilitaryTime;
-            ScheduleNext();
+            if (_currentWeatherEvent == null && _nextWeatherEvent == null)
+            {
+                ScheduleNext();
+            }
         }
 
         protected override void OnDestroy()

@@ -14,6 +14,7 @@ namespace Prinelix
     public class Character : MonoBehaviour, INeedPlayerComponent
     {
         private const string CLIMB_STATE = "CLIMB";
+        private const float STRIDE = 1.4f;
 
         [SerializeField]
         private Animator _animator;
@@ -26,6 +27,7 @@ namespace Prinelix
 
         private IPlayer _player;
         private bool _leftArmUp;
+        private float _stride;
 
         IPlayer INeedPlayerComponent.Player => _player;
 
@@ -71,10 +73,18 @@ namespace Prinelix
             }
         }
 
+        // The walk and swim cycles put a foot down every STRIDE units moved (their animation events).
         public void Moving(float x, float y)
         {
             _animator.SetFloat("Horizontal", x);
             _animator.SetFloat("Vertical", y);
+            Movement movement = _player.Movement;
+            _stride = movement.grounded || movement.isFloating ? _stride + movement.GetVelocity().magnitude : 0f;
+            if (_stride >= STRIDE)
+            {
+                _stride = 0f;
+                Footstep.Instance.PlayFootstep(1f);
+            }
         }
 
         public void Jump()

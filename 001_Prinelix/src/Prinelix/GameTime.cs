@@ -35,18 +35,20 @@ namespace Prinelix
         public float NormalizedTime => MilitaryTime / 24f;
 
         // Setting it moves the clock forward to that hour (the next day if it is earlier), with
-        // the time events; 31 is 07:00 the next day.
+        // the time events; 31 is 07:00 the next day. The hour read back (a float) is the present,
+        // not a day ahead.
         public float MilitaryTime
         {
             get => (float)Now.TimeOfDay.TotalHours;
             set
             {
-                float hours = value - MilitaryTime;
-                if (hours < 0f)
+                DateTime time = Now.Date.AddHours(value);
+                while (time < Now.AddSeconds(-1))
                 {
-                    hours += 24f * Mathf.Ceil(-hours / 24f);
+                    time = time.AddDays(1);
                 }
-                Advance(hours);
+                float hours = (float)(time - Now).TotalHours;
+                Advance(time);
                 HourChanged?.Invoke(hours);
             }
         }
@@ -58,18 +60,24 @@ namespace Prinelix
             set => Now = Now.Date.AddHours(Mathf.Repeat(value, 24f));
         }
 
+        // Each game scene makes its own clock: a new game starts on the first day, a load sets it.
+        private void Awake()
+        {
+            Now = START;
+        }
+
         private void Update()
         {
             if (!Paused)
             {
-                Advance(Time.deltaTime * TIME_SCALE / 3600f);
+                Advance(Now.AddHours(Time.deltaTime * TIME_SCALE / 3600f));
             }
         }
 
-        private void Advance(float hours)
+        private void Advance(DateTime time)
         {
             DateTime before = Now;
-            Now = Now.AddHours(hours);
+            Now = time;
             if (Now.Date != before.Date || Now.Hour != before.Hour)
             {
                 HourTick?.Invoke();

@@ -74,6 +74,48 @@ namespace Prinelix
         [Description("Paddle")]
         TOOLS_PADDLE,
         [Description("Leather")]
-        WELL_MADE_LEATHER
+        WELL_MADE_LEATHER,
+        [Description("Fishing Rod")]
+        TOOLS_FISHINGROD,
+        [Description("Fish")]
+        ANIMALS_FISH,
+        [Description("Bow")]
+        TOOLS_BOW,
+        [Description("Arrow")]
+        TOOLS_ARROW,
+        [Description("Spear")]
+        TOOLS_SPEAR,
+        [Description("Flare Gun")]
+        TOOLS_FLAREGUN,
+        [Description("Boar")]
+        ANIMALS_BOAR,
+        [Description("Snake")]
+        ANIMALS_SNAKE,
+        [Description("Air Tank")]
+        TOOLS_AIRTANK,
+        [Description("Compass")]
+        TOOLS_COMPASS,
+        [Description("Lantern")]
+        TOOLS_LANTERN,
+        [Description("Flare")]
+        TOOLS_FLARE,
+        [Description("Label Maker")]
+        TOOLS_LABELMAKER,
+        [Description("Trophy")]
+        MISC_TROPHY,
+        [Description("Meat")]
+        FOOD_MEAT,
+        [Description("Rawhide")]
+        CRAFTING_RAWHIDE,
+        [Description("Log")]
+        CRAFTING_LOG,
+        [Description("Pick")]
+        TOOLS_PICK,
+        [Description("Hoe")]
+        TOOLS_HOE,
+        [Description("Potato")]
+        FOOD_POTATO,
+        [Description("Bird")]
+        ANIMALS_BIRD
     }
 }

@@ -34,7 +34,7 @@ namespace Prinelix
         public bool ClampLadder { get; set; }
         public bool ClampIntro { get; set; }
 
-        // The pitch, looking up positive.
+        // The pitch, looking down positive (swimming dives along a view turned down).
         public float RotationY { get; private set; }
 
         public void SetPlayer(IPlayer player)
@@ -94,7 +94,7 @@ namespace Prinelix
             }
 
             transform.rotation = Quaternion.Euler(pitch, yaw, 0f);
-            RotationY = -pitch;
+            RotationY = pitch;
         }
 
         // Within range degrees of center; a range of 0 leaves the angle as it is.

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Reflection;
 using Prinelix.Crafting;
+using Prinelix.Developer;
+using Prinelix.Developer.UI;
 using Prinelix.Serialization;
 using Prinelix.UI;
 using Prinelix.Utilities;
@@ -19,9 +21,9 @@ namespace Prinelix
     /// </summary>
     public static class PlayerRegistry
     {
-        // What the player stands on and looks at: all but the player, ignored, particle and
-        // projectile layers.
-        private const int SOLID_MASK = ~((1 << Layers.IGNORE_RAYCAST) | (1 << Layers.PLAYER) | (1 << Layers.PARTICLES) | (1 << Layers.PROJECTILES));
+        // What the player stands on and looks at: all but the player, ignored, particle,
+        // projectile and building-connector layers.
+        private const int SOLID_MASK = ~((1 << Layers.IGNORE_RAYCAST) | (1 << Layers.PLAYER) | (1 << Layers.PARTICLES) | (1 << Layers.PROJECTILES) | (1 << Layers.CONNECTOR_FOUNDATION) | (1 << Layers.CONNECTOR_PANEL));
 
         private static readonly List<IPlayer> _players = new List<IPlayer>();
 
@@ -80,13 +82,26 @@ namespace Prinelix
             Set(skinner, "_smallMeatPrefab", GetPrefab("MEAT_SMALL"));
             Set(skinner, "_mediumMeatPrefab", GetPrefab("MEAT_MEDIUM"));
             Set(skinner, "_largeMeatPrefab", GetPrefab("MEAT_LARGE"));
+            Set(skinner, "_successAudioClips", new[] { Resources.Load<AudioClip>("Skinning_Success") });
+            Set(skinner, "_failureAudioClips", new[] { Resources.Load<AudioClip>("Skinning_Failure") });
             var fireLighter = root.AddComponent<FireLighter>();
             SetAction(fireLighter, "Light fire", fireLighter.DoFireLighting);
-            var audio = root.AddComponent<Audio>();
-            Set(audio, "_audio", root.AddComponent<AudioSource>());
-            Set(audio, "_sourceDrowning", CreateLoop(root));
-            Set(audio, "_sourceHeavyBreathing", CreateLoop(root));
+            // The player's sounds (actions, breathing loops, feet) ship as the PlayerAudio resource.
+            Object.Instantiate(Resources.Load<GameObject>("PlayerAudio"), root.transform).name = "Audio";
+            // The body's own voice (the intro plays on the source beside Movement).
+            root.AddComponent<AudioSource>();
+            // The plankton box stays at eye height over the player.
+            GameObject plankton = CreateObject("Plankton", root.transform);
+            plankton.transform.localPosition = new Vector3(0f, 0.8f, 0f);
+            plankton.AddComponent<FollowPlayer>();
+            var planktonSystem = plankton.AddComponent<PlanktonSystem>();
+            planktonSystem.particleCount = 24;
+            Set(planktonSystem, "_transformToFollow", plankton.transform);
+            Set(planktonSystem, "_planktonShader", Shader.Find("Particles/Plankton"));
+            Set(planktonSystem, "_planktonTextures", new[] { Resources.Load<Texture2D>("Plankton") });
             root.AddComponent<DeveloperMode>();
+            // What sharks hunt.
+            root.AddComponent<PiscusBait>();
             var watch = root.AddComponent<WatchController>();
 
             Transform eyes = CreateObject("CameraPosition", root.transform).transform;
@@ -115,9 +130,13 @@ namespace Prinelix
             Set(playerCamera, "_mouseLook", mouseLook);
             Set(playerCamera, "_cameraMovement", cameraMovement);
             GameObject hands = CreateObject("Hands", view.transform);
+            hands.transform.localPosition = new Vector3(0.2f, -0.3f, 0.5f);
             Set(holder, "_holdingContainer", hands.transform);
             Set(holder, "_storageProvider", inventory);
             Set(holder, "_proxies", CreateProxies(hands));
+            // Skinning bleeds on the hands.
+            Set(skinner, "_bloodPrefab", Singleton<ParticleManager>.Instance.piscusAttackBlood);
+            Set(skinner, "_bloodParent", hands.transform);
 
             var playerUI = screen.GetComponent<PlayerUI>();
             if (playerUI == null)
@@ -140,6 +159,12 @@ namespace Prinelix
             {
                 watch.Initialize(watchView, playerUI.GetUIComponent<WatchScreenViewAdapterBase>());
             }
+            // The developer console (the slash key) works for the first player's screen.
+            var consoleView = playerUI.GetUIComponent<ITestingConsoleViewAdapter>();
+            if (consoleView != null && id == 0)
+            {
+                TestingConsole.Instance.Initialize(consoleView);
+            }
             return player;
         }
 
@@ -158,13 +183,6 @@ namespace Prinelix
             return gameObject;
         }
 
-        private static AudioSource CreateLoop(GameObject gameObject)
-        {
-            var source = gameObject.AddComponent<AudioSource>();
-            source.loop = true;
-            return source;
-        }
-
         // Stand-ins for the tools the hands show during the skinning and fire-lighting sequences.
         private static EventItemProxies CreateProxies(GameObject hands)
         {
@@ -172,12 +190,19 @@ namespace Prinelix
             GameObject knife = CreateObject("Knife", hands.transform);
             GameObject kindling = CreateObject("Kindling", hands.transform);
             kindling.AddComponent<Animation>().clip = new AnimationClip { name = "Kindle_Light", length = 1f };
-            knife.SetActive(false);
-            kindling.SetActive(false);
+            // What a skinning yields, shown before it goes into the backpack.
+            GameObject leather = CreateObject("Leather", hands.transform);
+            GameObject meat = CreateObject("Meat", hands.transform);
+            foreach (GameObject proxy in new[] { knife, kindling, leather, meat })
+            {
+                proxy.SetActive(false);
+            }
             Set(proxies, "_proxies", new[]
             {
                 new EventItemProxies.EventItemProxy { AttributeType = AttributeType.Refined, InteractiveType = InteractiveType.TOOLS_KNIFE, Proxy = knife },
                 new EventItemProxies.EventItemProxy { AttributeType = AttributeType.None, InteractiveType = InteractiveType.TOOLS_KINDLING, Proxy = kindling },
+                new EventItemProxies.EventItemProxy { AttributeType = AttributeType.None, InteractiveType = InteractiveType.WELL_MADE_LEATHER, Proxy = leather },
+                new EventItemProxies.EventItemProxy { AttributeType = AttributeType.None, InteractiveType = InteractiveType.MEAT_SMOKED_SMALLYET, Proxy = meat },
             });
             return proxies;
         }

@@ -36,7 +36,7 @@ public class Snake : LandAnimal
 
 	private float _lastAttackTime;
 
-	private float _attackCooldownSeconds;
+	private float _attackCooldownSeconds = 5f;
 
 	private float _headRaise;
 

@@ -148,6 +148,18 @@ namespace Prinelix
                 ApplyStatusEffect(StatusEffect.SUNSTROKE);
             }
 
+            // A timed ailment hurts until it ends, also when the clock jumps past its end.
+            string cause = null;
+            float damage = 0f;
+            foreach (KeyValuePair<StatusEffect, float> ailment in DAMAGES)
+            {
+                if (HasStatusEffect(ailment.Key))
+                {
+                    damage += ailment.Value * (_effectEnds.TryGetValue(ailment.Key, out DateTime end) ? Mathf.Clamp(hours - GameTime.GetHoursSince(end), 0f, hours) : hours);
+                    cause = ailment.Key.ToString();
+                }
+            }
+
             var expired = new List<StatusEffect>();
             foreach (KeyValuePair<StatusEffect, DateTime> end in _effectEnds)
             {
@@ -158,16 +170,6 @@ namespace Prinelix
             }
             expired.ForEach(effect => RemoveStatusEffect(effect));
 
-            string cause = null;
-            float damage = 0f;
-            foreach (KeyValuePair<StatusEffect, float> ailment in DAMAGES)
-            {
-                if (HasStatusEffect(ailment.Key))
-                {
-                    damage += ailment.Value * hours;
-                    cause = ailment.Key.ToString();
-                }
-            }
             if (cause != null)
             {
                 ApplyDamage(damage, cause);

@@ -1,6 +1,4 @@
 using System.Collections;
-using Prinelix.Events;
-using Prinelix.UI;
 using UnityEngine;
 
 namespace Prinelix
@@ -31,7 +29,7 @@ namespace Prinelix
         {
             foreach (string hint in _hints)
             {
-                EventManager.RaiseEvent(new NewNotificationEvent(new Notification(hint, _secondsPerHint, false)));
+                Singleton<NotificationSystem>.Instance.NewNotification(hint, _secondsPerHint);
                 yield return new WaitForSeconds(_secondsPerHint);
             }
             _sequence = null;

@@ -3,9 +3,10 @@
 // GameObject tree { "type": "GameObject", "name", "active", "tag", "layer", "position", "rotation" (euler),
 // "scale", "components": [ { "type", "fields": { name: value } } ], "children": [ ... ] } or another
 // Object type { "type": "Sprite", "name", "fields"? }. Field values: numbers, strings, bools, enum names,
-// arrays (vectors, colours, lists), objects ([Serializable] values), { "ref": "Path/To/Child",
-// "component"?: "Type" } for a reference inside the same tree, { "asset": "bundle/name" } for an asset of
-// another file, and a name for a blank sprite, texture or clip. Loaded trees are templates: never active, Instantiate brings copies into the scene.
+// arrays (vectors, colours, lists), objects ([Serializable] values; a dictionary's keys are its property
+// names), { "ref": "Path/To/Child", "component"?: "Type" } for a reference inside the same tree,
+// { "asset": "bundle/name" } for an asset of another file, { "type", "fields"? } for a plain object in an interface or abstract field, and a name for a
+// blank sprite, texture or clip. Loaded trees are templates: never active, Instantiate brings copies into the scene.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -126,6 +127,18 @@ namespace UnityEngine
                 if (t == typeof(Quaternion) && arr.Count == 3) return Quaternion.Euler((float)arr[0], (float)arr[1], (float)arr[2]);
                 var ctor = t.GetConstructors().FirstOrDefault(c => c.GetParameters().Length == arr.Count && c.GetParameters().All(p => p.ParameterType.IsPrimitive));
                 if (ctor != null) return ctor.Invoke(ctor.GetParameters().Select((p, i) => arr[i].ToObject(p.ParameterType)).ToArray());
+            }
+            if (v is JObject po && (t.IsInterface || t.IsAbstract) && po["type"] != null && FindType((string)po["type"]) is Type pt && t.IsAssignableFrom(pt))
+            {
+                var inst = Cloner.NewInstance(pt);
+                if (po["fields"] is JObject pf) Apply(inst, pf, root);
+                return inst;
+            }
+            if (v is JObject dict && t.IsGenericType && typeof(IDictionary).IsAssignableFrom(t))
+            {
+                var d = (IDictionary)Activator.CreateInstance(t);
+                foreach (var p in dict.Properties()) d[Convert(new JValue(p.Name), t.GetGenericArguments()[0], root)] = Convert(p.Value, t.GetGenericArguments()[1], root);
+                return d;
             }
             if (v is JObject obj && !typeof(Object).IsAssignableFrom(t))
             {

@@ -78,12 +78,14 @@ namespace UnityEngine
         {
             foreach (var f in FieldsOf(src.GetType()))
             {
-                var v = CopyValue(f.GetValue(src), map, depth);
+                var v = CopyValue(f.GetValue(src), map, depth, f.FieldType.IsInterface || f.FieldType.IsAbstract);
                 if (v != Skip) f.SetValue(dst, v);
             }
         }
 
-        static object CopyValue(object v, Dictionary<Object, Object> map, int depth)
+        // A plain object in an interface or abstract field is copied whole, as the inspector plugins'
+        // serializers (Full Inspector, Odin) do.
+        static object CopyValue(object v, Dictionary<Object, Object> map, int depth, bool polymorphic = false)
         {
             if (v == null || v is Delegate) return v == null ? null : Skip;
             if (v is Object o) return map != null && map.TryGetValue(o, out var c) ? c : o;
@@ -107,7 +109,7 @@ namespace UnityEngine
                 foreach (DictionaryEntry e in d) nd[Elem(e.Key, map, depth)] = Elem(e.Value, map, depth);
                 return nd;
             }
-            if (t.Assembly == Engine || t.IsSerializable)
+            if (t.Assembly == Engine || t.IsSerializable || polymorphic)
             {
                 var n = NewInstance(t);
                 CopyFields(v, n, map, depth + 1);

@@ -52,6 +52,8 @@ namespace UnityEngine
             Loop.Refresh(this);
         }
 
+        [ThreadStatic] static HashSet<Type> s_adding;
+
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
@@ -62,9 +64,16 @@ namespace UnityEngine
                 return null;
             }
             if (typeof(Transform).IsAssignableFrom(type)) return ReplaceTransform(type);
-            foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && !req.IsAbstract && GetComponent(req) == null) AddComponent(req);
+            // Types that require each other are added once each.
+            s_adding ??= new HashSet<Type>();
+            s_adding.Add(type);
+            try
+            {
+                foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+                    foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                        if (req != null && !req.IsAbstract && !s_adding.Contains(req) && GetComponent(req) == null) AddComponent(req);
+            }
+            finally { s_adding.Remove(type); }
             var c = (Component)Cloner.NewInstance(type);
             Cloner.FillSerializedDefaults(c, 0);
             c._go = this;

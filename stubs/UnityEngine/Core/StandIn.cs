@@ -55,7 +55,8 @@ namespace UnityEngine.StandIn
         // Destroys every object and clears scenes, time, input, assets and every part's static state.
         public static void Reset()
         {
-            Loop.DestroyRoots(g => true);
+            // Objects an OnDestroy makes (a manager looked up to unsubscribe) go too.
+            for (int i = 0; i < 5 && Loop.SceneObjects.Count > 0; i++) Loop.DestroyRoots(g => true);
             Loop.Clear();
             Coroutines.Clear();
             AsyncOperation.Clear();

@@ -9,6 +9,8 @@ namespace Prinelix.Crafting
         RAFT_FLOOR,
         VEHICLE_MAST,
         VEHICLE_MOTOR,
-        OUTRIGGER
+        OUTRIGGER,
+        // A spit or smoker over a campfire.
+        CAMPFIRE
     }
 }

@@ -482,14 +482,14 @@ namespace Prinelix.Crafting
         }
 
         /// <summary>
-        /// Dismantles first, then refreshes the connectors it overlapped so neighbours see the gap,
+        /// Dismantles, then refreshes the connectors it overlapped (found while it still stood) so neighbours see the gap,
         /// then leaves its structure; RemoveConstruction is skipped when there is no structure.
         /// </summary>
         public override void Destroy()
         {
+            var connectors = this.GetConnectorsAtPlacement();
             this.Dismantle();
 
-            var connectors = this.GetConnectorsAtPlacement();
             this.UpdateConnectorsAtPlacement(connectors);
             this.Structure?.RemoveConstruction(this);
         }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Prinelix.Events;
 using Prinelix.Serialization;
+using Prinelix.UI;
 using Prinelix.Utilities;
 using UnityEngine;
 
@@ -92,6 +93,8 @@ namespace Prinelix.Crafting
                 Debug.LogError("Crafter::Construct:: No prefab at [" + combination.PrefabAssetPath + "] for [" + combination.Name + "].");
                 return;
             }
+            // The menu left the screen hidden; it shows again once the crafter or the hands let go of the input.
+            _player.PlayerUI.Refresh(RefreshUIMode.Clear);
             PrefabProcessor.Process(prefab.gameObject);
             BaseObject instance = Instantiate(prefab);
             instance.name = prefab.name;

@@ -2,6 +2,7 @@ namespace Prinelix.Crafting
 {
     public enum PlantType
     {
-        NONE
+        NONE,
+        POTATO
     }
 }

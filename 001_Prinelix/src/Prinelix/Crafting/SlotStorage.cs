@@ -3,11 +3,12 @@ using System.Collections.Generic;
 using Prinelix.Serialization;
 using Prinelix.Serialization.Json;
 using Prinelix.Utilities;
+using StrandedMod.Settings;
 using UnityEngine;
 
 namespace Prinelix.Crafting
 {
-    // A container of slots; each slot stacks up to _slotSize items of one crafting type. Stored items
+    // A container of slots; each slot stacks up to SlotSize items of one crafting type. Stored items
     // are taken out of the world (stored, inactive, unparented) and come back released when popped.
     [Serializable]
     public class SlotStorage : ISlotStorage<IPickupable>
@@ -233,12 +234,30 @@ namespace Prinelix.Crafting
                 {
                     empty = empty ?? slot;
                 }
-                else if (slot.CraftingType == craftingType && slot.Objects.Count < _slotSize)
+                else if (slot.CraftingType == craftingType && slot.Objects.Count < SlotSize(craftingType))
                 {
                     return slot;
                 }
             }
             return empty;
+        }
+
+        // The mod's stack sizes, once its settings are loaded (as the game reads its other settings),
+        // by kind, else the backpack's or another storage's size; without them, _slotSize.
+        private int SlotSize(CraftingType craftingType)
+        {
+            StackSizeSettings sizes = ModSettingsManager.ModSettings?.StackSizeSettings;
+            if (sizes == null)
+            {
+                return _slotSize;
+            }
+            switch (craftingType.InteractiveType)
+            {
+                case InteractiveType.CONTAINER: return sizes.Container;
+                case InteractiveType.CRAFTING_LOG: return sizes.Log;
+                case InteractiveType.TOOLS_ARROW: return sizes.BowArrow;
+                default: return Name == "Backpack" ? sizes.StackSize : sizes.OtherStackSize;
+            }
         }
 
         private StorageSlot<IPickupable> SlotOf(IPickupable obj)

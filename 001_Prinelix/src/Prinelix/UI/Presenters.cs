@@ -25,6 +25,8 @@ namespace Prinelix.UI
             _text = _target.DisplayName;
             _label.Text = _text;
             _view.Show();
+            // Typed keys are not play: the player's maps are off while the label is edited.
+            PlayerRegistry.LocalPlayer.Input.SetAndCacheMapsEnabled(false);
         }
 
         private void Update()
@@ -51,6 +53,7 @@ namespace Prinelix.UI
         {
             _target = null;
             _view.Hide();
+            PlayerRegistry.LocalPlayer.Input.SetAndCacheMapsEnabled(true);
         }
     }
 

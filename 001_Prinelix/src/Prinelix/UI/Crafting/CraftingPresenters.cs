@@ -39,8 +39,8 @@ namespace Prinelix.UI.Crafting
     // it falls through to the crafter menu, which opens or closes on it.
     public class QuickCrafterMenuPresenter : MonoBehaviour, INeedPlayerComponent
     {
-        // The crafting-menu action of the player's action map.
-        [SerializeField] private int _crafterAction = 3;
+        // The crafting-menu action of the gameplay map (the open menu closes on its own map's action).
+        [SerializeField] private int _crafterAction = (int)RewiredManager.Actions.Crafting;
 
         private IPlayer _player;
 

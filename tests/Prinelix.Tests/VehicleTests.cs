@@ -1,0 +1,340 @@
+using System;
+using System.IO;
+using System.Linq;
+using Prinelix.Crafting;
+using Prinelix.Events;
+using Prinelix.Serialization;
+using Prinelix.UI;
+using Prinelix.Utilities;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Prinelix.Tests
+{
+    // Rafts, the gyrocopter, the intro crash and the shipwreck start, driven as a player drives them.
+    public class VehicleTests : GameTest
+    {
+        public VehicleTests()
+        {
+            // The intro's bundle ships in the data folder's AssetBundles.
+            Directory.CreateSymbolicLink(Path.Combine(DataPath, "AssetBundles"), Path.Combine(AppContext.BaseDirectory, "Data", "AssetBundles"));
+        }
+
+        private static void LookAt(IPlayer player, Vector3 target)
+        {
+            Transform view = player.PlayerCamera.transform;
+            view.rotation = Quaternion.LookRotation(target - view.position);
+            Engine.RunFrames(2);
+        }
+
+        private static void HoldKey(KeyCode key, float seconds)
+        {
+            InputState.SetKey(key, true);
+            Engine.RunSeconds(seconds);
+            InputState.SetKey(key, false);
+            Engine.RunFrames(2);
+        }
+
+        // Past the short press, so the first action on the looked-at object runs.
+        private static void HoldInteract() => HoldKey(KeyCode.E, 0.5f);
+
+        private static string Action(IPlayer player) => player.GameInput.Interacter.InteractionActions.Single().ResultingActionDescription;
+
+        private static string Notification() => Singleton<NotificationSystem>.Instance.GetComponentInChildren<UnityEngine.UI.Text>().text;
+
+        // A player on a life raft with its paddle on the hook, out on the ocean, as the shipwreck start makes them.
+        private static InteractiveObject_LIFERAFT CreateRaft()
+        {
+            Boot();
+            PlayerRegistry.CreatePlayers();
+            var raft = (InteractiveObject_LIFERAFT)Prefabs.CreatePrefabFromId("LIFERAFT");
+            raft.transform.position = new Vector3(0f, 0.2f, 0f);
+            raft.PaddleHook.Attach((Interactive_PADDLE)Prefabs.CreatePrefabFromId("PADDLE"));
+            PlayerRegistry.LocalPlayer.Movement.transform.position = new Vector3(0f, 1.2f, 0f);
+            Engine.RunFrames(60);
+            return raft;
+        }
+
+        // The intro scene as its scene would bring it, over the players made for it.
+        private static GameObject StartIntro()
+        {
+            Boot();
+            Engine.RunFrames(2);
+            PlayerRegistry.CreatePlayers();
+            GameObject scene = Object.Instantiate(Resources.Load<GameObject>("IntroScene"));
+            Engine.RunSeconds(1f);
+            return scene;
+        }
+
+        [Fact]
+        public void ShipwreckStartPutsThePlayerOnALiferaftWithItsPaddleAndStartsTheTutorial()
+        {
+            // Nothing sets the state; it joins as the intro's end joins the game: level 2 through the menu.
+            Boot();
+            Engine.RunFrames(2);
+            Game.State = GameState.SHIPWRECK;
+            Object.FindObjectOfType<MainMenuPresenter>().LoadLevel(2, LoadSceneMode.Single);
+            RunUntil(() => PlayerRegistry.LocalPlayer != null && !LevelLoader.IsLoading);
+            Engine.RunFrames(30);
+            var raft = Object.FindObjectOfType<InteractiveObject_LIFERAFT>();
+            IPlayer player = PlayerRegistry.LocalPlayer;
+
+            Assert.InRange(Vector2.Distance(new Vector2(60f, -60f), new Vector2(raft.transform.position.x, raft.transform.position.z)), 0f, 0.5f);
+            Assert.IsType<Interactive_PADDLE>(raft.PaddleHook.Attached);
+            Assert.InRange(Vector3.Distance(player.transform.position, raft.transform.position), 0f, 1.5f);
+            Assert.True(player.transform.position.y > raft.transform.position.y);
+            Assert.Equal(9f, GameTime.Instance.MilitaryTime, 1);
+
+            // The first hint shows three seconds after loading.
+            Engine.RunSeconds(3.2f);
+            Assert.Equal("Paddle the life raft to the nearest island.", Notification());
+        }
+
+        [Fact]
+        public void IntroCrashEndsAtTheLifeRaftOnTheSurfaceAndLoadsTheGame()
+        {
+            string objective = null;
+            EventManager.AddListener<NewObjectiveNotificationEvent>(e => objective = e.Notification.Objective);
+            int loaded = -1;
+            SceneManager.sceneLoaded += (s, m) => loaded = s.buildIndex;
+            GameObject scene = StartIntro();
+            IPlayer player = PlayerRegistry.LocalPlayer;
+
+            // Seated in the cabin with the body hidden; the bundle's props are in.
+            Assert.Same(scene.transform, player.transform.parent);
+            Assert.False(player.Character.gameObject.activeSelf);
+            Assert.True(scene.transform.Find("Props").gameObject.activeSelf);
+
+            // After the crash: in the water by the wreck, the body shown, gravity back, then the objective.
+            RunUntil(() => objective != null, 60 * 60);
+            Assert.Contains("Life Raft", objective);
+            Assert.True(player.Character.gameObject.activeSelf);
+            Assert.True(player.Movement.inWater);
+            Assert.Equal(new Vector3(0f, -9.81f, 0f), Physics.gravity);
+
+            // Surfacing at the life raft ends the scene and loads the game.
+            player.Movement.transform.position = new Vector3(-6.7f, 0f, 1.78f);
+            RunUntil(() => !scene, 60 * 10);
+            Assert.Equal(1, PlayerPrefs.GetInt("Completed_Tutorial"));
+            Assert.Equal(GameState.InGame, Game.State);
+            RunUntil(() => loaded == 2);
+        }
+
+        [Fact]
+        public void IntroSkipsOnlyAfterTheWakeUpAndLeavesTheTutorialUnfinished()
+        {
+            GameObject scene = StartIntro();
+            HoldKey(KeyCode.Escape, 0.5f);
+            Assert.True(scene);
+
+            Engine.RunSeconds(3f);
+            HoldKey(KeyCode.Escape, 0.5f);
+            Assert.False(scene);
+            Assert.Equal(GameState.InGame, Game.State);
+            Assert.Equal(0, PlayerPrefs.GetInt("Completed_Tutorial"));
+        }
+
+        [Fact]
+        public void PaddlingTheLiferaftMovesItWithThePlayerSeated()
+        {
+            InteractiveObject_LIFERAFT raft = CreateRaft();
+            IPlayer player = PlayerRegistry.LocalPlayer;
+            var paddle = (Interactive_PADDLE)raft.PaddleHook.Attached;
+
+            // A tap takes the paddle off its hook; holding interact at the raft with it operates the raft.
+            LookAt(player, paddle.transform.position);
+            Press(KeyCode.E, 40);
+            Assert.Same(paddle, player.Holder.CurrentObject);
+            Assert.Null(raft.PaddleHook.Attached);
+            LookAt(player, raft.transform.position);
+            Assert.Equal("OPERATE", Action(player));
+            HoldInteract();
+            Assert.Same(player, raft.VehicleMovement.Operator);
+            Assert.Same(raft, player.Movement.Vehicle);
+
+            Vector3 start = raft.transform.position;
+            HoldKey(KeyCode.W, 3f);
+            Assert.True(raft.transform.position.z - start.z > 2f);
+            Assert.InRange(Vector3.Distance(player.transform.position, raft.VehicleMovement.OperatingPosition.position), 0f, 0.1f);
+
+            LookAt(player, raft.transform.position);
+            HoldInteract();
+            Assert.Null(raft.VehicleMovement.Operator);
+            Assert.Null(player.Movement.Vehicle);
+            Assert.True(player.Movement.CharacterController.enabled);
+
+            // The paddle hangs back on its hook.
+            LookAt(player, raft.PaddleHook.transform.position);
+            Assert.Equal("ATTACH", Action(player));
+            HoldInteract();
+            Assert.Same(paddle, raft.PaddleHook.Attached);
+            Assert.True(player.Holder.CurrentObject.IsNullOrDestroyed());
+        }
+
+        [Fact]
+        public void LiferaftSeatsARiderWithoutAPaddleAndThrowsTheDriverOffWhenCapsized()
+        {
+            InteractiveObject_LIFERAFT raft = CreateRaft();
+            IPlayer player = PlayerRegistry.LocalPlayer;
+            VehicleMovementBase movement = raft.VehicleMovement;
+
+            // Bare hands ride along in a passenger seat, and a second hold gets off again.
+            LookAt(player, raft.transform.position);
+            Assert.Equal("RIDE ALONG", Action(player));
+            HoldInteract();
+            Assert.Null(movement.Operator);
+            Assert.Same(raft, player.Movement.Vehicle);
+            Assert.InRange(Vector3.Distance(player.transform.position, raft.transform.TransformPoint(movement.PassengerSeats[0].Position)), 0f, 0.05f);
+            LookAt(player, player.transform.position + Vector3.up * 5f);
+            LookAt(player, raft.transform.position);
+            Assert.Equal("STOP RIDING", Action(player));
+            HoldInteract();
+            Assert.Null(player.Movement.Vehicle);
+            Assert.Null(movement.GetPassengerSeat(player.Id));
+
+            LookAt(player, raft.PaddleHook.Attached.transform.position);
+            Press(KeyCode.E, 40);
+            LookAt(player, raft.transform.position);
+            HoldInteract();
+            Assert.Same(player, movement.Operator);
+
+            // Capsized, the driver is thrown off and walks again.
+            raft.transform.rotation = Quaternion.Euler(180f, 0f, 0f);
+            Engine.RunFrames(2);
+            Assert.Null(movement.Operator);
+            Assert.Null(player.Movement.Vehicle);
+            Assert.True(player.Movement.CharacterController.enabled);
+        }
+
+        [Fact]
+        public void RaftFloatsBuiltOnTheWaterFloatAndJoinOneRaftCentredOnThem()
+        {
+            // A jetty over a sea bed three units down.
+            Boot();
+            var seabed = new GameObject("Seabed") { layer = Layers.TERRAIN };
+            seabed.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+            seabed.transform.position = new Vector3(0f, -3.5f, 0f);
+            var jetty = new GameObject("Jetty") { layer = Layers.TERRAIN };
+            jetty.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 4f);
+            jetty.transform.position = new Vector3(0f, -1.5f, -2f);
+            PlayerRegistry.CreatePlayers();
+            IPlayer player = PlayerRegistry.LocalPlayer;
+            player.Movement.transform.position = new Vector3(0f, 1.5f, -1f);
+            Engine.RunFrames(10);
+            Construction_RAFT Build(Vector3 aim)
+            {
+                foreach (string id in new[] { "LOG", "LOG", "LASHING" })
+                {
+                    Assert.True(player.Holder.Pickup((InteractiveObject)Prefabs.CreatePrefabFromId(id), null, false));
+                    Engine.RunFrames(2);
+                }
+                LookAt(player, aim);
+                player.Crafter.Construct(CraftingCombinations.Combinations.Single(c => c.Name == "RAFT"));
+                Engine.RunFrames(2);
+                Press(KeyCode.Mouse0);
+                return Object.FindObjectsOfType<Construction_RAFT>().OrderBy(f => f.transform.position.z).Last();
+            }
+
+            // Placed on the water, the float starts a raft that floats there.
+            Construction_RAFT first = Build(new Vector3(0f, -3f, 4f));
+            var raft = Assert.IsType<Construction_STRUCTURE_RAFT>(first.Structure);
+            Assert.Equal(0.4f, first.transform.position.y, 2);
+            Engine.RunSeconds(3f);
+            Assert.InRange(raft.transform.position.y, -0.5f, 0.5f);
+
+            // Aimed at its far edge, the next float joins it, and the raft re-centres between them.
+            Construction_RAFT second = Build(first.transform.position + Vector3.forward * 3f);
+            Assert.Same(raft, second.Structure);
+            Assert.Equal(2, raft.StructureBuoyancy.RaftBuoyancys.Count);
+            Vector3 middle = (first.transform.position + second.transform.position) / 2f;
+            Assert.InRange(Vector3.Distance(raft.transform.position, middle), 0f, 0.01f);
+            Engine.RunSeconds(3f);
+            Assert.InRange(raft.transform.position.y, -0.5f, 0.5f);
+        }
+
+        [Fact]
+        public void GyrocopterSpoolsUpClimbsOnVehicleUpAndWindsDownWhenStopped()
+        {
+            Boot();
+            new GameObject("Ground", typeof(BoxCollider)).transform.localScale = new Vector3(40f, 1f, 40f);
+            PlayerRegistry.CreatePlayers();
+            IPlayer player = PlayerRegistry.LocalPlayer;
+            player.Movement.transform.position = new Vector3(0f, 1.6f, -2f);
+            var gyro = (InteractiveObject_HELICOPTER)Prefabs.CreatePrefabFromId("GYROCOPTER");
+            gyro.transform.position = new Vector3(0f, 0.5f, 0f);
+            var movement = (HelicopterVehicleMovement)gyro.VehicleMovement;
+            Engine.RunFrames(60);
+
+            LookAt(player, gyro.transform.position);
+            Assert.Equal("START ENGINE", Action(player));
+            HoldInteract();
+            Assert.Same(player, movement.Operator);
+            // About four seconds bring the rotor to full speed.
+            Engine.RunSeconds(4.5f);
+            Assert.True(gyro.transform.Find("Rotor").gameObject.activeSelf);
+            Assert.Equal(1f, gyro.transform.Find("Rotor/Blade0").GetComponent<MeshRenderer>().sharedMaterial.GetFloat("_Cutoff"));
+            float ground = gyro.transform.position.y;
+            HoldKey(KeyCode.Space, 2f);
+            Assert.True(gyro.transform.position.y > ground + 2f);
+            Assert.InRange(Vector3.Distance(player.transform.position, movement.OperatingPosition.position), 0f, 0.1f);
+
+            // The engine winds down for about eight seconds after the pilot stops it.
+            LookAt(player, gyro.transform.TransformPoint(new Vector3(0f, 0.25f, 1.5f)));
+            Assert.Equal("STOP ENGINE", Action(player));
+            HoldInteract();
+            Assert.Null(movement.Operator);
+            Assert.True(movement.EngineIsRunning());
+            Engine.RunSeconds(9f);
+            Assert.False(movement.EngineIsRunning());
+            Assert.False(gyro.transform.Find("Rotor").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void SeaAnchorNeedsDeepWaterAndTheRaftKeepsItWithThePaddleThroughASave()
+        {
+            IPlayer player = StartGame();
+            StrandedWorld world = Singleton<StrandedWorld>.Instance;
+            var raft = (InteractiveObject_LIFERAFT)Prefabs.CreatePrefabFromId("LIFERAFT");
+            raft.PaddleHook.Attach((Interactive_PADDLE)Prefabs.CreatePrefabFromId("PADDLE"));
+            var anchor = raft.GetComponentInChildren<Interactive_SEA_ANCHOR>();
+            void DeployAnchor()
+            {
+                Engine.RunFrames(30);
+                LookAt(player, anchor.transform.position);
+                Assert.Equal("DEPLOY", Action(player));
+                HoldInteract();
+            }
+
+            // Off the beach the water where the anchor would drop is too shallow.
+            Vector3 shallow = new Vector3(43f, 0f, 0f) + Wind.Direction * 10f;
+            Assert.InRange(world.GetHeight(shallow - Wind.Direction * 10f), -5f, 0f);
+            raft.transform.position = shallow;
+            player.Movement.transform.position = shallow + new Vector3(0f, 1.2f, 0f);
+            DeployAnchor();
+            Assert.False(anchor.Deployed);
+            Assert.Equal("It's too shallow to deploy the Sea Anchor!", Notification());
+
+            // Out at sea (the player rides along) it drops ten units upwind under the waves, on its rope.
+            raft.transform.position = new Vector3(60f, 0.2f, -60f);
+            DeployAnchor();
+            Assert.True(anchor.Deployed);
+            Engine.RunFrames(30);
+            Transform dropped = anchor.transform.Find("Deployed");
+            Assert.Equal(-1.1f, dropped.position.y, 2);
+            Assert.Equal(10f, Vector2.Distance(new Vector2(dropped.position.x, dropped.position.z), new Vector2(raft.transform.position.x, raft.transform.position.z)), 0);
+            var rope = anchor.GetComponentInChildren<LineRenderer>();
+            Assert.Equal(dropped.position, rope.GetPosition(rope.positionCount - 1));
+            Assert.True(rope.GetPosition(5).y < (rope.GetPosition(0).y + dropped.position.y) / 2f);
+
+            Press(KeyCode.F5, 30);
+            Restart();
+            StartGame("ContinueButton");
+            raft = Object.FindObjectOfType<InteractiveObject_LIFERAFT>();
+            Assert.IsType<Interactive_PADDLE>(raft.PaddleHook.Attached);
+            Assert.True(raft.GetComponentInChildren<Interactive_SEA_ANCHOR>().Deployed);
+        }
+    }
+}
