@@ -22,6 +22,7 @@ namespace Prinelix.Tests
             DataPath = Path.Combine(Path.GetTempPath(), "prinelix-tests", Guid.NewGuid().ToString("N"), "Data");
             Directory.CreateDirectory(DataPath);
             Directory.CreateSymbolicLink(Path.Combine(DataPath, "Resources"), shipped);
+            Directory.CreateSymbolicLink(Path.Combine(DataPath, "AssetBundles"), Path.Combine(AppContext.BaseDirectory, "Data", "AssetBundles"));
             Engine.DataPath = DataPath;
             Engine.LogWriter = TextWriter.Null;
             Restart();
@@ -34,6 +35,8 @@ namespace Prinelix.Tests
             RewiredInput.Clear();
             UnityEngine.Random.InitState(1);
             StrandedMod.KeyBindings.AssignedKeys.Clear();
+            typeof(StrandedMod.Settings.ModSettingsManager).GetProperty("ModSettings").SetValue(null, null);
+            GameTime.TIME_SCALE = 36f;
         }
 
         public void Dispose()

@@ -90,12 +90,9 @@ namespace Prinelix.Tests
             return item;
         }
 
-        // A new process has not read the mod's settings yet and keeps the clock's own time scale; no
-        // engine message of the mod may throw.
+        // No engine message of the mod may throw.
         public new void Dispose()
         {
-            typeof(ModSettingsManager).GetProperty("ModSettings").SetValue(null, null);
-            typeof(GameTime).TypeInitializer.Invoke(null, null);
             base.Dispose();
             Assert.False(_log.ToString().Contains("at StrandedMod."), _log.ToString());
         }
@@ -459,10 +456,8 @@ namespace Prinelix.Tests
         [Fact]
         public void Ak47FiresFromItsMagazineAndReloads()
         {
-            // The AK-47 prefab is built once per process, as the game scene loads in a new one.
             Boot();
             Engine.RunFrames(2);
-            SceneManager.sceneLoaded += (scene, mode) => typeof(PrefabHolder).TypeInitializer.Invoke(null, null);
             IPlayer player = NewGame();
             var ak = (Ak47)Take(player, Ak47Spawn.Obj.GetComponent<Ak47>().PrefabId);
             Assert.Equal("Ak-47 30/(30)", ak.GetDisplayName());

@@ -17,12 +17,6 @@ namespace Prinelix.Tests
     // Rafts, the gyrocopter, the intro crash and the shipwreck start, driven as a player drives them.
     public class VehicleTests : GameTest
     {
-        public VehicleTests()
-        {
-            // The intro's bundle ships in the data folder's AssetBundles.
-            Directory.CreateSymbolicLink(Path.Combine(DataPath, "AssetBundles"), Path.Combine(AppContext.BaseDirectory, "Data", "AssetBundles"));
-        }
-
         private static void LookAt(IPlayer player, Vector3 target)
         {
             Transform view = player.PlayerCamera.transform;

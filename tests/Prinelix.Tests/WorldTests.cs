@@ -243,6 +243,7 @@ namespace Prinelix.Tests
             JObject saved = new JObject(storm.Save().ToString());
             JObject time = new JObject(GameTime.Instance.Save().ToString());
             Restart();
+            GameTime.TIME_SCALE = 3600f;
             Singleton<GameTime>.Instance.Load(time);
             storm = Singleton<AtmosphereStorm>.Instance;
             int stopped = 0;
