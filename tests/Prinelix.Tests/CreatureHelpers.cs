@@ -1,5 +1,4 @@
 using Prinelix;
-using Prinelix.Serialization;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -32,13 +31,6 @@ namespace Prinelix.Tests
             player.transform.position = position;
             Engine.RunFrames(10);
             return player;
-        }
-
-        public static T Create<T>(string prefabId, Vector3 position = default) where T : Component
-        {
-            SaveablePrefab prefab = Prefabs.CreatePrefabFromId(prefabId);
-            prefab.transform.position = position;
-            return prefab.GetComponent<T>();
         }
 
         public static void Aim(IPlayer player, Vector3 target)

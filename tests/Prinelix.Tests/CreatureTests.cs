@@ -97,10 +97,10 @@ namespace Prinelix.Tests
         public void BowShootsAnArrowThatSticksInABoarAndHurtsIt()
         {
             IPlayer player = CreatureHelpers.SpawnOnGround();
-            var boar = CreatureHelpers.Create<InteractiveObject_BOAR>("BOAR", new Vector3(0f, 1f, 8f));
-            var bow = CreatureHelpers.Create<Interacting_BOW>("BOW");
-            player.Holder.Storage.Push(CreatureHelpers.Create<Interacting_ARROW>("ARROW"));
-            player.Holder.Storage.Push(CreatureHelpers.Create<Interacting_ARROW>("ARROW"));
+            var boar = Create<InteractiveObject_BOAR>("BOAR", new Vector3(0f, 1f, 8f));
+            var bow = Create<Interacting_BOW>("BOW");
+            player.Holder.Storage.Push(Create<Interacting_ARROW>("ARROW"));
+            player.Holder.Storage.Push(Create<Interacting_ARROW>("ARROW"));
             player.Holder.Pickup(bow, null, false);
             Engine.RunFrames(90);
             Assert.True(bow.Reloaded);
@@ -126,9 +126,9 @@ namespace Prinelix.Tests
             face.size = new Vector3(4f, 4f, 1f);
             face.sharedMaterial = new UnityEngine.PhysicMaterial { name = "Stone" };
             cliff.transform.position = new Vector3(-4f, 2f, 10f);
-            var bow = CreatureHelpers.Create<Interacting_BOW>("BOW");
-            player.Holder.Storage.Push(CreatureHelpers.Create<Interacting_ARROW>("ARROW"));
-            player.Holder.Storage.Push(CreatureHelpers.Create<Interacting_ARROW>("ARROW"));
+            var bow = Create<Interacting_BOW>("BOW");
+            player.Holder.Storage.Push(Create<Interacting_ARROW>("ARROW"));
+            player.Holder.Storage.Push(Create<Interacting_ARROW>("ARROW"));
             player.Holder.Pickup(bow, null, false);
             Engine.RunFrames(90);
 
@@ -139,7 +139,7 @@ namespace Prinelix.Tests
             Engine.RunFrames(60 * 8);
             Assert.Empty(Object.FindObjectsOfType<Gib>());
 
-            var crab = CreatureHelpers.Create<InteractiveObject_CRAB>("CRAB", new Vector3(3f, 1f, 6f));
+            var crab = Create<InteractiveObject_CRAB>("CRAB", new Vector3(3f, 1f, 6f));
             Engine.RunFrames(90);
             ChargeAndRelease(player, crab.transform, 0.15f);
             Engine.RunFrames(30);
@@ -153,7 +153,7 @@ namespace Prinelix.Tests
         public void FlareGunFiresOneFlarePerChargeThenStaysEmpty()
         {
             IPlayer player = CreatureHelpers.SpawnOnGround();
-            var gun = CreatureHelpers.Create<InteractiveObject_FLAREGUN>("FLAREGUN");
+            var gun = Create<InteractiveObject_FLAREGUN>("FLAREGUN");
             player.Holder.Pickup(gun, null, false);
             Engine.RunFrames(30);
             player.PlayerCamera.transform.rotation = Quaternion.Euler(-60f, 0f, 0f);
@@ -174,10 +174,10 @@ namespace Prinelix.Tests
         public void ThrownSpearLeavesTheHandsAndSticksInABoar()
         {
             IPlayer player = CreatureHelpers.SpawnOnGround();
-            var spear = CreatureHelpers.Create<ConstructionObject_SPEAR>("SPEAR");
+            var spear = Create<ConstructionObject_SPEAR>("SPEAR");
             player.Holder.Pickup(spear, null, false);
             Engine.RunFrames(30);
-            var boar = CreatureHelpers.Create<InteractiveObject_BOAR>("BOAR", new Vector3(0f, 1f, 7f));
+            var boar = Create<InteractiveObject_BOAR>("BOAR", new Vector3(0f, 1f, 7f));
 
             ChargeAndRelease(player, boar.transform, 0.8f);
             RunUntil(() => spear.ProjectileMovement.Attached != null, 120);
@@ -223,7 +223,7 @@ namespace Prinelix.Tests
             {
                 ModSettingsManager.ModSettings.GeneralSettings.SnakeSettings = mode;
                 float health = player.Statistics.HealthPercent;
-                var snake = CreatureHelpers.Create<Snake>("SNAKE", new Vector3(0f, 1f, 2f));
+                var snake = Create<Snake>("SNAKE", new Vector3(0f, 1f, 2f));
                 Engine.RunFrames(60);
 
                 Assert.Equal(mode == 0 ? health - 75f / Statistics.MAX_STAT : health, player.Statistics.HealthPercent, 2);
@@ -245,7 +245,7 @@ namespace Prinelix.Tests
         public void ShotSeagullDropsDeadForThePickingAndASecondBlowRemovesIt()
         {
             CreatureHelpers.SpawnOnGround();
-            var bird = CreatureHelpers.Create<Interactive_BIRD>("SEAGULL", new Vector3(0f, 6f, 5f));
+            var bird = Create<Interactive_BIRD>("SEAGULL", new Vector3(0f, 6f, 5f));
             var flight = bird.GetComponent<FlockChild>();
             Engine.RunFrames(60);
             Assert.Equal(FlockChildState.Flying, flight.CurrentState);
@@ -288,7 +288,7 @@ namespace Prinelix.Tests
         private static Piscus_Creature CreateShark(Vector3 position)
         {
             var territory = new GameObject("Territory");
-            var shark = CreatureHelpers.Create<Piscus_Creature>("SHARK");
+            var shark = Create<Piscus_Creature>("SHARK");
             shark.transform.SetParent(territory.transform, false);
             shark.transform.localPosition = position;
             return shark;
@@ -329,7 +329,7 @@ namespace Prinelix.Tests
         public void SleepingEelWakesForASwimmerAndBitesIt()
         {
             IPlayer player = CreatureHelpers.Spawn(new Vector3(0f, -1f, 0f));
-            var eel = CreatureHelpers.Create<Boss_Eel>("BOSS_EEL", new Vector3(0f, -8f, 20f));
+            var eel = Create<Boss_Eel>("BOSS_EEL", new Vector3(0f, -8f, 20f));
             Engine.RunFrames(120);
             Assert.Equal(SwimCreature.SwimBehaviour.Idle, eel.CurrentState);
             Assert.True(player.Movement.inWater);
@@ -345,7 +345,7 @@ namespace Prinelix.Tests
         public void ShotsWakeASleepingEelFarFromThePlayerAndEnoughOfThemKillIt()
         {
             CreatureHelpers.Spawn(new Vector3(0f, -1f, 0f));
-            var eel = CreatureHelpers.Create<Boss_Eel>("BOSS_EEL", new Vector3(0f, -8f, 40f));
+            var eel = Create<Boss_Eel>("BOSS_EEL", new Vector3(0f, -8f, 40f));
             var shots = eel.GetComponent<Shootable>();
             Engine.RunFrames(10);
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using Prinelix;
+using Prinelix.Serialization;
 using Rewired.StandIn;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -62,6 +63,14 @@ namespace Prinelix.Tests
             Assert.True(UIInput.Click(button));
             RunUntil(() => Game.State == GameState.InGame);
             return PlayerRegistry.LocalPlayer;
+        }
+
+        // A prefab of the catalogue, made as the game makes one, at a place.
+        protected static T Create<T>(string prefabId, Vector3 position = default) where T : Component
+        {
+            SaveablePrefab prefab = Prefabs.CreatePrefabFromId(prefabId);
+            prefab.transform.position = position;
+            return prefab.GetComponent<T>();
         }
 
         protected static void Press(KeyCode key, int frames = 2)

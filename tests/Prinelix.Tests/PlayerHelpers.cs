@@ -1,6 +1,5 @@
 using System.IO;
 using Prinelix.Crafting;
-using Prinelix.Serialization;
 using Rewired.StandIn;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -39,13 +38,6 @@ namespace Prinelix.Tests
             box.isTrigger = trigger;
             box.transform.position = position;
             return box.gameObject;
-        }
-
-        protected static T Create<T>(string prefabId, Vector3 position) where T : Component
-        {
-            SaveablePrefab prefab = Prefabs.CreatePrefabFromId(prefabId);
-            prefab.transform.position = position;
-            return prefab.GetComponent<T>();
         }
 
         // Into the hands, as a pickup does.
