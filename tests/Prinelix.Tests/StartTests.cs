@@ -35,6 +35,7 @@ namespace Prinelix.Tests
             Vector3 saved = player.transform.position;
             Press(KeyCode.F5, 30);
             Assert.True(File.Exists(Path.Combine(DataPath, "Saves", "Save.json")));
+            Assert.Equal("Game saved successfully", Singleton<NotificationSystem>.Instance.GetComponentInChildren<UnityEngine.UI.Text>().text);
 
             Restart();
             player = StartGame("ContinueButton");
