@@ -78,9 +78,7 @@ namespace StrandedMod
                 if (string.IsNullOrEmpty(combination.PrefabAssetPath))
                     continue;
                 var detail = new Detail { Name = combination.Name, Path = combination.PrefabAssetPath, Icon = combination.SpriteAssetPath };
-                // Found as the crafter finds it: in the prefab catalogue, else in the resources.
-                BaseObject prefab = Prefabs.GetPrefab(combination.PrefabAssetPath) as BaseObject ?? Resources.Load<BaseObject>(combination.PrefabAssetPath);
-                (prefab is Constructing ? buildings : craftings).Add(detail);
+                (Crafter.FindPrefab(combination.PrefabAssetPath) is Constructing ? buildings : craftings).Add(detail);
             }
 
             var placeables = new List<Detail>();

@@ -78,7 +78,7 @@ namespace StrandedMod
                     // from it.
                     if (MaxHealthDict.ContainsKey(CachedBuildingObject))
                     {
-                        var prefab = (IConstructable)(Prefabs.GetPrefab(CachedBuildingObject) as BaseObject ?? Resources.Load<BaseObject>(CachedBuildingObject));
+                        var prefab = (IConstructable)Crafter.FindPrefab(CachedBuildingObject);
 
                         float maxHealth = ((IBase)prefab).gameObject.GetComponent<Constructing>().MaximumHealthPoints;
 

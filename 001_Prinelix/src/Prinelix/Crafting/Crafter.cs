@@ -75,6 +75,12 @@ namespace Prinelix.Crafting
             return materials;
         }
 
+        // A recipe's prefab: the catalogue holds the saveable items, the resources any other prefab.
+        public static BaseObject FindPrefab(string path)
+        {
+            return Prefabs.GetPrefab(path) as BaseObject ?? Resources.Load<BaseObject>(path);
+        }
+
         public void Construct(CraftingCombination combination)
         {
             if (_isPlacing || combination == null || combination.IsLocked || combination.IsLimited)
@@ -86,8 +92,7 @@ namespace Prinelix.Crafting
                 EventManager.RaiseEvent(new NewNotificationEvent("Not enough materials for " + combination.Name + ".", 2));
                 return;
             }
-            // The catalogue holds the saveable items; the resources any other prefab.
-            BaseObject prefab = Prefabs.GetPrefab(combination.PrefabAssetPath) as BaseObject ?? Resources.Load<BaseObject>(combination.PrefabAssetPath);
+            BaseObject prefab = FindPrefab(combination.PrefabAssetPath);
             if (prefab == null)
             {
                 Debug.LogError("Crafter::Construct:: No prefab at [" + combination.PrefabAssetPath + "] for [" + combination.Name + "].");
