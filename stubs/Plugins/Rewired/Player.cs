@@ -71,9 +71,6 @@ namespace Rewired
             _motorEnds[motorIndex] = duration > 0f ? Time.unscaledTime + duration : float.MaxValue;
         }
 
-        public float GetVibration(int motorIndex) =>
-            motorIndex >= 0 && motorIndex < _motorLevels.Length && Time.unscaledTime < _motorEnds[motorIndex] ? _motorLevels[motorIndex] : 0f;
-
         public PlayerSaveData GetSaveData(bool userAssignableMapsOnly) => new PlayerSaveData(controllers.maps.GetAllMaps());
 
         internal ActionState State(int actionId)

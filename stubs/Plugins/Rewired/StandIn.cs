@@ -1,7 +1,7 @@
 // Stand-in for Rewired (input): the part the host and tests use to drive input. Actions are set
 // directly (SetButton, PressButton, SetAxis) or come from the engine stand-in's keyboard and mouse
 // through the default bindings below, which every player starts with and which the host may change
-// before the first player is made (or add later with Bind). Action ids are the game's
+// before the first player is made. Action ids are the game's
 // RewiredManager.Actions values; categories are the map categories the game enables and disables.
 using System.Collections.Generic;
 using UnityEngine;
@@ -63,8 +63,6 @@ namespace Rewired.StandIn
             foreach (var player in ReInput.players.Players)
                 player.Reset();
         }
-
-        public static void Bind(Binding binding, int playerId = 0) => ReInput.players.GetPlayer(playerId).controllers.maps.Add(binding);
 
         private static Player.ActionState State(int playerId, int actionId) => ReInput.players.GetPlayer(playerId).State(actionId);
     }

@@ -269,7 +269,6 @@ namespace UnityEngine
         }
 
         public string[] GetAllAssetNames() => _assets.Properties().Select(p => p.Name).ToArray();
-        public bool Contains(string name) => Key(name) != null;
 
         string Key(string name) =>
             _assets.Properties().Select(p => p.Name).FirstOrDefault(k => string.Equals(k, name, StringComparison.OrdinalIgnoreCase)
@@ -296,7 +295,7 @@ namespace UnityEngine
         public AssetBundleRequest LoadAssetAsync(string name, Type type)
         {
             var r = new AssetBundleRequest();
-            r._work = () => { r.asset = LoadAsset(name, type); r.allAssets = r.asset != null ? new[] { r.asset } : new Object[0]; };
+            r._work = () => r.asset = LoadAsset(name, type);
             return r;
         }
 
@@ -320,6 +319,5 @@ namespace UnityEngine
     {
         internal AssetBundleRequest() { }
         public Object asset { get; internal set; }
-        public Object[] allAssets { get; internal set; }
     }
 }

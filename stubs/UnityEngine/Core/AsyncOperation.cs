@@ -11,7 +11,6 @@ namespace UnityEngine
         internal Action _work;
         readonly int _frame;
         bool _done;
-        Action<AsyncOperation> _completed;
 
         public AsyncOperation() : this(null) { }
         internal AsyncOperation(Action work)
@@ -22,15 +21,7 @@ namespace UnityEngine
         }
 
         public bool isDone => _done;
-        public float progress => _done ? 1f : Time.frameCount > _frame ? 0.9f : 0f;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-
-        public event Action<AsyncOperation> completed
-        {
-            add { if (_done) value(this); else _completed += value; }
-            remove { _completed -= value; }
-        }
 
         internal void Complete()
         {
@@ -40,8 +31,6 @@ namespace UnityEngine
             catch (Exception e) { Debug.LogException(e); }
             _work = null;
             _done = true;
-            try { _completed?.Invoke(this); }
-            catch (Exception e) { Debug.LogException(e); }
         }
 
         internal static void Advance()

@@ -1,5 +1,4 @@
-// Engine stand-in (UnityEngine): Component, Behaviour, MonoBehaviour (coroutines, Invoke) and
-// ScriptableObject.
+// Engine stand-in (UnityEngine): Component, Behaviour and MonoBehaviour (coroutines, Invoke).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,7 +13,7 @@ namespace UnityEngine
         public Transform transform => _go?.transform;
         internal override string GetName() => _go != null ? _go.name : base.GetName();
         internal override void SetName(string value) { if (_go != null) _go.name = value; else base.SetName(value); }
-        public string tag { get => _go.tag; set => _go.tag = value; }
+        public string tag { set => _go.tag = value; }
         public bool CompareTag(string tag) => _go.CompareTag(tag);
 
         public T GetComponent<T>() => _go.GetComponent<T>();
@@ -28,16 +27,11 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) => _go.GetComponentsInChildren<T>(includeInactive);
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => _go.GetComponentsInChildren(type, includeInactive);
         public T GetComponentInParent<T>() => _go.GetComponentInParent<T>();
-        public Component GetComponentInParent(Type type) => _go.GetComponentInParent(type);
 
         public void SendMessage(string methodName) => _go.SendMessage(methodName);
         public void SendMessage(string methodName, object value) => _go.SendMessage(methodName, value);
         public void SendMessage(string methodName, SendMessageOptions options) => _go.SendMessage(methodName, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options) => _go.SendMessage(methodName, value, options);
-        public void BroadcastMessage(string methodName) => _go.BroadcastMessage(methodName);
-        public void BroadcastMessage(string methodName, object parameter) => _go.BroadcastMessage(methodName, parameter);
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => _go.BroadcastMessage(methodName, options);
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => _go.BroadcastMessage(methodName, parameter, options);
     }
 
     public partial class Behaviour
@@ -61,8 +55,6 @@ namespace UnityEngine
     public partial class MonoBehaviour
     {
         internal bool _awakened, _enableCalled, _started, _startQueued;
-
-        public static void print(object message) => Debug.Log(message);
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -94,19 +86,5 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Loop.AddInvoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => Loop.CancelInvoke(this, null);
         public void CancelInvoke(string methodName) => Loop.CancelInvoke(this, methodName);
-        public bool IsInvoking() => Loop.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => Loop.IsInvoking(this, methodName);
-    }
-
-    public partial class ScriptableObject
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            var so = (ScriptableObject)Cloner.NewInstance(type);
-            Loop.SendAny(so, "Awake");
-            Loop.SendAny(so, "OnEnable");
-            return so;
-        }
     }
 }

@@ -1,6 +1,6 @@
 // Engine stand-in (UnityEngine): coroutines and the yield instructions (null, WaitForSeconds,
-// WaitForSecondsRealtime, WaitForFixedUpdate, WaitForEndOfFrame, WaitUntil, WaitWhile, nested coroutines
-// and enumerators, AsyncOperation). A coroutine stops with its object's deactivation or destruction.
+// WaitForFixedUpdate, WaitForEndOfFrame, WaitUntil, nested coroutines and enumerators, AsyncOperation).
+// A coroutine stops with its object's deactivation or destruction.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -31,20 +31,6 @@ namespace UnityEngine
         readonly Func<bool> _predicate;
         public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
         public override bool keepWaiting => !_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> _predicate;
-        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting => _predicate();
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float _until;
-        public WaitForSecondsRealtime(float time) { _until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < _until;
     }
 
     public sealed class Coroutine : YieldInstruction

@@ -119,7 +119,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Below(includeInactive).SelectMany(g => g._components).OfType<T>().ToArray();
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Below(includeInactive).SelectMany(g => g._components).Where(type.IsInstanceOfType).ToArray();
         public T GetComponentInParent<T>() => Above().SelectMany(g => g._components).OfType<T>().FirstOrDefault();
-        public Component GetComponentInParent(Type type) => Above().SelectMany(g => g._components).FirstOrDefault(type.IsInstanceOfType);
 
         // Depth first, self included; inactive branches are skipped unless asked for.
         internal IEnumerable<GameObject> Below(bool includeInactive)
@@ -144,16 +143,6 @@ namespace UnityEngine
             if (!activeInHierarchy) return;
             if (!SendMessageInternal(methodName, value) && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            bool any = false;
-            foreach (var g in Below(false).ToArray()) any |= g.SendMessageInternal(methodName, parameter);
-            if (!any && options == SendMessageOptions.RequireReceiver && activeInHierarchy)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
         }
 
         // Calls the method on every script of this object (disabled ones too); false if none has it.

@@ -31,9 +31,6 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static float GetAxis(string axisName) => InputState.s_axes.TryGetValue(axisName, out var v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-        public static bool anyKey => InputState.s_held.Count > 0;
         public static bool anyKeyDown => InputState.s_down.Count > 0;
         public static Vector3 mousePosition => InputState.MousePosition;
 
@@ -61,17 +58,15 @@ namespace UnityEngine
 
         public static Event current => s_inGUI ? s_current : null;
         public EventType type { get; set; } = EventType.Repaint;
-        public KeyCode keyCode { get; set; }
         public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
 
         internal static void FromInput(ICollection<KeyCode> down)
         {
             s_current.type = EventType.Repaint;
-            s_current.keyCode = KeyCode.None;
             foreach (var k in down)
             {
                 bool mouse = k >= KeyCode.Mouse0;
-                if (!mouse) { s_current.type = EventType.KeyDown; s_current.keyCode = k; return; }
+                if (!mouse) { s_current.type = EventType.KeyDown; return; }
                 s_current.type = EventType.MouseDown;
             }
         }

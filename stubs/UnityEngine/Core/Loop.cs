@@ -180,9 +180,6 @@ namespace UnityEngine
         internal static void CancelInvoke(MonoBehaviour b, string name) =>
             s_invokes.RemoveAll(e => e.b == (object)b && (name == null || e.name == name));
 
-        internal static bool IsInvoking(MonoBehaviour b, string name) =>
-            s_invokes.Any(e => e.b == (object)b && (name == null || e.name == name));
-
         static void RunInvokes()
         {
             foreach (var e in s_invokes.ToArray())

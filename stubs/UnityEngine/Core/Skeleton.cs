@@ -20,7 +20,6 @@ namespace UnityEngine
     public sealed partial class AudioClip : Object { }
     public partial struct Vector2 { }
     public partial struct Vector3 { }
-    public partial struct Vector4 { }
     public partial struct Quaternion { }
     public partial struct Color { }
     public partial struct Rect { }

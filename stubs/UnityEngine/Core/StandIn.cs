@@ -11,7 +11,7 @@ namespace UnityEngine.StandIn
 {
     public static class Engine
     {
-        public static float FrameDelta { get; set; } = 1f / 60f;
+        public static float FrameDelta { get; } = 1f / 60f;
         public static bool QuitRequested { get; set; }
         public static string DataPath { get; set; }
         public static TextWriter LogWriter { get; set; } = Console.Out;
@@ -75,7 +75,6 @@ namespace UnityEngine.StandIn
     public static class InputState
     {
         internal static readonly HashSet<KeyCode> s_held = new HashSet<KeyCode>(), s_down = new HashSet<KeyCode>(), s_up = new HashSet<KeyCode>();
-        internal static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
         static readonly Dictionary<KeyCode, bool> s_pending = new Dictionary<KeyCode, bool>();
         static readonly List<KeyCode> s_presses = new List<KeyCode>(), s_releases = new List<KeyCode>();
 
@@ -86,11 +85,10 @@ namespace UnityEngine.StandIn
         public static void SetKey(KeyCode key, bool held) => s_pending[key] = held;
         public static void PressMouseButton(int button) => PressKey(KeyCode.Mouse0 + button);
         public static void SetMouseButton(int button, bool held) => SetKey(KeyCode.Mouse0 + button, held);
-        public static void SetAxis(string name, float value) => s_axes[name] = value;
 
         public static void Clear()
         {
-            s_held.Clear(); s_down.Clear(); s_up.Clear(); s_axes.Clear();
+            s_held.Clear(); s_down.Clear(); s_up.Clear();
             s_pending.Clear(); s_presses.Clear(); s_releases.Clear();
             MousePosition = default;
         }

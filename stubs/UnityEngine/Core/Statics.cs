@@ -14,12 +14,10 @@ namespace UnityEngine
 
         public static float time => Loop.InFixed ? s_fixedTime : s_time;
         public static float deltaTime => Loop.InFixed ? s_fixedDelta : s_delta;
-        public static float fixedTime => s_fixedTime;
         public static float fixedDeltaTime { get => s_fixedDelta; set => s_fixedDelta = Math.Max(value, 0.0001f); }
         public static float timeScale { get => s_timeScale; set => s_timeScale = Math.Max(value, 0f); }
         public static float unscaledTime => s_unscaledTime;
         public static float unscaledDeltaTime => s_unscaledDelta;
-        public static float realtimeSinceStartup => s_unscaledTime;
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
         public static int frameCount { get; private set; }
 
@@ -79,10 +77,8 @@ namespace UnityEngine
             }
         }
 
-        public static bool isPlaying => true;
         public static event Action quitting;
         internal static void Reset() { s_quitSent = false; quitting = null; }
-        public static void Quit() => Engine.QuitRequested = true;
 
         // At the end of the frame that asked to quit: OnApplicationQuit on the scripts, then quitting.
         internal static void SendQuit()
@@ -106,7 +102,7 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; set; } = 1920;
+        public static int width { get; } = 1920;
         public static int height { get; set; } = 1080;
     }
 

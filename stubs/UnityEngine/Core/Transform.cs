@@ -35,7 +35,7 @@ namespace UnityEngine
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => _parent == null ? _ls : Vector3.Scale(_parent.lossyScale, _ls);
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-        public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
+        public Vector3 right => rotation * Vector3.right;
         public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
         public Matrix4x4 localToWorldMatrix => _parent == null ? Matrix4x4.TRS(_lp, _lr, _ls) : _parent.localToWorldMatrix * Matrix4x4.TRS(_lp, _lr, _ls);
         public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
@@ -52,17 +52,10 @@ namespace UnityEngine
             return Unscale(Quaternion.Inverse(_lr) * (p - _lp), _ls);
         }
 
-        public Vector3 TransformVector(Vector3 v)
-        {
-            for (var t = this; t != null; t = t._parent) v = t._lr * Vector3.Scale(t._ls, v);
-            return v;
-        }
-
         static Vector3 Unscale(Vector3 v, Vector3 s) =>
             new Vector3(s.x == 0f ? 0f : v.x / s.x, s.y == 0f ? 0f : v.y / s.y, s.z == 0f ? 0f : v.z / s.z);
 
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void Translate(Vector3 translation) => Translate(translation, Space.Self);
         public void Translate(Vector3 translation, Space relativeTo) =>
@@ -142,11 +135,6 @@ namespace UnityEngine
             _parent = p;
             if (p != null) p._children.Add(this);
             else _go._scene = oldScene;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (var c in _children.ToArray()) c.SetParent(null, true);
         }
 
         public int GetSiblingIndex() => _parent != null ? _parent._children.IndexOf(this) : Loop.RootIndex(_go);

@@ -11,15 +11,11 @@ namespace UnityEngine
     public struct Keyframe
     {
         public float time { get; set; }
-        public float value { get; set; }
-        public float inTangent { get; set; }
-        public float outTangent { get; set; }
+        public float value { get; }
+        public float inTangent { get; }
+        public float outTangent { get; }
 
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
-        }
+        public Keyframe(float time, float value) { this.time = time; this.value = value; }
     }
 
     [Serializable]
@@ -27,28 +23,12 @@ namespace UnityEngine
     {
         readonly List<Keyframe> _keys = new List<Keyframe>();
 
-        public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public WrapMode preWrapMode { get; set; } = WrapMode.ClampForever;
-        public WrapMode postWrapMode { get; set; } = WrapMode.ClampForever;
-        public int length => _keys.Count;
-        public Keyframe this[int index] => _keys[index];
+        public WrapMode preWrapMode { get; } = WrapMode.ClampForever;
+        public WrapMode postWrapMode { get; } = WrapMode.ClampForever;
         public Keyframe[] keys
         {
-            get => _keys.ToArray();
             set { _keys.Clear(); if (value != null) _keys.AddRange(value); _keys.Sort((a, b) => a.time.CompareTo(b.time)); }
         }
-
-        public int AddKey(Keyframe key)
-        {
-            if (_keys.Exists(k => k.time == key.time)) return -1;
-            int i = _keys.FindIndex(k => k.time > key.time);
-            if (i < 0) i = _keys.Count;
-            _keys.Insert(i, key);
-            return i;
-        }
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
 
         public float Evaluate(float time)
         {
@@ -104,12 +84,10 @@ namespace UnityEngine
 
         public GradientColorKey[] colorKeys
         {
-            get => (GradientColorKey[])_colorKeys.Clone();
             set { _colorKeys = (GradientColorKey[])(value ?? new GradientColorKey[0]).Clone(); Array.Sort(_colorKeys, (a, b) => a.time.CompareTo(b.time)); }
         }
         public GradientAlphaKey[] alphaKeys
         {
-            get => (GradientAlphaKey[])_alphaKeys.Clone();
             set { _alphaKeys = (GradientAlphaKey[])(value ?? new GradientAlphaKey[0]).Clone(); Array.Sort(_alphaKeys, (a, b) => a.time.CompareTo(b.time)); }
         }
 

@@ -9,7 +9,6 @@ namespace UnityEngine
 {
     [JsonConverter(typeof(MathJsonConverter))] public partial struct Vector2 { }
     [JsonConverter(typeof(MathJsonConverter))] public partial struct Vector3 { }
-    [JsonConverter(typeof(MathJsonConverter))] public partial struct Vector4 { }
     [JsonConverter(typeof(MathJsonConverter))] public partial struct Quaternion { }
     [JsonConverter(typeof(MathJsonConverter))] public partial struct Color { }
 
@@ -17,7 +16,7 @@ namespace UnityEngine
     {
         static readonly string[] Xyzw = { "x", "y", "z", "w" }, Rgba = { "r", "g", "b", "a" };
 
-        public override bool CanConvert(Type t) => t == typeof(Vector2) || t == typeof(Vector3) || t == typeof(Vector4) || t == typeof(Quaternion) || t == typeof(Color);
+        public override bool CanConvert(Type t) => t == typeof(Vector2) || t == typeof(Vector3) || t == typeof(Quaternion) || t == typeof(Color);
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
@@ -25,7 +24,6 @@ namespace UnityEngine
             {
                 Vector2 v => new[] { v.x, v.y },
                 Vector3 v => new[] { v.x, v.y, v.z },
-                Vector4 v => new[] { v.x, v.y, v.z, v.w },
                 Quaternion q => new[] { q.x, q.y, q.z, q.w },
                 Color c => new[] { c.r, c.g, c.b, c.a },
                 _ => new float[0]
@@ -49,7 +47,6 @@ namespace UnityEngine
                     if (tok[(color ? Rgba : Xyzw)[i]] is JToken v) { f[i] = v.Value<float>(); n = i + 1; }
             if (t == typeof(Vector2)) return new Vector2(f[0], f[1]);
             if (t == typeof(Vector3)) return new Vector3(f[0], f[1], f[2]);
-            if (t == typeof(Vector4)) return new Vector4(f[0], f[1], f[2], f[3]);
             if (color) return new Color(f[0], f[1], f[2], f[3]);
             return n == 3 ? Quaternion.Euler(f[0], f[1], f[2]) : new Quaternion(f[0], f[1], f[2], f[3]);
         }

@@ -6,13 +6,11 @@ namespace UnityEngine
     public static class Random
     {
         static uint _x, _y, _z, _w;
-        static int _seed;
 
         static Random() => InitState(Environment.TickCount);
 
         public static void InitState(int seed)
         {
-            _seed = seed;
             _x = (uint)seed;
             _y = _x * 1812433253u + 1u;
             _z = _y * 1812433253u + 1u;
@@ -20,7 +18,7 @@ namespace UnityEngine
         }
 
         [Obsolete("Deprecated. Use InitState() function or Random.state property instead.")]
-        public static int seed { get => _seed; set => InitState(value); }
+        public static int seed { set => InitState(value); }
 
         static uint Next()
         {
@@ -57,16 +55,6 @@ namespace UnityEngine
                 return new Vector2(r * MathF.Cos(a), r * MathF.Sin(a));
             }
         }
-        public static Quaternion rotation
-        {
-            get
-            {
-                // uniform random rotation (Shoemake)
-                float u1 = value, u2 = Range(0f, 2f * MathF.PI), u3 = Range(0f, 2f * MathF.PI);
-                float a = MathF.Sqrt(1f - u1), b = MathF.Sqrt(u1);
-                return new Quaternion(a * MathF.Sin(u2), a * MathF.Cos(u2), b * MathF.Sin(u3), b * MathF.Cos(u3));
-            }
-        }
     }
 
     [Serializable]
@@ -74,7 +62,7 @@ namespace UnityEngine
     {
         int _mask;
 
-        public int value { get => _mask; set => _mask = value; }
+        public int value => _mask;
         public static implicit operator int(LayerMask m) => m._mask;
         public static implicit operator LayerMask(int i) => new LayerMask { _mask = i };
         public override string ToString() => _mask.ToString();

@@ -83,7 +83,7 @@ namespace UnityEngine
         public int layer { get; set; }
         public WrapMode wrapMode { get; set; }
         public float length => clip != null ? clip.length : 0f;
-        public float normalizedTime { get => length > 0f ? time / length : 0f; set => time = value * length; }
+        public float normalizedTime => length > 0f ? time / length : 0f;
 
         public static implicit operator bool(AnimationState state) => state != null;
     }
@@ -100,7 +100,6 @@ namespace UnityEngine
         // Sets the default and every state's wrap mode.
         public WrapMode wrapMode
         {
-            get => _wrapMode;
             set { _wrapMode = value; foreach (var s in States) s.wrapMode = value; }
         }
 
@@ -174,7 +173,7 @@ namespace UnityEngine
         bool _playing, _emission = true;
 
         public bool isPlaying => _playing;
-        public bool enableEmission { get => _emission; set => _emission = value; }
+        public bool enableEmission { set => _emission = value; }
 
         public void Play(bool withChildren = true) { foreach (var p in Systems(withChildren)) p._playing = true; }
         public void Stop(bool withChildren = true) { foreach (var p in Systems(withChildren)) p._playing = false; }

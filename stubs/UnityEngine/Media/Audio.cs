@@ -88,7 +88,6 @@ namespace UnityEngine.Audio
         internal AudioMixerSnapshot _snapshot;
 
         public bool SetFloat(string name, float value) { _params[name] = value; return true; }
-        public bool GetFloat(string name, out float value) => _params.TryGetValue(name, out value);
     }
 
     public class AudioMixerSnapshot : Object

@@ -47,14 +47,9 @@ namespace UnityEngine
                 }
                 return (Material[])_materials.Clone();
             }
-            set => sharedMaterials = value;
         }
 
-        public Material material
-        {
-            get { var m = materials; return m.Length > 0 ? m[0] : null; }
-            set => sharedMaterial = value;
-        }
+        public Material material { get { var m = materials; return m.Length > 0 ? m[0] : null; } }
 
         public void GetPropertyBlock(MaterialPropertyBlock dest) => dest.CopyFrom(_block);
 
@@ -93,20 +88,9 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         Mesh _mesh;
-        bool _ownMesh;
 
-        public Mesh sharedMesh { get => _mesh; set { _mesh = value; _ownMesh = false; } }
-
-        // Reading mesh gives this filter its own copy of a shared mesh, as the engine does.
-        public Mesh mesh
-        {
-            get
-            {
-                if (!_ownMesh && _mesh != null) { _mesh = Object.Instantiate(_mesh); _ownMesh = true; }
-                return _mesh;
-            }
-            set { _mesh = value; _ownMesh = true; }
-        }
+        public Mesh sharedMesh { get => _mesh; set => _mesh = value; }
+        public Mesh mesh { set => _mesh = value; }
     }
 
     public sealed partial class Mesh
@@ -118,16 +102,14 @@ namespace UnityEngine
         static T[] Copy<T>(T[] a) => a == null ? new T[0] : (T[])a.Clone();
 
         public Bounds bounds { get; set; }
-        public int vertexCount => _vertices.Length;
         public int subMeshCount => _subMeshes.Count;
-        public Vector3[] vertices { get => Copy(_vertices); set { _vertices = Copy(value); RecalculateBounds(); } }
+        public Vector3[] vertices { set { _vertices = Copy(value); RecalculateBounds(); } }
         public Vector3[] normals { get => Copy(_normals); set => _normals = Copy(value); }
-        public Vector2[] uv { get => Copy(_uv); set => _uv = Copy(value); }
+        public Vector2[] uv { set => _uv = Copy(value); }
 
-        // All submeshes' triangles; setting them makes a single submesh.
+        // Setting the triangles makes a single submesh.
         public int[] triangles
         {
-            get => _subMeshes.SelectMany(t => t).ToArray();
             set { _subMeshes = new List<int[]> { Copy(value) }; RecalculateBounds(); }
         }
 
@@ -165,18 +147,13 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
 
-        public Color color
-        {
-            get => _props.TryGetValue("_Color", out var v) ? (Color)v : Color.white;
-            set => _props["_Color"] = value;
-        }
+        public Color color { set => _props["_Color"] = value; }
 
         public void SetFloat(string name, float value) => _props[name] = value;
         public float GetFloat(string name) => _props.TryGetValue(name, out var v) && v is float f ? f : 0f;
         public void SetTexture(string name, Texture value) => _props[name] = value;
         public Texture GetTexture(string name) => _props.TryGetValue(name, out var v) ? v as Texture : null;
         public void SetTextureOffset(string name, Vector2 value) => _props[name + "_Offset"] = value;
-        public Vector2 GetTextureOffset(string name) => _props.TryGetValue(name + "_Offset", out var v) ? (Vector2)v : Vector2.zero;
     }
 
     public sealed class MaterialPropertyBlock
@@ -206,9 +183,7 @@ namespace UnityEngine
         }
 
         public static void SetGlobalFloat(string name, float value) => s_globals[name] = value;
-        public static float GetGlobalFloat(string name) => s_globals.TryGetValue(name, out var v) && v is float f ? f : 0f;
         public static void SetGlobalColor(string name, Color value) => s_globals[name] = value;
-        public static Color GetGlobalColor(string name) => s_globals.TryGetValue(name, out var v) && v is Color c ? c : default;
 
         // Nothing is compiled for a GPU in the stand-in, so there is nothing to warm up.
         public static void WarmupAllShaders() { }
@@ -234,12 +209,9 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            format = textureFormat;
         }
 
         public static Texture2D blackTexture => s_black ??= new Texture2D(4, 4) { name = "BlackTexture" };
-
-        public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
 
         // Row-major, bottom row first; sized to width x height when first used.
         Color[] Pixels => _pixels != null && _pixels.Length == width * height ? _pixels : (_pixels = new Color[width * height]);
@@ -248,9 +220,6 @@ namespace UnityEngine
         {
             if (x >= 0 && y >= 0 && x < width && y < height) Pixels[y * width + x] = color;
         }
-
-        public Color GetPixel(int x, int y) =>
-            width == 0 || height == 0 ? default : Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
 
         public Color[] GetPixels() => (Color[])Pixels.Clone();
 
@@ -268,7 +237,7 @@ namespace UnityEngine
         public static Camera main => s_all.FirstOrDefault(c => c && c.isActiveAndEnabled && c.CompareTag("MainCamera"));
 
         public float fieldOfView { get; set; } = 60f;
-        public RenderTexture targetTexture { get; set; }
+        public RenderTexture targetTexture { get; }
     }
 
     public sealed class Light : Behaviour

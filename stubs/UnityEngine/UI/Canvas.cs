@@ -34,8 +34,8 @@ namespace UnityEngine
         }
 
         public Vector2 anchorMin { get => _anchorMin; set => Keep(ref _anchorMin, value); }
-        public Vector2 anchorMax { get => _anchorMax; set => Keep(ref _anchorMax, value); }
-        public Vector2 pivot { get => _pivot; set => Keep(ref _pivot, value); }
+        public Vector2 anchorMax { set => Keep(ref _anchorMax, value); }
+        public Vector2 pivot { set => Keep(ref _pivot, value); }
         public Vector2 sizeDelta { get => _sizeDelta; set => _sizeDelta = value; }
 
         // The pivot's position relative to the anchor reference point (the anchors blended by the pivot).

@@ -52,7 +52,6 @@ namespace UnityEngine.EventSystems
                 if (s_current == null) s_current = new GameObject("EventSystem").AddComponent<EventSystem>();
                 return s_current;
             }
-            set => s_current = value;
         }
 
         public GameObject currentSelectedGameObject => _selected;
@@ -140,7 +139,6 @@ namespace UnityEngine.EventSystems
         }
 
         [SerializeField] private List<Entry> _triggers = new List<Entry>();
-        public List<Entry> triggers { get => _triggers; set => _triggers = value; }
 
         private void Run(EventTriggerType id, BaseEventData data)
         {

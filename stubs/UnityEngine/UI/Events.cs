@@ -64,7 +64,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) { InvokePersistent(arg0); foreach (UnityAction<T0> call in Snapshot()) call(arg0); }
     }
 }

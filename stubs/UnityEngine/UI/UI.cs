@@ -218,11 +218,7 @@ namespace UnityEngine.UI
         public float horizontalNormalizedPosition { get => GetNormalized(0); set => SetNormalized(0, value); }
         public float verticalNormalizedPosition { get => GetNormalized(1); set => SetNormalized(1, value); }
 
-        public Vector2 normalizedPosition
-        {
-            get => new Vector2(GetNormalized(0), GetNormalized(1));
-            set { SetNormalized(0, value.x); SetNormalized(1, value.y); }
-        }
+        public Vector2 normalizedPosition => new Vector2(GetNormalized(0), GetNormalized(1));
 
         // The view's rect and the content's rect along one axis, in the view's space.
         private void Span(int axis, out float viewMin, out float viewSize, out float contentMin, out float contentSize)

@@ -1,5 +1,5 @@
-// Engine stand-in (host API, UnityEngine.StandIn): the pointer and submit events the engine's input module
-// would send, for the host and tests: hover, press, release and click on an object, as a left mouse button.
+// Engine stand-in (host API, UnityEngine.StandIn): the pointer events the engine's input module would
+// send, for the host and tests: hover, press, release and click on an object, as a left mouse button.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.StandIn
@@ -8,8 +8,6 @@ namespace UnityEngine.StandIn
     {
         private static GameObject _hovered;
         private static PointerEventData _press;
-
-        public static GameObject Hovered => _hovered;
 
         // Moves the pointer onto go (null: off every object): exit to the old object and its parents, enter
         // to the new one and its parents, short of the parent they share.
@@ -63,13 +61,6 @@ namespace UnityEngine.StandIn
             foreach (var c in Object.FindObjectsOfType<MonoBehaviour>())
                 if (c is IPointerClickHandler && c.isActiveAndEnabled && c.gameObject.name == name) return Click(c.gameObject);
             return false;
-        }
-
-        // Submit (Enter / gamepad A) on the selected object.
-        public static bool Submit()
-        {
-            var es = EventSystem.current;
-            return ExecuteEvents.Execute(es.currentSelectedGameObject, new BaseEventData(es), ExecuteEvents.submitHandler);
         }
 
         internal static void Reset()
