@@ -415,7 +415,6 @@ namespace Prinelix.Crafting
                     Debug.LogError("Holder::Save:: Error saving current object.\n\nName: " + _currentObject.gameObject.name + "\nReference Id: " + _currentObject.ReferenceId);
                 }
             }
-            // Empty hands write no field, so Load has nothing to pass to the prefab loader.
 
             return o;
         }
