@@ -1,5 +1,6 @@
 using Prinelix;
 using Prinelix.Serialization.Json;
+using System.Collections;
 using System.Reflection;
 using UnityEngine;
 
@@ -38,7 +39,7 @@ public class PiscusManager : SaveablePrefab
         }
     }
 
-    private void Start()
+    private IEnumerator Start()
 	{
 		if (_visualProxy)
 		{
@@ -50,9 +51,15 @@ public class PiscusManager : SaveablePrefab
 		// The spawner is always placed at height -1, whatever its height was.
 		transform.position = new Vector3(transform.position.x, -1.0f, transform.position.z);
 
-		if (LevelLoader.IsLoading)
+		// A spawner made while a level loads waits for the load to end; one restored from the
+		// save has been set up by Load by then.
+		while (LevelLoader.IsLoading)
 		{
-			return;
+			yield return null;
+		}
+		if (_playerTrans)
+		{
+			yield break;
 		}
 
         // Starting above _respawnHours lets the first poll spawn the creature.

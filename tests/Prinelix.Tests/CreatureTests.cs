@@ -266,10 +266,20 @@ namespace Prinelix.Tests
 
     public class CreatureSharkTests : GameTest
     {
-        [Fact]
-        public void SharksAroundTheIslandHuntAndBiteASwimmer()
+        // In a new game, and after a quick save and Continue (one 3x3 grid again).
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void SharksAroundTheIslandHuntAndBiteASwimmer(bool continued)
         {
             IPlayer player = StartGame();
+            if (continued)
+            {
+                Press(KeyCode.F5, 30);
+                Restart();
+                player = StartGame("ContinueButton");
+            }
+            Assert.Equal(9, Object.FindObjectOfType<PiscusFollower>().transform.childCount);
             PiscusManager[] managers = Object.FindObjectsOfType<PiscusManager>();
             Assert.Equal(8, managers.Length);
             Assert.Empty(Object.FindObjectsOfType<Piscus_Creature>());
