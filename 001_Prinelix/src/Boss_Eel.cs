@@ -711,9 +711,9 @@ public class Boss_Eel : SwimCreature
 
         //go back to circling
         AdjustedSpeed = MaxSpeed;
-        // When called from OnDestroy the state is left alone, so no state transition runs on a
-        // dying object.
-        if (!destroyed)
+        // When called from OnDestroy, or on leaving an attack for Dead, the state is left alone, so
+        // no state transition runs on a dying object.
+        if (!destroyed && !CurrentState.Equals(SwimBehaviour.Dead))
         {
             CurrentState = SwimBehaviour.CircleTarget;
         }

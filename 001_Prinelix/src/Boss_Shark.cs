@@ -774,7 +774,8 @@ public class Boss_Shark : SwimCreature
 
 		AdjustedSpeed = MaxSpeed;
 
-		if (destroyed == false)
+		// A death that ends the attack stays; circling would undo it.
+		if (destroyed == false && !CurrentState.Equals(SwimBehaviour.Dead))
 		{
 			CurrentState = SwimBehaviour.CircleTarget;
 		}

@@ -476,7 +476,8 @@ public class Boss_Squid : SwimCreature
 		}
 		AdjustedSpeed = MaxSpeed;
 
-		if (!destroyed)
+		// A death that ends the attack stays; circling would undo it.
+		if (!destroyed && !CurrentState.Equals(SwimBehaviour.Dead))
 			CurrentState = SwimBehaviour.CircleTarget;
 		MovementPosition = transform.position + transform.forward * 6;
 		MovementPosition = ClampToBounds(MovementPosition);
