@@ -158,8 +158,13 @@ public class SwimCreature : StateMachine<SwimCreature>
     public Animator AnimatorController => _animatorController;
     public Transform AnimationModel => _animationModel;
 
-    private void Start()
+    private IEnumerator Start()
     {
+        // A creature restored from a save starts once the load has put it back in its place.
+        while (LevelLoader.IsLoading)
+        {
+            yield return null;
+        }
         Initialize();
     }
 
