@@ -351,6 +351,33 @@ namespace Prinelix.Tests
             Assert.True((health - player.Statistics.HealthPercent) * Statistics.MAX_STAT > 24.9f);
         }
 
+        // Each boss waits in the middle of its kind of sea zone (the squid under its buoy), wakes for a
+        // swimmer, bites, and dies when shot to nothing in a lunge.
+        [Theory]
+        [InlineData(Zone.BiomeType.SHALLOW, typeof(Boss_Eel))]
+        [InlineData(Zone.BiomeType.MEDIUM, typeof(Boss_Shark))]
+        [InlineData(Zone.BiomeType.DEEP_SEA, typeof(Boss_Squid))]
+        public void EachSeaBossInTheWorldBitesASwimmerAndDiesShotInALunge(Zone.BiomeType biome, System.Type kind)
+        {
+            IPlayer player = StartGame();
+            Zone zone = Singleton<StrandedWorld>.Instance.Zones.First(z => z.Biome == biome);
+            player.transform.position = zone.WorldPosition + new Vector3(0f, -1f, 20f);
+            RunUntil(() => Object.FindObjectOfType(kind) != null, 600);
+            var boss = (SwimCreature)Object.FindObjectOfType(kind);
+            Engine.RunFrames(60);
+            Assert.Equal(SwimCreature.SwimBehaviour.Idle, boss.CurrentState);
+            Assert.Equal(zone.WorldPosition.x, boss.transform.position.x);
+            Assert.Equal(biome == Zone.BiomeType.DEEP_SEA, Object.FindObjectOfType<Boss_Squid_Environment>() != null);
+
+            player.transform.position = zone.WorldPosition + new Vector3(0f, -1f, 5f);
+            float health = player.Statistics.HealthPercent;
+            RunUntil(() => player.Statistics.HealthPercent < health, 60 * 60);
+            RunUntil(() => boss.CurrentState.Equals(SwimCreature.SwimBehaviour.AttackPlayer), 60 * 60);
+            boss.GetComponent<Shootable>().OnShot.Invoke(boss.GetComponent<InteractiveObject>().HealthPoints);
+            Assert.Equal(SwimCreature.SwimBehaviour.Dead, boss.CurrentState);
+            RunUntil(() => !boss, 300);
+        }
+
         [Fact]
         public void ShotsWakeASleepingEelFarFromThePlayerAndEnoughOfThemKillIt()
         {
