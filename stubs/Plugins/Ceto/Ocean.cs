@@ -1,6 +1,6 @@
 // Stand-in for Ceto (ocean): a flat ocean at its level. Wave queries answer the level, there is no
-// displacement, and wave overlays only hold their settings. Ocean.Instance creates the ocean on first
-// use when the scene has none (the game expects one to exist).
+// displacement, and wave overlays only hold their settings. Ocean.Instance is the scene's ocean, or one
+// created on first use when the scene has none (the game expects one to exist).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -17,7 +17,7 @@ namespace Ceto
             get
             {
                 if (_instance == null)
-                    _instance = new GameObject("Ocean").AddComponent<Ocean>();
+                    _instance = FindObjectOfType<Ocean>() ?? new GameObject("Ocean").AddComponent<Ocean>();
                 return _instance;
             }
         }

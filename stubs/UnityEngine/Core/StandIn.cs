@@ -65,7 +65,6 @@ namespace UnityEngine.StandIn
             Time.Reset();
             InputState.Clear();
             Cursor.Reset();
-            PlayerPrefs.s_values.Clear();
             Application.Reset();
             QuitRequested = false;
             EngineHooks.Reset();

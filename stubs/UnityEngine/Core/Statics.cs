@@ -1,5 +1,6 @@
 // Engine stand-in (UnityEngine): Time (simulated by the loop), Debug (writes to Engine.LogWriter),
-// Application, Cursor, Screen and PlayerPrefs (kept in memory).
+// Application, Cursor, Screen and PlayerPrefs (kept in PlayerPrefs.json in the data folder, so they last
+// from one run to the next).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -118,8 +119,18 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        internal static readonly Dictionary<string, object> s_values = new Dictionary<string, object>();
-        public static void SetInt(string key, int value) => s_values[key] = value;
-        public static int GetInt(string key, int defaultValue = 0) => s_values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
+        static string FilePath => Path.Combine(Application.dataPath, "PlayerPrefs.json");
+
+        static Dictionary<string, int> Read() =>
+            File.Exists(FilePath) ? Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, int>>(File.ReadAllText(FilePath)) : new Dictionary<string, int>();
+
+        public static void SetInt(string key, int value)
+        {
+            var values = Read();
+            values[key] = value;
+            File.WriteAllText(FilePath, Newtonsoft.Json.JsonConvert.SerializeObject(values));
+        }
+
+        public static int GetInt(string key, int defaultValue = 0) => Read().TryGetValue(key, out int i) ? i : defaultValue;
     }
 }
