@@ -55,9 +55,11 @@ namespace Prinelix.Tests
             Assert.True(done(), "the condition was not met within " + maxFrames + " frames");
         }
 
-        // Boots and starts a game from the main menu (New Game, or Continue), as a player would.
+        // Boots and starts a game from the main menu (New Game, or Continue), as a player would: one who
+        // has played the intro to its end before, so New Game starts on the island.
         protected static IPlayer StartGame(string button = "NewGameButton")
         {
+            PlayerPrefs.SetInt("Completed_Tutorial", 1);
             Boot();
             Engine.RunFrames(2);
             Assert.True(UIInput.Click(button));
@@ -77,6 +79,14 @@ namespace Prinelix.Tests
         {
             InputState.PressKey(key);
             Engine.RunFrames(frames);
+        }
+
+        protected static void HoldKey(KeyCode key, float seconds)
+        {
+            InputState.SetKey(key, true);
+            Engine.RunSeconds(seconds);
+            InputState.SetKey(key, false);
+            Engine.RunFrames(2);
         }
     }
 }

@@ -72,9 +72,10 @@ namespace Prinelix.Tests
             Engine.RunFrames(2);
         }
 
-        // New Game from the menu of a program already booted.
+        // New Game from the menu of a program already booted, by a player who has finished the intro before.
         protected static IPlayer NewGame()
         {
+            PlayerPrefs.SetInt("Completed_Tutorial", 1);
             Assert.True(UIInput.Click("NewGameButton"));
             RunUntil(() => Game.State == GameState.InGame);
             return PlayerRegistry.LocalPlayer;

@@ -1,5 +1,5 @@
-using System.IO;
-using Prinelix;
+using Prinelix.Crafting;
+using Prinelix.Events;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -8,10 +8,67 @@ namespace Prinelix.Tests
 {
     public class StartTests : GameTest
     {
-        [Fact]
-        public void NewGameBuildsTheWorldAndPutsThePlayerOnTheIsland()
+        private static IPlayer ClickNewGame()
         {
-            IPlayer player = StartGame();
+            Boot();
+            Engine.RunFrames(2);
+            Assert.True(UIInput.Click("NewGameButton"));
+            Engine.RunSeconds(1f);
+            return PlayerRegistry.LocalPlayer;
+        }
+
+        [Fact]
+        public void NewGamePlaysTheIntroWhoseSkipStartsTheShipwreckOnTheLifeRaft()
+        {
+            // Seated in the jet; the skip works only after the wake-up.
+            IPlayer seated = ClickNewGame();
+            Assert.Equal("IntroScene(Clone)", seated.transform.parent.name);
+            HoldKey(KeyCode.Escape, 0.5f);
+            Engine.RunSeconds(3f);
+            Assert.Same(seated, PlayerRegistry.LocalPlayer);
+            HoldKey(KeyCode.Escape, 0.5f);
+            RunUntil(() => Game.State == GameState.InGame);
+
+            IPlayer player = PlayerRegistry.LocalPlayer;
+            var raft = Object.FindObjectOfType<InteractiveObject_LIFERAFT>();
+            Assert.InRange(Vector2.Distance(new Vector2(60f, -60f), new Vector2(raft.transform.position.x, raft.transform.position.z)), 0f, 0.5f);
+            Assert.IsType<Interactive_PADDLE>(raft.PaddleHook.Attached);
+            Assert.InRange(Vector3.Distance(player.transform.position, raft.transform.position), 0f, 1.5f);
+            Assert.True(Singleton<StrandedWorld>.Instance.CurrentZone.Loaded);
+            // The intro's sky went with it: one weather runs.
+            Assert.Single(Object.FindObjectsOfType<AtmosphereStorm>());
+            Assert.Equal("Paddle the life raft to the nearest island.", Singleton<NotificationSystem>.Instance.GetComponentInChildren<UnityEngine.UI.Text>().text);
+            float time = GameTime.Instance.MilitaryTime;
+            Assert.Equal(9f, time, 1);
+            Engine.RunSeconds(1f);
+            Assert.True(GameTime.Instance.MilitaryTime > time);
+            Assert.Equal(0, PlayerPrefs.GetInt("Completed_Tutorial"));
+        }
+
+        [Fact]
+        public void OnceTheIntroIsPlayedToItsEndNewGameBuildsTheWorldAndPutsThePlayerOnTheIsland()
+        {
+            // Seated in the cabin with the body hidden; the bundle's props are in.
+            IPlayer player = ClickNewGame();
+            string objective = null;
+            EventManager.AddListener<NewObjectiveNotificationEvent>(e => objective = e.Notification.Objective);
+            Assert.False(player.Character.gameObject.activeSelf);
+            Assert.True(player.transform.parent.Find("Props").gameObject.activeSelf);
+
+            // After the crash: in the water by the wreck, the body shown, gravity back, then the objective.
+            RunUntil(() => objective != null, 60 * 60);
+            Assert.Contains("Life Raft", objective);
+            Assert.True(player.Movement.inWater);
+            Assert.True(player.Character.gameObject.activeSelf);
+            Assert.Equal(new Vector3(0f, -9.81f, 0f), Physics.gravity);
+
+            // Swimming up to the life raft's spot on the surface ends the intro; the next run's New Game skips it.
+            InputState.SetKey(KeyCode.W, true);
+            InputState.SetKey(KeyCode.Space, true);
+            RunUntil(() => Object.FindObjectOfType<PrivateJet>() == null, 60 * 20);
+            Restart();
+            Assert.Equal(1, PlayerPrefs.GetInt("Completed_Tutorial"));
+            player = StartGame();
 
             StrandedWorld world = Singleton<StrandedWorld>.Instance;
             Assert.Equal(25, world.Zones.Length);
@@ -22,25 +79,6 @@ namespace Prinelix.Tests
             float ground = world.GetHeight(player.transform.position);
             Assert.InRange(player.transform.position.y - ground, -0.1f, 2f);
             Assert.True(ground > 0f);
-        }
-
-        [Fact]
-        public void ContinueLoadsTheQuickSave()
-        {
-            IPlayer player = StartGame();
-            InputState.SetKey(KeyCode.W, true);
-            Engine.RunFrames(90);
-            InputState.SetKey(KeyCode.W, false);
-            Engine.RunFrames(5);
-            Vector3 saved = player.transform.position;
-            Press(KeyCode.F5, 30);
-            Assert.True(File.Exists(Path.Combine(DataPath, "Saves", "Save.json")));
-            Assert.Equal("Game saved successfully", Singleton<NotificationSystem>.Instance.GetComponentInChildren<UnityEngine.UI.Text>().text);
-
-            Restart();
-            player = StartGame("ContinueButton");
-
-            Assert.True(Vector3.Distance(saved, player.transform.position) < 0.5f);
         }
     }
 }

@@ -2,33 +2,22 @@ using System;
 using System.IO;
 using System.Linq;
 using Prinelix.Crafting;
-using Prinelix.Events;
 using Prinelix.Serialization;
-using Prinelix.UI;
 using Prinelix.Utilities;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 using Object = UnityEngine.Object;
 
 namespace Prinelix.Tests
 {
-    // Rafts, the gyrocopter, the intro crash and the shipwreck start, driven as a player drives them.
+    // Rafts and the gyrocopter, driven as a player drives them.
     public class VehicleTests : GameTest
     {
         private static void LookAt(IPlayer player, Vector3 target)
         {
             Transform view = player.PlayerCamera.transform;
             view.rotation = Quaternion.LookRotation(target - view.position);
-            Engine.RunFrames(2);
-        }
-
-        private static void HoldKey(KeyCode key, float seconds)
-        {
-            InputState.SetKey(key, true);
-            Engine.RunSeconds(seconds);
-            InputState.SetKey(key, false);
             Engine.RunFrames(2);
         }
 
@@ -50,85 +39,6 @@ namespace Prinelix.Tests
             PlayerRegistry.LocalPlayer.Movement.transform.position = new Vector3(0f, 1.2f, 0f);
             Engine.RunFrames(60);
             return raft;
-        }
-
-        // The intro scene as its scene would bring it, over the players made for it.
-        private static GameObject StartIntro()
-        {
-            Boot();
-            Engine.RunFrames(2);
-            PlayerRegistry.CreatePlayers();
-            GameObject scene = Object.Instantiate(Resources.Load<GameObject>("IntroScene"));
-            Engine.RunSeconds(1f);
-            return scene;
-        }
-
-        [Fact]
-        public void ShipwreckStartPutsThePlayerOnALiferaftWithItsPaddleAndStartsTheTutorial()
-        {
-            // Nothing sets the state; it joins as the intro's end joins the game: level 2 through the menu.
-            Boot();
-            Engine.RunFrames(2);
-            Game.State = GameState.SHIPWRECK;
-            Object.FindObjectOfType<MainMenuPresenter>().LoadLevel(2, LoadSceneMode.Single);
-            RunUntil(() => PlayerRegistry.LocalPlayer != null && !LevelLoader.IsLoading);
-            Engine.RunFrames(30);
-            var raft = Object.FindObjectOfType<InteractiveObject_LIFERAFT>();
-            IPlayer player = PlayerRegistry.LocalPlayer;
-
-            Assert.InRange(Vector2.Distance(new Vector2(60f, -60f), new Vector2(raft.transform.position.x, raft.transform.position.z)), 0f, 0.5f);
-            Assert.IsType<Interactive_PADDLE>(raft.PaddleHook.Attached);
-            Assert.InRange(Vector3.Distance(player.transform.position, raft.transform.position), 0f, 1.5f);
-            Assert.True(player.transform.position.y > raft.transform.position.y);
-            Assert.Equal(9f, GameTime.Instance.MilitaryTime, 1);
-
-            // The first hint shows three seconds after loading.
-            Engine.RunSeconds(3.2f);
-            Assert.Equal("Paddle the life raft to the nearest island.", Notification());
-        }
-
-        [Fact]
-        public void IntroCrashEndsAtTheLifeRaftOnTheSurfaceAndLoadsTheGame()
-        {
-            string objective = null;
-            EventManager.AddListener<NewObjectiveNotificationEvent>(e => objective = e.Notification.Objective);
-            int loaded = -1;
-            SceneManager.sceneLoaded += (s, m) => loaded = s.buildIndex;
-            GameObject scene = StartIntro();
-            IPlayer player = PlayerRegistry.LocalPlayer;
-
-            // Seated in the cabin with the body hidden; the bundle's props are in.
-            Assert.Same(scene.transform, player.transform.parent);
-            Assert.False(player.Character.gameObject.activeSelf);
-            Assert.True(scene.transform.Find("Props").gameObject.activeSelf);
-
-            // After the crash: in the water by the wreck, the body shown, gravity back, then the objective.
-            RunUntil(() => objective != null, 60 * 60);
-            Assert.Contains("Life Raft", objective);
-            Assert.True(player.Character.gameObject.activeSelf);
-            Assert.True(player.Movement.inWater);
-            Assert.Equal(new Vector3(0f, -9.81f, 0f), Physics.gravity);
-
-            // Surfacing at the life raft ends the scene and loads the game.
-            player.Movement.transform.position = new Vector3(-6.7f, 0f, 1.78f);
-            RunUntil(() => !scene, 60 * 10);
-            Assert.Equal(1, PlayerPrefs.GetInt("Completed_Tutorial"));
-            Assert.Equal(GameState.InGame, Game.State);
-            RunUntil(() => loaded == 2);
-        }
-
-        [Fact]
-        public void IntroSkipsOnlyAfterTheWakeUpAndLeavesTheTutorialUnfinished()
-        {
-            GameObject scene = StartIntro();
-            HoldKey(KeyCode.Escape, 0.5f);
-            Assert.True(scene);
-
-            Engine.RunSeconds(3f);
-            HoldKey(KeyCode.Escape, 0.5f);
-            Assert.False(scene);
-            Assert.Equal(GameState.InGame, Game.State);
-            Assert.Equal(0, PlayerPrefs.GetInt("Completed_Tutorial"));
         }
 
         [Fact]

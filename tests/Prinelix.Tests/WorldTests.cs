@@ -340,6 +340,7 @@ namespace Prinelix.Tests
             Engine.RunFrames(2);
             AudioSource music = Object.FindObjectOfType<SoundtrackManager>().GetComponent<AudioSource>();
             Assert.Equal(("menu_ambience", true, 1f), (music.clip.name, music.isPlaying, music.volume));
+            PlayerPrefs.SetInt("Completed_Tutorial", 1); // past the intro, as in StartGame
             Assert.True(UIInput.Click("NewGameButton"));
             RunUntil(() => Game.State == GameState.InGame);
 

@@ -15,8 +15,8 @@ namespace Prinelix.UI
         public ILabelButtonViewAdapter OptionsButton => _optionsButton;
     }
 
-    // The main menu: New Game builds a world from the new-game scene, Continue loads the save into the
-    // game scene. It lives across scene loads, so the intro can load the next level through it.
+    // The main menu: New Game plays the intro or builds a world in the new-game scene, Continue loads the
+    // save into the game scene. It lives across scene loads, so the intro can load the next level through it.
     public class MainMenuPresenter : ControllerBase
     {
         private const int NEW_GAME_LEVEL = 1;
@@ -77,9 +77,10 @@ namespace Prinelix.UI
             _view.ContinueButton.Click -= ContinueButton_Click;
         }
 
+        // The intro crash plays until it has once been played to its end; then New Game starts on the island.
         private void NewGameButton_Click(object sender)
         {
-            Game.State = GameState.New;
+            Game.State = PlayerPrefs.GetInt("Completed_Tutorial") == 1 ? GameState.New : GameState.Intro;
             LoadLevel(NEW_GAME_LEVEL, LoadSceneMode.Single);
         }
 
@@ -89,8 +90,11 @@ namespace Prinelix.UI
             LoadLevel(GAME_LEVEL, LoadSceneMode.Single);
         }
 
+        // The intro's end loads the game scene as the shipwreck start.
         public void LoadLevel(int level, LoadSceneMode mode)
         {
+            if (Game.State == GameState.InGame)
+                Game.State = GameState.SHIPWRECK;
             LevelLoader.LoadLevel(level, mode, LevelLoader_Start, LevelLoader_Complete);
         }
 
@@ -103,6 +107,9 @@ namespace Prinelix.UI
         {
             if (Game.State == GameState.New || Game.State == GameState.Load)
                 StartCoroutine(EnterGame_Sequence());
+            // The loader gives the input back only to a game; the intro's player needs it too.
+            else if (Game.State == GameState.Intro)
+                RewiredUtilities.SetAndCacheMapsEnabled(RewiredUtilities.Players, true);
         }
 
         // The loader's last step, after its fade, unpauses time and gives the input back while the
