@@ -37,7 +37,9 @@ namespace Prinelix.Tests
             Engine.RunFrames(120);
             Vector3 place = rocks[2].transform.position;
             DateTime now = GameTime.Now;
-            Press(KeyCode.F5, 1);
+            Press(KeyCode.F5, 30);
+            Assert.True(File.Exists(Path.Combine(DataPath, "Saves", "Save.json")));
+            Assert.Equal("Game saved successfully", Singleton<NotificationSystem>.Instance.GetComponentInChildren<UnityEngine.UI.Text>().text);
 
             Restart();
             player = StartGame("ContinueButton");
