@@ -288,6 +288,8 @@ namespace Prinelix.Tests
             RunUntil(() => mission.MissionGoal != null, 300);
             Assert.False(offer.activeSelf);
             Assert.Equal("Ship's Logbook", mission.MissionGoal.Name);
+            // A bed to save at stands on the wreck's deck.
+            Assert.InRange(Object.FindObjectOfType<ConstructionObject_BED>().transform.position.y, 0f, 1f);
 
             bool near = false, completed = false;
             mission.EnteredMissionProximity += () => near = true;
