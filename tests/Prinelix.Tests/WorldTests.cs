@@ -37,7 +37,9 @@ namespace Prinelix.Tests
             Engine.RunFrames(120);
             Vector3 place = rocks[2].transform.position;
             DateTime now = GameTime.Now;
-            Press(KeyCode.F5, 1);
+            Press(KeyCode.F5, 30);
+            Assert.True(File.Exists(Path.Combine(DataPath, "Saves", "Save.json")));
+            Assert.Equal("Game saved successfully", Singleton<NotificationSystem>.Instance.GetComponentInChildren<UnityEngine.UI.Text>().text);
 
             Restart();
             player = StartGame("ContinueButton");
@@ -286,6 +288,8 @@ namespace Prinelix.Tests
             RunUntil(() => mission.MissionGoal != null, 300);
             Assert.False(offer.activeSelf);
             Assert.Equal("Ship's Logbook", mission.MissionGoal.Name);
+            // A bed to save at stands on the wreck's deck.
+            Assert.InRange(Object.FindObjectOfType<ConstructionObject_BED>().transform.position.y, 0f, 1f);
 
             bool near = false, completed = false;
             mission.EnteredMissionProximity += () => near = true;
@@ -340,6 +344,7 @@ namespace Prinelix.Tests
             Engine.RunFrames(2);
             AudioSource music = Object.FindObjectOfType<SoundtrackManager>().GetComponent<AudioSource>();
             Assert.Equal(("menu_ambience", true, 1f), (music.clip.name, music.isPlaying, music.volume));
+            PlayerPrefs.SetInt("Completed_Tutorial", 1); // past the intro, as in StartGame
             Assert.True(UIInput.Click("NewGameButton"));
             RunUntil(() => Game.State == GameState.InGame);
 
