@@ -357,18 +357,24 @@ namespace Prinelix.Tests
         [Fact]
         public void AStillGathersWaterEachGameHourAndFillsABottle()
         {
-            IPlayer player = SpawnOnGround();
+            IPlayer player = StartGame();
             var still = Build<Constructing_STILL>(player, "WATER STILL", null, "STICK", "STICK", "LASHING", "LASHING");
             var bottle = (InteractiveObject_FOOD)Hold(player, "WATER_BOTTLE");
-            GameTime.Instance.MilitaryTime += 7f;
-            Assert.Equal(1f, ((IHaveAttribute)still).GetValue());
+            GameTime.Instance.MilitaryTime += 2f;
+            Assert.Equal(0.4f, ((IHaveAttribute)still).GetValue());
 
             // A half-drunk bottle fills up again.
             bottle.Servings = 1;
             LookAt(player, still.transform.position + Vector3.up * 0.4f);
             HoldInteract();
             Assert.Equal(2, bottle.Servings);
-            Assert.Equal(0.8f, ((IHaveAttribute)still).GetValue());
+            Assert.Equal(0.2f, ((IHaveAttribute)still).GetValue());
+
+            // Two more hours on the clock are two more steps of water, up to five.
+            GameTime.Instance.MilitaryTime += 2f;
+            Assert.Equal(0.6f, ((IHaveAttribute)still).GetValue());
+            GameTime.Instance.MilitaryTime += 7f;
+            Assert.Equal(1f, ((IHaveAttribute)still).GetValue());
         }
 
         [Fact]

@@ -47,6 +47,9 @@ namespace Prinelix
                 {
                     time = time.AddDays(1);
                 }
+                // The hour read back as a float is a few milliseconds off the clock; the step is
+                // kept to whole seconds, so whole hours stay whole.
+                time = Now.AddSeconds(Math.Round((time - Now).TotalSeconds));
                 float hours = (float)(time - Now).TotalHours;
                 Advance(time);
                 HourChanged?.Invoke(hours);
