@@ -121,6 +121,17 @@ namespace Prinelix.Tests
         }
 
         [Fact]
+        public void WalkingFromTheBeachIntoDeepWaterFloatsWithoutSpendingBreath()
+        {
+            var player = (Player)StartGame();
+            // The sea starts some 40 m ahead of the start; the last few metres are a swim.
+            Walk(player, 60 * 16);
+            Assert.True(player.Movement.isFloating);
+            Assert.InRange(player.transform.position.y, -0.2f, 0.2f);
+            Assert.Equal(100f, player.Statistics.Oxygen);
+        }
+
+        [Fact]
         public void DivingSpendsBreathThatTheTankAndTheSurfaceGiveBack()
         {
             Player player = Spawn();

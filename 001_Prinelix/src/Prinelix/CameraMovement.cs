@@ -39,7 +39,10 @@ namespace Prinelix
 
         private void LateUpdate()
         {
-            if (_player != null)
+            // In water the eyes stay where they were: Movement tells a floater from a diver by
+            // the view, so sinking it with the shorter swimming capsule would put a player who
+            // wades in under the surface for good.
+            if (_player != null && !_player.Movement.inWater)
             {
                 CharacterController controller = _player.Movement.CharacterController;
                 var eyes = new Vector3(0f, controller.center.y + controller.height * 0.5f - EYES_OFFSET, 0f);
