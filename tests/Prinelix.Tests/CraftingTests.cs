@@ -494,13 +494,25 @@ namespace Prinelix.Tests
                 HoldInteract();
                 Assert.Equal(1, bottle.Servings);
                 Assert.Equal(1f, ((IHaveAttribute)plot).GetValue());
+                // The bottle's last drink keeps the player alive to see the crop out.
+                Press(KeyCode.Mouse0, 80);
 
-                // Fruit after a day and a half; the water lasts five polls of 9.6 hours, then the crop dies.
-                Engine.RunSeconds(3.4f);
+                // Fruit after a day and a half; the water lasts five polls of 9.6 hours (timed as
+                // planted, also with the clock slowed down), then the crop dies.
+                Engine.RunSeconds(2f);
                 Assert.Equal(2, Object.FindObjectsOfType<InteractiveObject_FOOD>().Count(f => f.PrefabId == "POTATO" && f.IsAttached));
+                GameHoursPerSecond(0.1f);
                 Engine.RunSeconds(1.5f);
                 Assert.DoesNotContain(Object.FindObjectsOfType<InteractiveObject_FOOD>(), f => f.PrefabId == "POTATO" && f.IsAttached);
                 Assert.All(plot.GetComponentsInChildren<Plant>(), plant => Assert.True(plant.transform.Find("Dead").gameObject.activeSelf));
+
+                // The dead crop is hoed away and the plot takes a new seed.
+                Hold(player, "CRUDE_HOE");
+                HoldInteract();
+                Assert.Empty(plot.GetComponentsInChildren<Plant>());
+                InteractiveObject seed = Hold(player, "POTATO");
+                HoldInteract();
+                Assert.False(seed);
             }
             finally
             {
