@@ -469,8 +469,8 @@ namespace Prinelix.Tests
             RunUntil(() => ak.GetDisplayName() == "Ak-47 30/(29)", 120);
             Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<HitParticle>());
 
-            // Emptied, the next pull reloads a full magazine, then it fires again.
-            ak.SetPrivateFieldValue("bullets", 0);
+            // Fired empty, it reloads a full magazine, then fires again.
+            RunUntil(() => ak.GetDisplayName() == "Ak-47 30/(0)", 2000);
             RunUntil(() => ak.GetDisplayName() == "Ak-47 30/(30)", 120);
             RunUntil(() => ak.GetDisplayName() == "Ak-47 30/(29)", 180);
             InputState.SetMouseButton(0, false);
