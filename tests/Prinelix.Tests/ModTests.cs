@@ -108,6 +108,8 @@ namespace Prinelix.Tests
             Assert.False(Saved.GeneralSettings.GodMode);
             ClickModSettings();
             Assert.True(WindowOpen);
+            Assert.Equal("GeneralSettingsPanel", Front);
+            Assert.Contains("GENERAL SETTINGS", Ui<Text>("HeaderText").text);
             Assert.False(Ui<Transform>("PlayerHudButton").gameObject.activeSelf);
             Click("GodModeToggle");
             Assert.Equal("ON", Ui<Text>("GodModeToggle/ButtonText").text);
