@@ -57,8 +57,8 @@ namespace StrandedMod
             thirstUi.GetComponentInChildren<Text>().text =
                 (player.Player.Statistics.FluidsPercent * 100).ToString("#") + "%";
 
-            // Sleep is read from a private field by reflection and divided by 7, so a value of 3.5
-            // fills the slider to 0.5. If the field is renamed this breaks at runtime.
+            // Sleep is read from a private field by reflection and divided by 7, so a value of 350
+            // fills the 0-100 slider to 50. If the field is renamed this breaks at runtime.
             sleepUi.GetComponent<Slider>().value = (float)player.Player.Statistics.GetPrivateFieldValue("_sleep") / 7f;
 
             // Sun exposure time is scaled by 100 before going to the slider. Values above the

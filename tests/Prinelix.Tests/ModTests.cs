@@ -207,8 +207,10 @@ namespace Prinelix.Tests
         [Fact]
         public void HudShowsTheStatsAndNumberKeysSelectBackpackItems()
         {
-            WriteSettings(s => s.GeneralSettings.PlayerHud = true);
+            WriteSettings(s => s.GeneralSettings.PlayerHud = s.GeneralSettings.PlayerTweaks = true);
             IPlayer player = StartGame();
+            Press(KeyCode.F4);
+            Drag(Ui<Slider>("PlayerSleep/Slider"), 30f);
             Press(KeyCode.F2);
             Assert.Equal("PlayerHudPanel", Front);
             Click("PlayerHudShowHide");
@@ -219,6 +221,7 @@ namespace Prinelix.Tests
             Assert.Equal("45%", Ui<Text>("HealthUI/Text").text);
             Assert.Equal(0.45f, Ui<Image>("HealthUI").fillAmount, 3);
             Assert.Equal(new Vector2(1, 1), Ui<RectTransform>("PlayerHud").anchorMin);
+            Assert.Equal(0.3f, Ui<Slider>("SleepUI").value / Ui<Slider>("SleepUI").maxValue, 3);
 
             Take(player, "ROCK");
             Take(player, "STICK");
