@@ -290,8 +290,9 @@ namespace StrandedMod
                 if (ModSettingsManager.ModSettings.GeneralSettings.ToolTweaks)
                 {
                     SetLast(toolTweaksPanel);
-                    // Runs on every press, including a press that closes the window.
-                    toolTweaks.Initialize();
+                    // Not on a press that closes the window: the closed panel has no active labels.
+                    if (modContainerPanel.gameObject.activeSelf)
+                        toolTweaks.Initialize();
                     headerText.text = "Tool Tweaks".ColorUppercase();
                 }
             }

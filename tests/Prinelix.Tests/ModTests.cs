@@ -293,6 +293,8 @@ namespace Prinelix.Tests
             Click("CanUseToggle");
             Assert.True(axe.CanUse);
             Assert.Equal(100f, axe.DurabilityPoints);
+            Press(KeyCode.F3);
+            Assert.False(WindowOpen);
         }
 
         [Fact]
