@@ -166,7 +166,8 @@ namespace StrandedMod
         /// <summary>
         /// Each New Game or Continue click starts its own run, so every click adds the components
         /// below again, but for QuickSave, GodMode and Testing, which the settings panel may already
-        /// have added (a second GodMode would undo each switch).
+        /// have added (a second GodMode would undo each switch). QuickSave and Testing run only
+        /// while their settings are on.
         /// </summary>
         private static IEnumerator InitializePhaseTwo()
         {
@@ -175,10 +176,10 @@ namespace StrandedMod
             // is set. The unboxing cast throws if that returns null or a non-bool.
             yield return new WaitUntil(() => (bool) Singleton<CraftingCombinations>.Instance.GetPrivateFieldValue("_initialized"));
 
-            StrandedModMain.ModContainer.GetOrAddComponent<QuickSave>();
+            StrandedModMain.ModContainer.GetOrAddComponent<QuickSave>().enabled = ModSettingsManager.ModSettings.GeneralSettings.QuickSave;
             StrandedModMain.ModContainer.GetOrAddComponent<GodMode>();
             StrandedModMain.ModContainer.AddComponent<Spawner>();
-            StrandedModMain.ModContainer.GetOrAddComponent<Testing>();
+            StrandedModMain.ModContainer.GetOrAddComponent<Testing>().enabled = ModSettingsManager.ModSettings.GeneralSettings.ScubaTank;
             StrandedModMain.ModContainer.AddComponent<PlayerTweaks>();
             StrandedModMain.ModContainer.AddComponent<Building>();
             StrandedModMain.ModContainer.AddComponent<WeatherHelper>();

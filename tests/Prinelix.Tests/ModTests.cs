@@ -432,6 +432,10 @@ namespace Prinelix.Tests
             Click("FreeCraftingToggle");
             Assert.Contains(CraftingCombinations.Combinations, c => c.Materials.Count > 0);
 
+            // Quick save works only once its setting is on.
+            Press(KeyCode.F5, 10);
+            Assert.False(File.Exists(Path.Combine(DataPath, "Saves", "Save.json")));
+            Click("QuickSaveToggle");
             Press(KeyCode.F5, 10);
             Assert.True(File.Exists(Path.Combine(DataPath, "Saves", "Save.json")));
         }
@@ -439,25 +443,23 @@ namespace Prinelix.Tests
         [Fact]
         public void ScubaTankKeepsADiverInAir()
         {
-            WriteSettings(s => s.GeneralSettings.ScubaTank = true);
             IPlayer player = StartGame();
             StrandedWorld world = Singleton<StrandedWorld>.Instance;
             Vector3 sea = player.transform.position;
             while (world.GetHeight(sea) > -8f)
                 sea.x += 5f;
             player.Movement.transform.position = new Vector3(sea.x, -4f, sea.z);
-            // Air lasts 40 s; from 80% the tank tops it up.
+            // Off by default, the air runs out as usual (it lasts 40 s).
             Engine.RunSeconds(10f);
             Assert.True(player.Movement.IsUnderwater);
-            Assert.True(player.Statistics.Oxygen > 79f);
+            Assert.True(player.Statistics.Oxygen < 79f);
 
-            // Switched off, the air runs out as usual.
+            // Switched on, the tank tops the air up from 80%.
             Press(KeyCode.F1);
             Click("ScubaTankToggle");
             Press(KeyCode.Escape);
-            float air = player.Statistics.Oxygen;
-            Engine.RunSeconds(4f);
-            Assert.True(player.Statistics.Oxygen < air - 8f);
+            Engine.RunSeconds(10f);
+            Assert.True(player.Statistics.Oxygen > 79f);
         }
 
         [Fact]
