@@ -189,10 +189,9 @@ namespace StrandedMod
             yield return new WaitUntil(() => PlayerRegistry.LocalPlayer?.Statistics != null);
             PlayerSpeedStats.InitializeSpeed();
 
-            // Waits until at least one PlayerTweaksEvent exists, then calls Init on every one
-            // found at that moment. Any created later are not initialized here.
-            yield return new WaitUntil(() => FindObjectsOfType<PlayerTweaksEvent>().Length != 0);
-            PlayerTweaksEvent[] events = FindObjectsOfType<PlayerTweaksEvent>();
+            // The player tweaks panel made every PlayerTweaksEvent at setup, under the window that
+            // is closed now, so they are searched for inactive too.
+            PlayerTweaksEvent[] events = Container.GetComponentsInChildren<PlayerTweaksEvent>(true);
             foreach(PlayerTweaksEvent eventObject in events)
             {
                 eventObject.Init();

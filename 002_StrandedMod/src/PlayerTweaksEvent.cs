@@ -12,7 +12,11 @@ namespace StrandedMod
 	/// </summary>
 	public class PlayerTweaksEvent : MonoBehaviour, IPointerDownHandler, IEventSystemHandler, IPointerUpHandler
 	{
-		private void Start()
+		/// <summary>
+		/// Called by PlayerTweaksPanel as it adds this component, so the listener is in place
+		/// before Init restores the toggle, also while the window is closed.
+		/// </summary>
+		public void InitializeToggle()
 		{
 			Transform parent = this.Parent;
 
@@ -91,36 +95,41 @@ namespace StrandedMod
 
 			if(Input == "_health")
 			{
-				// Setting isOn fires the toggle listener when the value changes. The listener then
-				// captures the slider value before the slider is updated below.
-				parent.GetComponentInChildren<Toggle>().isOn = ModSettingsManager.ModSettings.PlayerTweaks.HealthFreeze;
+				// The slider takes the live stat first: setting isOn fires the toggle listener when
+				// the value changes, and the listener captures the slider value. The toggle is
+				// searched for inactive too, as the window is closed at the start of a game.
 				this.GetComponent<Slider>().value = PlayerRegistry.LocalPlayer.Statistics.HealthPercent * 100;
+				parent.GetComponentInChildren<Toggle>(true).isOn = ModSettingsManager.ModSettings.PlayerTweaks.HealthFreeze;
 			}
 			if(Input == "_calories")
 			{
-				parent.GetComponentInChildren<Toggle>().isOn = ModSettingsManager.ModSettings.PlayerTweaks.CalorieFreeze;
 				this.GetComponent<Slider>().value = PlayerRegistry.LocalPlayer.Statistics.CaloriesPercent * 100;
+				parent.GetComponentInChildren<Toggle>(true).isOn = ModSettingsManager.ModSettings.PlayerTweaks.CalorieFreeze;
 			}
 			if(Input == "_fluids")
 			{
-				parent.GetComponentInChildren<Toggle>().isOn = ModSettingsManager.ModSettings.PlayerTweaks.FluidFreeze;
 				this.GetComponent<Slider>().value = PlayerRegistry.LocalPlayer.Statistics.FluidsPercent * 100;
+				parent.GetComponentInChildren<Toggle>(true).isOn = ModSettingsManager.ModSettings.PlayerTweaks.FluidFreeze;
 			}
 			if(Input == "_sleep")
 			{
-				parent.GetComponentInChildren<Toggle>().isOn = ModSettingsManager.ModSettings.PlayerTweaks.SleepFreeze;
 				this.GetComponent<Slider>().value = PlayerRegistry.LocalPlayer.Statistics.SleepPercent * 100;
+				parent.GetComponentInChildren<Toggle>(true).isOn = ModSettingsManager.ModSettings.PlayerTweaks.SleepFreeze;
 			}
 			if(Input == "_oxygen")
 			{
-				parent.GetComponentInChildren<Toggle>().isOn = ModSettingsManager.ModSettings.PlayerTweaks.BreathFreeze;
 				// Oxygen is shown raw, while the other stats are shown as percent times 100.
 				this.GetComponent<Slider>().value = PlayerRegistry.LocalPlayer.Statistics.Oxygen;
+				parent.GetComponentInChildren<Toggle>(true).isOn = ModSettingsManager.ModSettings.PlayerTweaks.BreathFreeze;
 			}
 		}
 
 		private void Update()
 		{
+			// Added at setup, the component also runs while the window is open in the main menu.
+			if(DeveloperMode.Instance == null || DeveloperMode.Instance.Player == null)
+				return;
+
 			// IsDragging is shared, so while any slider is dragged every instance copies its own
 			// slider into its frozen value.
 			if(PlayerTweaks.IsDragging)

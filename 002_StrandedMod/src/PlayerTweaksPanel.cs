@@ -10,9 +10,10 @@ using StrandedMod.Settings;
 namespace StrandedMod
 {
     /// <summary>
-    /// Binds the player-tweak UI to the local player's statistics and to saved mod settings. Awake
-    /// only finds child transforms. Listeners and initial values are wired once, on the first
-    /// Update that finds a world, a local player and statistics.
+    /// Binds the player-tweak UI to the local player's statistics and to saved mod settings. Awake,
+    /// while the window is still open at setup, wires the stat sliders, underwater visibility and
+    /// kept-on effects, so a game restores them without the window. The rest is wired once, on the
+    /// first Update that finds a world, a local player and statistics.
     /// </summary>
     public class PlayerTweaksPanel : MonoBehaviour
     {
@@ -142,6 +143,14 @@ namespace StrandedMod
             speedStats = this.transform.SearchTransform<RectTransform>("SpeedStats");
             statusEffects = this.transform.SearchTransform<RectTransform>("StatusEffects");
             InitializePlayerStats();
+            InitializePlayer(playerHealth, "_health", "Player Health");
+            InitializePlayer(playerCalorie, "_calories", "Player Calorie");
+            InitializePlayer(playerFluid, "_fluids", "Player Fluid");
+            // Breath is the only stat configured with Multi set to false.
+            InitializePlayer(playerBreath, "_oxygen", "Player Breath", false);
+            InitializePlayer(playerSleep, "_sleep", "Player Sleep");
+            InitializeUnderwater();
+            InitializePositiveStatusEffect();
         }
 
         void OnEnable()
@@ -356,14 +365,6 @@ namespace StrandedMod
 
             if (initialize) return;
 
-            InitializePlayer(playerHealth, "_health", "Player Health");
-            InitializePlayer(playerCalorie, "_calories", "Player Calorie");
-            InitializePlayer(playerFluid, "_fluids", "Player Fluid");
-            // Breath is the only stat configured with Multi set to false.
-            InitializePlayer(playerBreath, "_oxygen", "Player Breath", false);
-            InitializePlayer(playerSleep, "_sleep", "Player Sleep");
-            InitializeUnderwater();
-            InitializePositiveStatusEffect();
             InitializeStatusEffects();
             InitializeSpeedStats();
 
@@ -378,14 +379,14 @@ namespace StrandedMod
         }
 
         /// <summary>
-        /// isOn is restored from settings before any listener is attached, so restoring does not
-        /// write back to settings or remove effects.
+        /// isOn and the PlayerTweaks flag that applies the effect are restored from settings before
+        /// any listener is attached, so restoring does not write back to settings or remove effects.
         /// </summary>
         void InitializePositiveStatusEffect()
         {
-            breathBoost.GetComponent<Toggle>().isOn = ModSettingsManager.ModSettings.PlayerTweaks.BreathBoost;
-            sharkRepellent.GetComponent<Toggle>().isOn = ModSettingsManager.ModSettings.PlayerTweaks.SharkRepellent;
-            sunblock.GetComponent<Toggle>().isOn = ModSettingsManager.ModSettings.PlayerTweaks.SunBlock;
+            breathBoost.GetComponent<Toggle>().isOn = PlayerTweaks.BreathBoost = ModSettingsManager.ModSettings.PlayerTweaks.BreathBoost;
+            sharkRepellent.GetComponent<Toggle>().isOn = PlayerTweaks.SharkRepellent = ModSettingsManager.ModSettings.PlayerTweaks.SharkRepellent;
+            sunblock.GetComponent<Toggle>().isOn = PlayerTweaks.SunBlock = ModSettingsManager.ModSettings.PlayerTweaks.SunBlock;
 
             // Each boost toggle updates both the live PlayerTweaks flag and the saved setting.
             // Turning one off also removes that active effect; turning it on only sets the flag.
@@ -443,6 +444,7 @@ namespace StrandedMod
             parent.GetComponentInChildren<Slider>().gameObject.GetComponent<PlayerTweaksEvent>().Parent = parent;
             parent.GetComponentInChildren<Slider>().gameObject.GetComponent<PlayerTweaksEvent>().LabelText = labelText;
             parent.GetComponentInChildren<Slider>().gameObject.GetComponent<PlayerTweaksEvent>().Multi = multiplier;
+            parent.GetComponentInChildren<Slider>().gameObject.GetComponent<PlayerTweaksEvent>().InitializeToggle();
         }
 
         /// <summary>

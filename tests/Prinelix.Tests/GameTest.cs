@@ -37,6 +37,7 @@ namespace Prinelix.Tests
             UnityEngine.Random.InitState(1);
             StrandedMod.KeyBindings.AssignedKeys.Clear();
             typeof(StrandedMod.Settings.ModSettingsManager).GetProperty("ModSettings").SetValue(null, null);
+            StrandedMod.PlayerTweaks.SunBlock = StrandedMod.PlayerTweaks.SharkRepellent = StrandedMod.PlayerTweaks.BreathBoost = false;
             GameTime.TIME_SCALE = 36f;
         }
 

@@ -234,34 +234,24 @@ namespace Prinelix.Tests
         }
 
         [Fact]
-        public void PlayerTweaksSetStatsAndSpeeds()
+        public void PlayerTweaksSetStatsAndSpeedsAndComeBackInTheNextRun()
         {
-            WriteSettings(s => s.GeneralSettings.PlayerTweaks = true);
+            WriteSettings(s => s.GeneralSettings.PlayerTweaks = s.GeneralSettings.SpawnMenu = true);
             IPlayer player = StartGame();
             Press(KeyCode.F4);
             Assert.Equal("PlayerTweaksPanel", Front);
             Drag(Ui<Slider>("PlayerHealth/Slider"), 40f);
-            Assert.Equal(0.4f, player.Statistics.HealthPercent, 2);
-            Ui<Slider>("WalkSpeed/Slider").value = 10f;
-            Assert.Equal(10f, (float)player.Movement.GetPrivateFieldValue("walkSpeed"));
-            Click("CloseButton");
-            Assert.Equal(10f, Saved.PlayerTweaks.WalkSpeed);
-        }
-
-        [Fact]
-        public void PlayerTweaksFreezeStatsShowGravityAndClearConditions()
-        {
-            WriteSettings(s => s.GeneralSettings.PlayerTweaks = true);
-            IPlayer player = StartGame();
-            Press(KeyCode.F4, 5);
             Click("PlayerHealth/Freeze");
             player.Statistics.ApplyDamage(30f, "test");
             Engine.RunFrames(2);
-            Assert.Equal(1f, player.Statistics.HealthPercent);
+            Assert.Equal(0.4f, player.Statistics.HealthPercent, 2);
+            Ui<Slider>("WalkSpeed/Slider").value = 10f;
+            Assert.Equal(10f, (float)player.Movement.GetPrivateFieldValue("walkSpeed"));
             // The gravity field is negative; its slider holds the magnitude.
             Assert.Equal(20f, Ui<Slider>("Gravity/Slider").value);
             Ui<Slider>("Gravity/Slider").value = 30f;
             Assert.Equal(-30f, player.Movement._gravity);
+            Click("Sunblock");
 
             // Reopened, the window shows the player's conditions; switching one off cures it.
             player.Statistics.ApplyStatusEffect(StatusEffect.POISON);
@@ -270,6 +260,19 @@ namespace Prinelix.Tests
             Assert.True(Ui<Toggle>("Poison").isOn);
             Click("Poison");
             Assert.False(player.Statistics.HasStatusEffect(StatusEffect.POISON));
+            Click("CloseButton");
+            Assert.Equal(10f, Saved.PlayerTweaks.WalkSpeed);
+
+            // The next run keeps the freeze and the sunblock before the window is opened, and T
+            // shows the spawn menu at once.
+            Restart();
+            player = StartGame();
+            player.Statistics.ApplyDamage(30f, "test");
+            Engine.RunFrames(2);
+            Assert.Equal(1f, player.Statistics.HealthPercent);
+            Assert.True(player.Statistics.HasStatusEffect(StatusEffect.SUNBLOCK));
+            Press(KeyCode.T, 1);
+            Assert.NotEqual(0, Ui<Transform>("SpawnMenuPanel/Content").childCount);
         }
 
         [Fact]
