@@ -537,6 +537,7 @@ namespace Prinelix.Tests
         [Fact]
         public void ContinueRestoresStructuresABurningFireAndACrop()
         {
+            WriteSettings(s => s.GeneralSettings.QuickSave = true);
             IPlayer player = StartGame();
             var first = Foundation(player);
             Foundation(player, first.transform.position + Vector3.forward * 3f);

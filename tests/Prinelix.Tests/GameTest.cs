@@ -4,6 +4,7 @@ using System.Reflection;
 using Prinelix;
 using Prinelix.Serialization;
 using Rewired.StandIn;
+using StrandedMod.Settings;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -45,6 +46,17 @@ namespace Prinelix.Tests
         {
             Engine.Reset();
             Directory.Delete(Path.GetDirectoryName(DataPath), true);
+        }
+
+        protected string SettingsFile => Path.Combine(DataPath, "..", "StrandedMod.json");
+
+        // The mod's settings as the file holds them before the program starts (F5 quick saves only
+        // with its Quick Save on).
+        protected void WriteSettings(Action<ModSettings> edit)
+        {
+            var settings = new ModSettings { GeneralSettings = new GeneralSettings(), InputSettings = new InputSettings(), PlayerTweaks = new StrandedMod.Settings.PlayerTweaks(), WeatherSettings = new WeatherSettings(), StackSizeSettings = new StackSizeSettings() };
+            edit(settings);
+            File.WriteAllText(SettingsFile, ModSettings.ToJson(settings));
         }
 
         protected static void Boot() => Engine.Boot(typeof(LevelLoader).Assembly);

@@ -26,16 +26,6 @@ namespace Prinelix.Tests
             Engine.LogWriter = _log;
         }
 
-        protected string SettingsFile => Path.Combine(DataPath, "..", "StrandedMod.json");
-
-        // Settings as the file holds them before the program starts.
-        protected void WriteSettings(Action<ModSettings> edit)
-        {
-            var settings = new ModSettings { GeneralSettings = new GeneralSettings(), InputSettings = new InputSettings(), PlayerTweaks = new StrandedMod.Settings.PlayerTweaks(), WeatherSettings = new WeatherSettings(), StackSizeSettings = new StackSizeSettings() };
-            edit(settings);
-            File.WriteAllText(SettingsFile, ModSettings.ToJson(settings));
-        }
-
         protected ModSettings Saved => ModSettings.FromJson(File.ReadAllText(SettingsFile));
         protected static ModSettings Live => ModSettingsManager.ModSettings;
 

@@ -27,6 +27,7 @@ namespace Prinelix.Tests
         [Fact]
         public void ContinueLoadsTheQuickSave()
         {
+            WriteSettings(s => s.GeneralSettings.QuickSave = true);
             IPlayer player = StartGame();
             InputState.SetKey(KeyCode.W, true);
             Engine.RunFrames(90);

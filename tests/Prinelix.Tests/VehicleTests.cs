@@ -289,6 +289,7 @@ namespace Prinelix.Tests
         [Fact]
         public void SeaAnchorNeedsDeepWaterAndTheRaftKeepsItWithThePaddleThroughASave()
         {
+            WriteSettings(s => s.GeneralSettings.QuickSave = true);
             IPlayer player = StartGame();
             StrandedWorld world = Singleton<StrandedWorld>.Instance;
             var raft = (InteractiveObject_LIFERAFT)Prefabs.CreatePrefabFromId("LIFERAFT");

@@ -24,6 +24,7 @@ namespace Prinelix.Tests
         [Fact]
         public void QuickSaveAndContinueKeepTheItemsTheTimeAndTheWeather()
         {
+            WriteSettings(s => s.GeneralSettings.QuickSave = true);
             IPlayer player = StartGame();
             InteractiveObject[] rocks = Object.FindObjectsOfType<InteractiveObject>().Where(o => o.PrefabId == "ROCK")
                 .OrderBy(r => Vector3.Distance(r.transform.position, player.transform.position)).ToArray();
@@ -300,6 +301,7 @@ namespace Prinelix.Tests
         [Fact]
         public void AMissionLeftBehindFailsAndADoneOneStaysDone()
         {
+            WriteSettings(s => s.GeneralSettings.QuickSave = true);
             IPlayer player = StartGame();
             MissionControllerBase mission = ReachTheBeacon(player);
             var trigger = Object.FindObjectOfType<InteractiveMissionTrigger>();
