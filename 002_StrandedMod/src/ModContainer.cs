@@ -166,7 +166,8 @@ namespace StrandedMod
         /// <summary>
         /// Each New Game or Continue click starts its own run, so every click adds the components
         /// below again, but for QuickSave, GodMode and Testing, which the settings panel may already
-        /// have added (a second GodMode would undo each switch).
+        /// have added (a second GodMode would undo each switch). QuickSave and Testing run only
+        /// while their settings are on.
         /// </summary>
         private static IEnumerator InitializePhaseTwo()
         {
@@ -175,10 +176,10 @@ namespace StrandedMod
             // is set. The unboxing cast throws if that returns null or a non-bool.
             yield return new WaitUntil(() => (bool) Singleton<CraftingCombinations>.Instance.GetPrivateFieldValue("_initialized"));
 
-            StrandedModMain.ModContainer.GetOrAddComponent<QuickSave>();
+            StrandedModMain.ModContainer.GetOrAddComponent<QuickSave>().enabled = ModSettingsManager.ModSettings.GeneralSettings.QuickSave;
             StrandedModMain.ModContainer.GetOrAddComponent<GodMode>();
             StrandedModMain.ModContainer.AddComponent<Spawner>();
-            StrandedModMain.ModContainer.GetOrAddComponent<Testing>();
+            StrandedModMain.ModContainer.GetOrAddComponent<Testing>().enabled = ModSettingsManager.ModSettings.GeneralSettings.ScubaTank;
             StrandedModMain.ModContainer.AddComponent<PlayerTweaks>();
             StrandedModMain.ModContainer.AddComponent<Building>();
             StrandedModMain.ModContainer.AddComponent<WeatherHelper>();
@@ -188,10 +189,9 @@ namespace StrandedMod
             yield return new WaitUntil(() => PlayerRegistry.LocalPlayer?.Statistics != null);
             PlayerSpeedStats.InitializeSpeed();
 
-            // Waits until at least one PlayerTweaksEvent exists, then calls Init on every one
-            // found at that moment. Any created later are not initialized here.
-            yield return new WaitUntil(() => FindObjectsOfType<PlayerTweaksEvent>().Length != 0);
-            PlayerTweaksEvent[] events = FindObjectsOfType<PlayerTweaksEvent>();
+            // The player tweaks panel made every PlayerTweaksEvent at setup, under the window that
+            // is closed now, so they are searched for inactive too.
+            PlayerTweaksEvent[] events = Container.GetComponentsInChildren<PlayerTweaksEvent>(true);
             foreach(PlayerTweaksEvent eventObject in events)
             {
                 eventObject.Init();
@@ -290,8 +290,9 @@ namespace StrandedMod
                 if (ModSettingsManager.ModSettings.GeneralSettings.ToolTweaks)
                 {
                     SetLast(toolTweaksPanel);
-                    // Runs on every press, including a press that closes the window.
-                    toolTweaks.Initialize();
+                    // Not on a press that closes the window: the closed panel has no active labels.
+                    if (modContainerPanel.gameObject.activeSelf)
+                        toolTweaks.Initialize();
                     headerText.text = "Tool Tweaks".ColorUppercase();
                 }
             }

@@ -26,16 +26,6 @@ namespace Prinelix.Tests
             Engine.LogWriter = _log;
         }
 
-        protected string SettingsFile => Path.Combine(DataPath, "..", "StrandedMod.json");
-
-        // Settings as the file holds them before the program starts.
-        protected void WriteSettings(Action<ModSettings> edit)
-        {
-            var settings = new ModSettings { GeneralSettings = new GeneralSettings(), InputSettings = new InputSettings(), PlayerTweaks = new StrandedMod.Settings.PlayerTweaks(), WeatherSettings = new WeatherSettings(), StackSizeSettings = new StackSizeSettings() };
-            edit(settings);
-            File.WriteAllText(SettingsFile, ModSettings.ToJson(settings));
-        }
-
         protected ModSettings Saved => ModSettings.FromJson(File.ReadAllText(SettingsFile));
         protected static ModSettings Live => ModSettingsManager.ModSettings;
 
@@ -109,6 +99,8 @@ namespace Prinelix.Tests
             Assert.False(Saved.GeneralSettings.GodMode);
             ClickModSettings();
             Assert.True(WindowOpen);
+            Assert.Equal("GeneralSettingsPanel", Front);
+            Assert.Contains("GENERAL SETTINGS", Ui<Text>("HeaderText").text);
             Assert.False(Ui<Transform>("PlayerHudButton").gameObject.activeSelf);
             Click("GodModeToggle");
             Assert.Equal("ON", Ui<Text>("GodModeToggle/ButtonText").text);
@@ -206,8 +198,10 @@ namespace Prinelix.Tests
         [Fact]
         public void HudShowsTheStatsAndNumberKeysSelectBackpackItems()
         {
-            WriteSettings(s => s.GeneralSettings.PlayerHud = true);
+            WriteSettings(s => s.GeneralSettings.PlayerHud = s.GeneralSettings.PlayerTweaks = true);
             IPlayer player = StartGame();
+            Press(KeyCode.F4);
+            Drag(Ui<Slider>("PlayerSleep/Slider"), 30f);
             Press(KeyCode.F2);
             Assert.Equal("PlayerHudPanel", Front);
             Click("PlayerHudShowHide");
@@ -218,6 +212,7 @@ namespace Prinelix.Tests
             Assert.Equal("45%", Ui<Text>("HealthUI/Text").text);
             Assert.Equal(0.45f, Ui<Image>("HealthUI").fillAmount, 3);
             Assert.Equal(new Vector2(1, 1), Ui<RectTransform>("PlayerHud").anchorMin);
+            Assert.Equal(0.3f, Ui<Slider>("SleepUI").value / Ui<Slider>("SleepUI").maxValue, 3);
 
             Take(player, "ROCK");
             Take(player, "STICK");
@@ -230,34 +225,24 @@ namespace Prinelix.Tests
         }
 
         [Fact]
-        public void PlayerTweaksSetStatsAndSpeeds()
+        public void PlayerTweaksSetStatsAndSpeedsAndComeBackInTheNextRun()
         {
-            WriteSettings(s => s.GeneralSettings.PlayerTweaks = true);
+            WriteSettings(s => s.GeneralSettings.PlayerTweaks = s.GeneralSettings.SpawnMenu = true);
             IPlayer player = StartGame();
             Press(KeyCode.F4);
             Assert.Equal("PlayerTweaksPanel", Front);
             Drag(Ui<Slider>("PlayerHealth/Slider"), 40f);
-            Assert.Equal(0.4f, player.Statistics.HealthPercent, 2);
-            Ui<Slider>("WalkSpeed/Slider").value = 10f;
-            Assert.Equal(10f, (float)player.Movement.GetPrivateFieldValue("walkSpeed"));
-            Click("CloseButton");
-            Assert.Equal(10f, Saved.PlayerTweaks.WalkSpeed);
-        }
-
-        [Fact]
-        public void PlayerTweaksFreezeStatsShowGravityAndClearConditions()
-        {
-            WriteSettings(s => s.GeneralSettings.PlayerTweaks = true);
-            IPlayer player = StartGame();
-            Press(KeyCode.F4, 5);
             Click("PlayerHealth/Freeze");
             player.Statistics.ApplyDamage(30f, "test");
             Engine.RunFrames(2);
-            Assert.Equal(1f, player.Statistics.HealthPercent);
+            Assert.Equal(0.4f, player.Statistics.HealthPercent, 2);
+            Ui<Slider>("WalkSpeed/Slider").value = 10f;
+            Assert.Equal(10f, (float)player.Movement.GetPrivateFieldValue("walkSpeed"));
             // The gravity field is negative; its slider holds the magnitude.
             Assert.Equal(20f, Ui<Slider>("Gravity/Slider").value);
             Ui<Slider>("Gravity/Slider").value = 30f;
             Assert.Equal(-30f, player.Movement._gravity);
+            Click("Sunblock");
 
             // Reopened, the window shows the player's conditions; switching one off cures it.
             player.Statistics.ApplyStatusEffect(StatusEffect.POISON);
@@ -266,6 +251,19 @@ namespace Prinelix.Tests
             Assert.True(Ui<Toggle>("Poison").isOn);
             Click("Poison");
             Assert.False(player.Statistics.HasStatusEffect(StatusEffect.POISON));
+            Click("CloseButton");
+            Assert.Equal(10f, Saved.PlayerTweaks.WalkSpeed);
+
+            // The next run keeps the freeze and the sunblock before the window is opened, and T
+            // shows the spawn menu at once.
+            Restart();
+            player = StartGame();
+            player.Statistics.ApplyDamage(30f, "test");
+            Engine.RunFrames(2);
+            Assert.Equal(1f, player.Statistics.HealthPercent);
+            Assert.True(player.Statistics.HasStatusEffect(StatusEffect.SUNBLOCK));
+            Press(KeyCode.T, 1);
+            Assert.NotEqual(0, Ui<Transform>("SpawnMenuPanel/Content").childCount);
         }
 
         [Fact]
@@ -289,6 +287,8 @@ namespace Prinelix.Tests
             Click("CanUseToggle");
             Assert.True(axe.CanUse);
             Assert.Equal(100f, axe.DurabilityPoints);
+            Press(KeyCode.F3);
+            Assert.False(WindowOpen);
         }
 
         [Fact]
@@ -426,6 +426,10 @@ namespace Prinelix.Tests
             Click("FreeCraftingToggle");
             Assert.Contains(CraftingCombinations.Combinations, c => c.Materials.Count > 0);
 
+            // Quick save works only once its setting is on.
+            Press(KeyCode.F5, 10);
+            Assert.False(File.Exists(Path.Combine(DataPath, "Saves", "Save.json")));
+            Click("QuickSaveToggle");
             Press(KeyCode.F5, 10);
             Assert.True(File.Exists(Path.Combine(DataPath, "Saves", "Save.json")));
         }
@@ -433,25 +437,23 @@ namespace Prinelix.Tests
         [Fact]
         public void ScubaTankKeepsADiverInAir()
         {
-            WriteSettings(s => s.GeneralSettings.ScubaTank = true);
             IPlayer player = StartGame();
             StrandedWorld world = Singleton<StrandedWorld>.Instance;
             Vector3 sea = player.transform.position;
             while (world.GetHeight(sea) > -8f)
                 sea.x += 5f;
             player.Movement.transform.position = new Vector3(sea.x, -4f, sea.z);
-            // Air lasts 40 s; from 80% the tank tops it up.
+            // Off by default, the air runs out as usual (it lasts 40 s).
             Engine.RunSeconds(10f);
             Assert.True(player.Movement.IsUnderwater);
-            Assert.True(player.Statistics.Oxygen > 79f);
+            Assert.True(player.Statistics.Oxygen < 79f);
 
-            // Switched off, the air runs out as usual.
+            // Switched on, the tank tops the air up from 80%.
             Press(KeyCode.F1);
             Click("ScubaTankToggle");
             Press(KeyCode.Escape);
-            float air = player.Statistics.Oxygen;
-            Engine.RunSeconds(4f);
-            Assert.True(player.Statistics.Oxygen < air - 8f);
+            Engine.RunSeconds(10f);
+            Assert.True(player.Statistics.Oxygen > 79f);
         }
 
         [Fact]
@@ -470,8 +472,8 @@ namespace Prinelix.Tests
             RunUntil(() => ak.GetDisplayName() == "Ak-47 30/(29)", 120);
             Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<HitParticle>());
 
-            // Emptied, the next pull reloads a full magazine, then it fires again.
-            ak.SetPrivateFieldValue("bullets", 0);
+            // Fired empty, it reloads a full magazine, then fires again.
+            RunUntil(() => ak.GetDisplayName() == "Ak-47 30/(0)", 2000);
             RunUntil(() => ak.GetDisplayName() == "Ak-47 30/(30)", 120);
             RunUntil(() => ak.GetDisplayName() == "Ak-47 30/(29)", 180);
             InputState.SetMouseButton(0, false);
