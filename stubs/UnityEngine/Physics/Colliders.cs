@@ -1,4 +1,4 @@
-// Engine stand-in (UnityEngine): Collider and the box, sphere, capsule and terrain colliders, and PhysicMaterial.
+// Engine stand-in (UnityEngine): Collider and the box, sphere, capsule and terrain colliders, and PhysicMaterial (its friction).
 // Each collider gives its world shape from its transform; PhysicsWorld keeps the registry.
 using System.Collections.Generic;
 
@@ -107,5 +107,9 @@ namespace UnityEngine
         internal override Shape GetShape() => Shape.Heightfield(transform.position, terrainData);
     }
 
-    public class PhysicMaterial : Object { }
+    public class PhysicMaterial : Object
+    {
+        public float dynamicFriction { get; set; } = 0.6f;
+        public float staticFriction { get; set; } = 0.6f;
+    }
 }

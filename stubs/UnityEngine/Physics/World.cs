@@ -1,6 +1,6 @@
 // Engine stand-in (UnityEngine): the physics world behind Physics: the registry of colliders, rigidbodies and
 // terrains (from core's component hooks), queries, the fixed step that moves rigidbodies simply (gravity, forces,
-// drag, pushed out of solid colliders and terrain, no solver) and the trigger and collision messages.
+// drag, friction, pushed out of solid colliders and terrain, no solver) and the trigger and collision messages.
 using System;
 using System.Collections.Generic;
 
@@ -356,13 +356,15 @@ namespace UnityEngine
                 foreach (var (mine, other, shape) in solids)
                 {
                     if (!Shape.Overlap(mine.GetShape(), shape, 0f, out var n, out float depth) || depth < 1e-5f) continue;
-                    pos += n * depth;
+                    float vn = Vector3.Dot(v, n), vt = (v - n * vn).magnitude, still = Friction(mine, other, true);
+                    // Resting on a slope its static friction holds: lifted straight out, so it does not creep down.
+                    bool held = n.y > 0f && Mathf.Sqrt(1f - n.y * n.y) <= still * n.y && vt <= still * -vn;
+                    pos += held ? Vector3.up * (depth / n.y) : n * depth;
                     t.position = pos;
-                    float vn = Vector3.Dot(v, n);
                     if (vn >= 0f) continue;
                     v -= n * vn;
-                    float vt = v.magnitude, friction = 0.6f * -vn; // the default friction slows a slide
-                    v = vt > friction ? v * (1f - friction / vt) : Vector3.zero;
+                    float friction = Friction(mine, other, false) * -vn; // the dynamic friction slows a slide
+                    v = held || vt <= friction ? Vector3.zero : v * (1f - friction / vt);
                     w *= 0.9f;
                 }
             }
@@ -376,6 +378,10 @@ namespace UnityEngine
             }
             else rb._stillSteps = 0;
         }
+
+        // The pair's static or dynamic friction: the average of their materials' (0.6 without one), the engine's default combine.
+        static float Friction(Collider a, Collider b, bool still) => (Friction(a.sharedMaterial, still) + Friction(b.sharedMaterial, still)) * 0.5f;
+        static float Friction(PhysicMaterial m, bool still) => m == null ? 0.6f : still ? m.staticFriction : m.dynamicFriction;
 
         static long Key(Collider a, Collider b) =>
             a._pid < b._pid ? ((long)a._pid << 32) | (uint)b._pid : ((long)b._pid << 32) | (uint)a._pid;
