@@ -84,6 +84,7 @@ namespace Prinelix
             if (FlyTo(_landingSpot.transform.position, 0f))
             {
                 CurrentState = FlockChildState.Idle;
+                _landingSpot.Land();
             }
         }
 

@@ -21,6 +21,14 @@ namespace Prinelix
 			Landed?.Invoke();
 		}
 
+		/// <summary>
+		/// Called by the bird that claimed this spot once it sits on it.
+		/// </summary>
+		public void Land()
+		{
+			OnLanded();
+		}
+
 		private void Start()
 		{
 			_landingSpotController = Singleton<LandingSpotController>.Instance;
