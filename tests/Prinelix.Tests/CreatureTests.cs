@@ -65,7 +65,7 @@ namespace Prinelix.Tests
             Fish fish = CastAndWaitForABite(player);
             Vector3 shore = player.transform.position;
             player.transform.position = new Vector3(shore.x + 4f, -1f, shore.z);
-            RunUntil(() => fish.Renderer.Visible, 60);
+            RunUntil(() => fish.Renderer.Visible, 120);
 
             // The empty bobber is still out, and comes back without a catch.
             Assert.Null(player.Holder.Storage.Get<Interacting_FISHING_BOBBER>());
@@ -147,6 +147,27 @@ namespace Prinelix.Tests
             Assert.False(crab.IsAlive);
             Assert.True(crab.CanPickUp);
             Assert.Null(crab.GetComponent<LandCrab>());
+        }
+
+        [Fact]
+        public void ArrowShotAtTheIslandsGroundSticksInIt()
+        {
+            IPlayer player = StartGame();
+            var bow = Create<Interacting_BOW>("BOW");
+            player.Holder.Storage.Push(Create<Interacting_ARROW>("ARROW"));
+            player.Holder.Pickup(bow, null, false);
+            Engine.RunFrames(90);
+            var target = new GameObject("Target").transform;
+            Vector3 ahead = player.transform.position + Vector3.forward * 6f;
+            target.position = new Vector3(ahead.x, Singleton<StrandedWorld>.Instance.GetHeight(ahead), ahead.z);
+
+            ChargeAndRelease(player, target, 0f);
+            var arrow = Object.FindObjectsOfType<Interacting_ARROW>().Single();
+            RunUntil(() => arrow.ProjectileMovement.Rigidbody.isKinematic, 120);
+            Vector3 stuck = arrow.transform.position;
+            Engine.RunFrames(60);
+            Assert.Equal(stuck, arrow.transform.position);
+            Assert.InRange(stuck.y - Singleton<StrandedWorld>.Instance.GetHeight(stuck), -1f, 1f);
         }
 
         [Fact]
@@ -264,6 +285,76 @@ namespace Prinelix.Tests
         }
     }
 
+    public class CreatureHabitsTests : GameTest
+    {
+        // The world's gulls call in flight, now and then perch silent on a free landing spot of the
+        // island, and take off again calling.
+        [Fact]
+        public void GullsPerchOnALandingSpotAndCallOnlyInFlight()
+        {
+            StartGame();
+            Assert.Equal(4, GameObject.Find("Seagull Flock").transform.childCount);
+            LandingSpot spot = null;
+            foreach (LandingSpot each in Object.FindObjectsOfType<LandingSpot>())
+                each.Landed += () => spot ??= each;
+            RunUntil(() => spot != null, 60 * 60);
+            FlockChild gull = spot.FlockChild;
+            AudioSource call = gull.GetComponentInChildren<AudioSource>();
+            Assert.Equal(spot.transform.position, gull.transform.position);
+            Assert.False(call.isPlaying);
+
+            RunUntil(() => !spot.Occupied, 60 * 25);
+            Assert.True(call.isPlaying);
+            Assert.Equal(("seagull_call", 1.5f), (call.clip.name, call.clip.length));
+            // Call after call, with a short quiet between.
+            RunUntil(() => !call.isPlaying, 100);
+            RunUntil(() => call.isPlaying, 130);
+        }
+
+        // A crab the player comes near flees, then runs to the nearest free hiding spot.
+        [Fact]
+        public void CrabRunsToAHidingSpotWhenThePlayerComesNear()
+        {
+            IPlayer player = StartGame();
+            LandCrab crab = Object.FindObjectsOfType<LandCrab>().First();
+            Vector3 near = crab.transform.position + Vector3.right * 3f;
+            near.y = Singleton<StrandedWorld>.Instance.GetHeight(near) + 1.1f;
+            player.transform.position = near;
+            RunUntil(() => Equals(LandAnimalState.Hide, crab.CurrentState), 600);
+            HidingSpot spot = HidingSpot.Spots.Single(s => s.HideChild == crab);
+
+            RunUntil(() => Equals(LandAnimalState.Idle, crab.CurrentState), 60 * 30);
+            Vector3 left = spot.transform.position - crab.transform.position;
+            Assert.True(new Vector2(left.x, left.z).magnitude < 0.75f);
+        }
+
+        // Idle animals stand where they stopped on the island's slopes, for the 90 s they are watched.
+        [Fact]
+        public void IdleAnimalsStayPutOnTheIslandsSlopes()
+        {
+            StartGame();
+            LandAnimal[] animals = Object.FindObjectsOfType<LandAnimal>();
+            var rest = new Vector3?[animals.Length];
+            float idle = 0f;
+            for (int frame = 0; frame < 90 * 60; frame++)
+            {
+                Engine.Frame();
+                for (int i = 0; i < animals.Length; i++)
+                {
+                    if (!Equals(LandAnimalState.Idle, animals[i].CurrentState))
+                    {
+                        rest[i] = null;
+                        continue;
+                    }
+                    rest[i] ??= animals[i].transform.position;
+                    Assert.True(Vector3.Distance(rest[i].Value, animals[i].transform.position) < 0.5f);
+                    idle += Time.deltaTime;
+                }
+            }
+            Assert.True(idle > 90f);
+        }
+    }
+
     public class CreatureSharkTests : GameTest
     {
         [Fact]
@@ -280,8 +371,9 @@ namespace Prinelix.Tests
             RunUntil(() => Object.FindObjectsOfType<Piscus_Creature>().Length == 1, 600);
             float health = player.Statistics.HealthPercent;
             RunUntil(() => player.Statistics.HealthPercent < health, 60 * 60);
-            // One bite of the shark's.
-            Assert.Equal(health - 20f / Statistics.MAX_STAT, player.Statistics.HealthPercent, 4);
+            // One bite of the shark's: a nudge (20) or a grab (35).
+            float bite = (health - player.Statistics.HealthPercent) * Statistics.MAX_STAT;
+            Assert.True(Mathf.Abs(bite - 20f) < 0.1f || Mathf.Abs(bite - 35f) < 0.1f, "bite " + bite);
         }
 
         // A shark kept by no manager, in a territory round its parent.

@@ -357,7 +357,7 @@ namespace Prinelix.Tests
         }
 
         [Fact]
-        public void ComboSoundsFallBackToTheEmptyEntryAndBirdCallsLoopUntilStopped()
+        public void ComboSoundsFallBackToTheEmptyEntry()
         {
             var manager = Object.Instantiate(Resources.Load<GameObject>("AudioManager")).GetComponent<AudioManager>();
             AudioClip Clip(string name)
@@ -378,27 +378,6 @@ namespace Prinelix.Tests
             Assert.False(manager.PlayComboAudio(InteractiveType.TOOLS_HAMMER));
             combo.Combos[0].Value = null;
             Assert.False(manager.PlayComboAudio(InteractiveType.TOOLS_AXE));
-
-            var bird = new GameObject("Bird");
-            var source = bird.AddComponent<AudioSource>();
-            var calls = bird.AddComponent<FlockChildAudio>();
-            typeof(FlockChildAudio).GetField("_audioSource", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(calls, source);
-            typeof(FlockChildAudio).GetField("_clips", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(calls, new[] { Clip("call1"), Clip("call2") });
-            calls.Play();
-            Assert.True(source.isPlaying);
-            int plays = 0;
-            for (int i = 0; i < 600; i++)
-            {
-                bool was = source.isPlaying;
-                Engine.Frame();
-                if (!was && source.isPlaying)
-                    plays++;
-            }
-            // A 1 s call, then 0.5 to 2 s of quiet, for 10 s.
-            Assert.InRange(plays, 3, 6);
-            calls.Stop();
-            Engine.RunFrames(300);
-            Assert.False(source.isPlaying);
         }
     }
 
