@@ -363,6 +363,7 @@ namespace Prinelix.Tests
         [InlineData(true)]
         public void SharksAroundTheIslandHuntAndBiteASwimmer(bool continued)
         {
+            WriteSettings(s => s.GeneralSettings.QuickSave = true);
             IPlayer player = StartGame();
             if (continued)
             {
