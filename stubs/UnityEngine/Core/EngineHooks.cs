@@ -9,6 +9,7 @@ namespace UnityEngine
         static partial void MediaUpdate(float dt);
         static partial void PhysicsComponentAdded(Component c);
         static partial void PhysicsComponentRemoved(Component c);
+        static partial void PhysicsObjectActivated(GameObject go);
         static partial void UIComponentAdded(Component c);
         static partial void UIComponentRemoved(Component c);
         static partial void MediaComponentAdded(Component c);
@@ -29,6 +30,8 @@ namespace UnityEngine
         {
             PhysicsComponentRemoved(c); UIComponentRemoved(c); MediaComponentRemoved(c);
         }
+
+        internal static void Activated(GameObject go) => PhysicsObjectActivated(go);
 
         internal static void Reset()
         {

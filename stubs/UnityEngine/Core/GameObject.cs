@@ -50,6 +50,7 @@ namespace UnityEngine
             if (_active == value || _destroyed) return;
             _active = value;
             Loop.Refresh(this);
+            if (value && !_isAsset) EngineHooks.Activated(this);
         }
 
         [ThreadStatic] static HashSet<Type> s_adding;

@@ -10,6 +10,7 @@ namespace UnityEngine
     {
         static partial void PhysicsComponentAdded(Component c) => PhysicsWorld.Added(c);
         static partial void PhysicsComponentRemoved(Component c) => PhysicsWorld.Removed(c);
+        static partial void PhysicsObjectActivated(GameObject go) => PhysicsWorld.Activated(go);
         static partial void PhysicsFixedStep(float dt) => PhysicsWorld.Step(dt);
         static partial void PhysicsReset() => PhysicsWorld.Reset();
     }
@@ -60,6 +61,12 @@ namespace UnityEngine
         {
             if (c is Collider) WakeAll();
             s_dirty = true;
+        }
+
+        // As the engine makes an activated object's colliders where it now is, one moved while inactive is indexed again.
+        internal static void Activated(GameObject go)
+        {
+            if (go.GetComponentInChildren<Collider>() != null) s_dirty = true;
         }
 
         internal static void Reset()
@@ -407,8 +414,9 @@ namespace UnityEngine
                 if (trigger) sends.Add((a, b, had ? "OnTriggerStay" : "OnTriggerEnter"));
                 else if (!had) sends.Add((a, b, "OnCollisionEnter"));
             }
+            // As in the engine, a collider disabled, deactivated or destroyed inside a trigger sends no exit.
             foreach (var kv in s_pairs)
-                if (!now.ContainsKey(kv.Key)) sends.Add((kv.Value.a, kv.Value.b, kv.Value.trigger ? "OnTriggerExit" : "OnCollisionExit"));
+                if (!now.ContainsKey(kv.Key) && (!kv.Value.trigger || kv.Value.a.Live && kv.Value.b.Live)) sends.Add((kv.Value.a, kv.Value.b, kv.Value.trigger ? "OnTriggerExit" : "OnCollisionExit"));
             s_pairs = now;
             foreach (var (a, b, message) in sends)
             {
