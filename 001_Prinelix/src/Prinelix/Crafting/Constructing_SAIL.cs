@@ -18,7 +18,7 @@ namespace Prinelix.Crafting
 
         private bool _raised;
         
-        public bool CanInteract { get; set; }
+        public bool CanInteract { get; set; } = true;
         
         string IInteractable.GetInteractionDescription(IBase obj)
         {
