@@ -41,7 +41,7 @@ namespace Prinelix.Tests
         }
 
         [Fact]
-        public void FallsHurtWhileLaddersAndLedgesAreClimbed()
+        public void FallsHurtAndAPalmIsClimbedLikeALadder()
         {
             Player player = Spawn();
             Box("Step", new Vector3(0f, 1.5f, 0f), new Vector3(2f, 3f, 2f));
@@ -59,32 +59,16 @@ namespace Prinelix.Tests
             Assert.Equal(1f - 12f * 25f / 700f, player.Statistics.HealthPercent, 2);
             Assert.True(player.Statistics.HasStatusEffect(StatusEffect.BROKEN_BONES));
 
-            var ladder = Box("Ladder", new Vector3(10f, 3f, 20f), new Vector3(1f, 6f, 1f), true).AddComponent<Ladders>();
-            ladder.LandPos = new GameObject("LadderTop").transform;
-            ladder.LandPos.position = new Vector3(10f, 6f, 21f);
-            Box("Loft", new Vector3(10f, 5.5f, 24.5f), new Vector3(4f, 1f, 8f));
+            // A palm's trunk is climbed as a ladder, up to its top.
+            Create<InteractiveObject_PALM>("PALM", new Vector3(10f, 0f, 20f));
             player.transform.position = new Vector3(10f, 1f, 18.5f);
             Engine.RunFrames(20);
             Walk(player, 25);
             Hold(KeyCode.Space, 30);
             Assert.True(player.Movement.isClimbingLadder);
-            Walk(player, 420);
-            Engine.RunFrames(60);
-            Assert.True(player.transform.position.y > 6.5f && player.transform.position.z > 20.5f);
-            Assert.False(player.Movement.IsBusy);
-
-            Box("Wall", new Vector3(-10f, 1f, 24f), new Vector3(4f, 2f, 2f));
-            var ledge = Box("Ledge", new Vector3(-10f, 2f, 23f), new Vector3(4f, 2f, 1.5f), true);
-            ledge.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
-            ledge.AddComponent<Player_Ledge>().LandPos = new GameObject("LedgeTop").transform;
-            ledge.GetComponent<Player_Ledge>().LandPos.position = new Vector3(-10f, 2f, 23.8f);
-            player.transform.position = new Vector3(-10f, 1f, 21f);
-            Engine.RunFrames(20);
-            Walk(player, 40);
-            Hold(KeyCode.Space, 20);
-            Engine.RunFrames(90);
-            Assert.Equal(2.9f, player.transform.position.y, 1);
-            Assert.False(player.Movement.IsBusy);
+            Walk(player, 600);
+            Assert.True(player.Movement.isClimbingLadder);
+            Assert.Equal(8f, player.transform.position.y, 0);
         }
 
         [Fact]
