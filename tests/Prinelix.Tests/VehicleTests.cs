@@ -203,10 +203,9 @@ namespace Prinelix.Tests
             Assert.True(player.Movement.CharacterController.enabled);
         }
 
-        [Fact]
-        public void RaftFloatsBuiltOnTheWaterFloatAndJoinOneRaftCentredOnThem()
+        // A jetty over a sea bed three units down, the player on it.
+        private static IPlayer StandOnAJetty()
         {
-            // A jetty over a sea bed three units down.
             Boot();
             var seabed = new GameObject("Seabed") { layer = Layers.TERRAIN };
             seabed.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
@@ -218,29 +217,40 @@ namespace Prinelix.Tests
             IPlayer player = PlayerRegistry.LocalPlayer;
             player.Movement.transform.position = new Vector3(0f, 1.5f, -1f);
             Engine.RunFrames(10);
-            Construction_RAFT Build(Vector3 aim)
+            return player;
+        }
+
+        // A recipe built as the crafting menu builds it: its materials at hand, aimed, placed with the use button.
+        private static T Build<T>(IPlayer player, string recipe, Vector3 aim, params string[] materials) where T : Constructing
+        {
+            foreach (string id in materials)
             {
-                foreach (string id in new[] { "LOG", "LOG", "LASHING" })
-                {
-                    Assert.True(player.Holder.Pickup((InteractiveObject)Prefabs.CreatePrefabFromId(id), null, false));
-                    Engine.RunFrames(2);
-                }
-                LookAt(player, aim);
-                player.Crafter.Construct(CraftingCombinations.Combinations.Single(c => c.Name == "RAFT"));
+                Assert.True(player.Holder.Pickup((InteractiveObject)Prefabs.CreatePrefabFromId(id), null, false));
                 Engine.RunFrames(2);
-                Press(KeyCode.Mouse0);
-                return Object.FindObjectsOfType<Construction_RAFT>().OrderBy(f => f.transform.position.z).Last();
             }
+            LookAt(player, aim);
+            player.Crafter.Construct(CraftingCombinations.Combinations.Single(c => c.Name == recipe));
+            Engine.RunFrames(2);
+            Press(KeyCode.Mouse0);
+            return Object.FindObjectsOfType<T>().OrderBy(f => f.transform.position.z).LastOrDefault();
+        }
+
+        private static Construction_RAFT BuildFloat(IPlayer player, Vector3 aim) => Build<Construction_RAFT>(player, "RAFT", aim, "LOG", "LOG", "LASHING");
+
+        [Fact]
+        public void RaftFloatsBuiltOnTheWaterFloatAndJoinOneRaftCentredOnThem()
+        {
+            IPlayer player = StandOnAJetty();
 
             // Placed on the water, the float starts a raft that floats there.
-            Construction_RAFT first = Build(new Vector3(0f, -3f, 4f));
+            Construction_RAFT first = BuildFloat(player, new Vector3(0f, -3f, 4f));
             var raft = Assert.IsType<Construction_STRUCTURE_RAFT>(first.Structure);
             Assert.Equal(0.4f, first.transform.position.y, 2);
             Engine.RunSeconds(3f);
             Assert.InRange(raft.transform.position.y, -0.5f, 0.5f);
 
             // Aimed at its far edge, the next float joins it, and the raft re-centres between them.
-            Construction_RAFT second = Build(first.transform.position + Vector3.forward * 3f);
+            Construction_RAFT second = BuildFloat(player, first.transform.position + Vector3.forward * 3f);
             Assert.Same(raft, second.Structure);
             Assert.Equal(2, raft.StructureBuoyancy.RaftBuoyancys.Count);
             Vector3 middle = (first.transform.position + second.transform.position) / 2f;
@@ -250,15 +260,70 @@ namespace Prinelix.Tests
         }
 
         [Fact]
-        public void GyrocopterSpoolsUpClimbsOnVehicleUpAndWindsDownWhenStopped()
+        public void ASailAndRudderBuiltOnARaftSailItAndSteerItUnderThePlayersInput()
+        {
+            IPlayer player = StandOnAJetty();
+            Construction_RAFT stern = BuildFloat(player, new Vector3(0f, -3f, 4f));
+            Construction_RAFT bow = BuildFloat(player, stern.transform.position + Vector3.forward * 3f);
+            var raft = (Construction_STRUCTURE_RAFT)stern.Structure;
+            // The sail goes on a float's mast, the rudder on its stern.
+            var sail = Build<Constructing_SAIL>(player, "SAIL", bow.transform.position, "LOG", "LASHING", "LASHING");
+            var rudder = Build<Constructing_RUDDER>(player, "RUDDER", stern.transform.position - new Vector3(0f, 0f, 1.5f), "STICK", "STICK", "LASHING");
+            Assert.Same(raft, sail.Structure);
+            Assert.Same(raft, rudder.Structure);
+
+            // From the water the player climbs aboard over the float's edge.
+            LookAt(player, player.PlayerCamera.transform.position + new Vector3(0.35f, 0f, 1f));
+            HoldKey(KeyCode.W, 2f);
+            Assert.True(player.transform.position.y - stern.transform.position.y < 0.5f);
+            HoldKey(KeyCode.Space, 0.3f);
+            Engine.RunSeconds(2f);
+            Assert.True(player.transform.position.y - stern.transform.position.y > 0.8f);
+            Assert.InRange(player.transform.position.z, stern.transform.position.z - 1.5f, bow.transform.position.z + 1.5f);
+
+            // Raised, the sail drives the raft ahead with the player aboard.
+            LookAt(player, player.PlayerCamera.transform.position + Vector3.forward);
+            HoldKey(KeyCode.W, 1f);
+            LookAt(player, sail.transform.position + Vector3.up);
+            Assert.Equal("RAISE", Action(player));
+            AnimationState hoist = sail.GetComponent<Animation>()["Sail_Hoist"];
+            Assert.Equal(-1f, hoist.speed);
+            HoldInteract();
+            Assert.Equal(1f, hoist.speed);
+            Vector3 start = raft.transform.position;
+            Engine.RunSeconds(3f);
+            Assert.True(raft.transform.position.z - start.z > 4f);
+
+            // At the rudder, steering turns it.
+            LookAt(player, rudder.transform.position);
+            HoldKey(KeyCode.W, 0.6f);
+            LookAt(player, rudder.transform.position);
+            Assert.Equal("OPERATE", Action(player));
+            HoldInteract();
+            Assert.Same(rudder, player.Movement.Vehicle);
+            Assert.Equal(1f, player.Character.AnimatorController.GetFloat("crouch"));
+            Vector3 heading = raft.transform.forward;
+            HoldKey(KeyCode.D, 3f);
+            Assert.InRange(Vector3.SignedAngle(heading, raft.transform.forward, Vector3.up), 10f, 90f);
+        }
+
+        [Fact]
+        public void AGyrocopterBuiltFromItsKitSpoolsUpClimbsOnVehicleUpAndWindsDownWhenStopped()
         {
             Boot();
-            new GameObject("Ground", typeof(BoxCollider)).transform.localScale = new Vector3(40f, 1f, 40f);
+            new GameObject("Ground", typeof(BoxCollider)) { layer = Layers.TERRAIN }.transform.localScale = new Vector3(40f, 1f, 40f);
             PlayerRegistry.CreatePlayers();
             IPlayer player = PlayerRegistry.LocalPlayer;
             player.Movement.transform.position = new Vector3(0f, 1.6f, -2f);
-            var gyro = (InteractiveObject_HELICOPTER)Prefabs.CreatePrefabFromId("GYROCOPTER");
-            gyro.transform.position = new Vector3(0f, 0.5f, 0f);
+            Engine.RunFrames(10);
+
+            // The frame set on the ground, then the rotor on its mast, make the gyrocopter in the frame's place.
+            var frame = Build<Constructing>(player, "GYROCOPTER FRAME", new Vector3(0f, 0.5f, 0f), "LOG", "LOG", "LASHING", "LASHING");
+            Vector3 kit = frame.transform.position;
+            Build<Constructing>(player, "GYROCOPTER ROTOR", kit + Vector3.up * 2.2f, "STICK", "STICK", "STICK", "LASHING");
+            Assert.Empty(Object.FindObjectsOfType<Constructing>());
+            var gyro = Object.FindObjectOfType<InteractiveObject_HELICOPTER>();
+            Assert.InRange(Vector3.Distance(kit, gyro.transform.position), 0f, 0.1f);
             var movement = (HelicopterVehicleMovement)gyro.VehicleMovement;
             Engine.RunFrames(60);
 

@@ -273,9 +273,9 @@ namespace Prinelix.Tests
         public void AMissionOnTheMapIsOfferedAcceptedAndCompletedByThePlayer()
         {
             IPlayer player = StartGame();
-            // The reward: a recipe locked until the mission is done.
-            CraftingCombination reward = CraftingCombinations.Combinations.First(c => c.Name == "CRUDE HAMMER");
-            reward.Unlocked = false;
+            // The reward: the motor's recipe, locked until the mission is done.
+            CraftingCombination reward = CraftingCombinations.Combinations.Single(c => c.Name == "MOTOR");
+            Assert.True(reward.IsLocked);
             MissionControllerBase mission = ReachTheBeacon(player);
             Assert.Equal(Beacon, mission.transform.position);
 
@@ -294,7 +294,7 @@ namespace Prinelix.Tests
             RunUntil(() => near, 120);
             Interact();
             Assert.True(completed);
-            Assert.True(reward.Unlocked);
+            Assert.False(reward.IsLocked);
         }
 
         [Fact]
