@@ -72,11 +72,28 @@ namespace Prinelix.Tests
             if (aim.HasValue)
                 LookAt(player, aim.Value);
             else
-                player.PlayerCamera.transform.rotation = Quaternion.Euler(50f, 0f, 0f);
+                player.PlayerCamera.transform.rotation = Quaternion.Euler(35f, 0f, 0f);
             player.Crafter.Construct(CraftingCombinations.Combinations.Single(c => c.Name == recipe));
-            Engine.RunFrames(2);
+            Engine.RunFrames(5);
             Press(KeyCode.Mouse0);
             return Object.FindObjectsOfType<T>().SingleOrDefault(piece => !before.Contains(piece));
+        }
+
+        // With the hammer in hand, Tab opens the building recipes: a click on the subcategory, then on
+        // the recipe, which the player then places where they look with the use button.
+        private static T BuildFromMenu<T>(IPlayer player, string subcategory, string recipe, Vector3 aim, params string[] materials) where T : Component
+        {
+            foreach (string id in materials)
+                Give(player, id);
+            LookAt(player, aim);
+            Press(KeyCode.Tab);
+            var view = player.PlayerUI.GetUIComponent<TMPCrafterMenuViewAdapter>();
+            Assert.True(UIInput.Click(view.SubcategoryButtons.Single(b => b.Subcategory.Name == subcategory).gameObject));
+            Engine.RunFrames(30);
+            Assert.True(UIInput.Click(view.CombinationButtons.Single(b => b.Combination.Name == recipe).gameObject));
+            Engine.RunFrames(5);
+            Press(KeyCode.Mouse0);
+            return Object.FindObjectOfType<T>();
         }
 
         private static Construction_FOUNDATION Foundation(IPlayer player, Vector3? aim = null) => Build<Construction_FOUNDATION>(player, "FOUNDATION", aim, "STICK", "STICK", "LASHING");
@@ -200,6 +217,34 @@ namespace Prinelix.Tests
             Assert.Same(foundation.Structure, wall.Structure);
             Assert.Equal(1, foundation.Walls);
             Assert.Equal(2, wall.transform.Cast<Transform>().Count(child => child.name.StartsWith("Cap")));
+        }
+
+        [Fact]
+        public void TheGhostShowsWhilePlacingAndASpotTakenByACrateIsRefused()
+        {
+            IPlayer player = StartGame();
+            Hold(player, "CRUDE_HAMMER");
+            Vector3 spot = Ahead(player, 4f);
+            Spawn<Interactive_STORAGE>("CRATE", spot + Vector3.up * 0.4f);
+            Assert.Null(BuildFromMenu<Construction_FOUNDATION>(player, "FOUNDATIONS", "FOUNDATION", spot, "STICK", "STICK", "LASHING"));
+            var ghost = Object.FindObjectOfType<Ghost>();
+            var shown = new MaterialPropertyBlock();
+            ghost.GetComponent<Renderer>().GetPropertyBlock(shown);
+            Assert.Equal("Foundation", ghost.GetComponent<MeshFilter>().sharedMesh.name);
+            Assert.Equal(0f, shown.GetFloat("_Placeable"));
+            // Nor is one hung in the air, far above the ground.
+            LookAt(player, player.PlayerCamera.transform.position + new Vector3(0f, 5f, 2f));
+            Press(KeyCode.Mouse0);
+            Assert.Null(Object.FindObjectOfType<Construction_FOUNDATION>());
+
+            // Beside the crate the ghost shows a free spot, and the foundation stands there.
+            LookAt(player, spot + Vector3.right * 4f);
+            Engine.RunFrames(3);
+            ghost.GetComponent<Renderer>().GetPropertyBlock(shown);
+            Assert.Equal(1f, shown.GetFloat("_Placeable"));
+            Press(KeyCode.Mouse0);
+            Assert.NotNull(Object.FindObjectOfType<Construction_FOUNDATION>());
+            Assert.False(ghost.gameObject.activeSelf);
         }
 
         [Fact]

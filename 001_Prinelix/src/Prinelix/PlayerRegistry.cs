@@ -75,7 +75,8 @@ namespace Prinelix
             var inventory = root.AddComponent<Inventory>();
             var holder = root.AddComponent<Holder>();
             root.AddComponent<User>();
-            root.AddComponent<Crafter>();
+            // The placement preview ships as the Ghost resource.
+            Set(root.AddComponent<Crafter>(), "_ghost", Object.Instantiate(Resources.Load<Ghost>("Ghost")));
             var skinner = root.AddComponent<Skinner>();
             SetAction(skinner, "Skin", skinner.DoSkinning);
             Set(skinner, "_rawhidePrefab", GetPrefab("RAWHIDE"));
