@@ -248,6 +248,53 @@ namespace Prinelix.Tests
         }
 
         [Fact]
+        public void ADoorIsBuiltInADoorwayAndOpensAndTheDoorwayHoldsIt()
+        {
+            IPlayer player = StartGame();
+            Hold(player, "CRUDE_HAMMER");
+            var foundation = Foundation(player);
+            var doorway = BuildFromMenu<Construction_ARCH>(player, "WALLS", "DOORWAY", foundation.transform.Find("WallN").position, "STICK", "STICK", "LASHING", "LASHING");
+            Transform connector = doorway.transform.Find("Door");
+            var door = BuildFromMenu<Construction_DOOR>(player, "WALLS", "DOOR", connector.position, "STICK", "STICK", "LASHING");
+            Assert.Equal(connector.position, door.transform.position);
+            Assert.Same(foundation.Structure, door.Structure);
+
+            player.transform.position += Vector3.forward * 1.5f;
+            LookAt(player, door.transform.position);
+            HoldInteract();
+            Engine.RunFrames(30);
+            Assert.True(door.IsOpened);
+            Assert.Equal(120f, door.transform.Find("Hinge").localEulerAngles.y, 1);
+
+            // An axe can't break the doorway while the door hangs in it.
+            Hold(player, "CRUDE_AXE");
+            LookAt(player, doorway.transform.position + new Vector3(1f, 1.2f, 0f));
+            Swing(doorway, 1);
+            Assert.Equal(100f, doorway.HealthPoints);
+        }
+
+        [Fact]
+        public void AHookHangsOnlyOnAConstructionAndATrophyHangsOnIt()
+        {
+            IPlayer player = StartGame();
+            Hold(player, "CRUDE_HAMMER");
+            var foundation = Foundation(player);
+            var wall = Build<Construction_PANEL>(player, "WALL", foundation.transform.Find("WallN").position, "STICK", "STICK", "LASHING", "LASHING");
+            Assert.Null(BuildFromMenu<Constructing_HOOK>(player, "WALLS", "HOOK", foundation.transform.position + Vector3.left * 4f, "STICK", "LASHING"));
+            Press(KeyCode.Escape);
+            var hook = BuildFromMenu<Constructing_HOOK>(player, "WALLS", "HOOK", wall.transform.position + Vector3.up * 1.5f);
+            Assert.Equal(wall.transform.position.z - 0.1f, hook.transform.position.z, 2);
+
+            var trophy = (ConstructionObject_TROPHY)Hold(player, "TROPHY");
+            player.transform.position += Vector3.forward * 1.5f;
+            LookAt(player, hook.transform.position);
+            HoldInteract();
+            Assert.True(trophy.IsAttached);
+            Assert.Same(trophy, hook.Attached);
+            Assert.Null(player.Holder.CurrentObject);
+        }
+
+        [Fact]
         public void AHammerRepairsAPieceAndBrokenPiecesFreeTheirConnectorsAndStructure()
         {
             IPlayer player = SpawnOnGround();
