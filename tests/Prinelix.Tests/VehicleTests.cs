@@ -214,7 +214,9 @@ namespace Prinelix.Tests
             Assert.Equal(1f, player.Character.AnimatorController.GetFloat("crouch"));
             Vector3 heading = raft.transform.forward;
             HoldKey(KeyCode.D, 3f);
-            Assert.InRange(Vector3.SignedAngle(heading, raft.transform.forward, Vector3.up), 10f, 90f);
+            // Turned right, by 10 to 90 degrees.
+            Assert.InRange(Vector3.Angle(heading, raft.transform.forward), 10f, 90f);
+            Assert.True(Vector3.Cross(heading, raft.transform.forward).y > 0f);
         }
 
         [Fact]
