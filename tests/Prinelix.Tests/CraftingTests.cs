@@ -470,12 +470,26 @@ namespace Prinelix.Tests
         }
 
         [Fact]
-        public void AnAxeFellsAPalmIntoJointedLogsAndDropsItsCoconuts()
+        public void APalmOfTheIslandIsClimbedLikeALadderAndAnAxeFellsItIntoJointedLogsAndDropsItsCoconuts()
         {
             IPlayer player = StartGame();
-            var palm = Spawn<InteractiveObject_PALM>("PALM", Ahead(player, 1.5f));
+            var palm = Object.FindObjectsOfType<InteractiveObject_PALM>().OrderBy(p => Vector3.Distance(p.transform.position, player.transform.position)).First();
+            Vector3 foot = palm.transform.position - Vector3.forward * 1.5f;
+            player.transform.position = new Vector3(foot.x, Singleton<StrandedWorld>.Instance.GetHeight(foot) + 1f, foot.z);
+            player.transform.rotation = Quaternion.identity;
+            Engine.RunFrames(20);
+
+            // Its trunk is climbed as a ladder, up to its top.
+            HoldKey(KeyCode.W, 0.4f);
+            HoldKey(KeyCode.Space, 0.5f);
+            Assert.True(player.Movement.isClimbingLadder);
+            HoldKey(KeyCode.W, 10f);
+            Assert.True(player.Movement.isClimbingLadder);
+            Assert.Equal(palm.transform.position.y + 8f, player.transform.position.y, 0);
+
+            player.transform.position = new Vector3(foot.x, Singleton<StrandedWorld>.Instance.GetHeight(foot) + 1f, foot.z);
+            Engine.RunFrames(20);
             int coconuts = Object.FindObjectsOfType<InteractiveObject_FOOD>().Count(f => f.PrefabId == "COCONUT_GREEN" && f.IsAttached);
-            Assert.InRange(coconuts, 1, 3);
             Give(player, "CRUDE_AXE");
             LookAt(player, palm.transform.position + Vector3.up);
 
@@ -485,7 +499,9 @@ namespace Prinelix.Tests
             InteractiveObject_PALM_LOG[] logs = Object.FindObjectsOfType<InteractiveObject_PALM_LOG>();
             Assert.Equal(3, logs.Length);
             Assert.All(logs, log => Assert.False(log.CanPickUp));
-            Assert.Equal(coconuts, Object.FindObjectsOfType<InteractiveObject_FOOD>().Count(f => f.PrefabId == "COCONUT_GREEN" && !f.IsAttached));
+            int dropped = Object.FindObjectsOfType<InteractiveObject_FOOD>().Count(f => f.PrefabId == "COCONUT_GREEN" && !f.IsAttached);
+            Assert.InRange(dropped, 1, 3);
+            Assert.Equal(coconuts - dropped, Object.FindObjectsOfType<InteractiveObject_FOOD>().Count(f => f.PrefabId == "COCONUT_GREEN" && f.IsAttached));
 
             // The bottom log is chopped free of the rest, then split into firewood.
             InteractiveObject_PALM_LOG bottom = logs.OrderBy(log => log.transform.position.y).First();

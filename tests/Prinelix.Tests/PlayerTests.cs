@@ -41,7 +41,7 @@ namespace Prinelix.Tests
         }
 
         [Fact]
-        public void FallsHurtAndAPalmIsClimbedLikeALadder()
+        public void FallsHurt()
         {
             Player player = Spawn();
             Box("Step", new Vector3(0f, 1.5f, 0f), new Vector3(2f, 3f, 2f));
@@ -58,17 +58,6 @@ namespace Prinelix.Tests
             Engine.RunFrames(90);
             Assert.Equal(1f - 12f * 25f / 700f, player.Statistics.HealthPercent, 2);
             Assert.True(player.Statistics.HasStatusEffect(StatusEffect.BROKEN_BONES));
-
-            // A palm's trunk is climbed as a ladder, up to its top.
-            Create<InteractiveObject_PALM>("PALM", new Vector3(10f, 0f, 20f));
-            player.transform.position = new Vector3(10f, 1f, 18.5f);
-            Engine.RunFrames(20);
-            Walk(player, 25);
-            Hold(KeyCode.Space, 30);
-            Assert.True(player.Movement.isClimbingLadder);
-            Walk(player, 600);
-            Assert.True(player.Movement.isClimbingLadder);
-            Assert.Equal(8f, player.transform.position.y, 0);
         }
 
         [Fact]
