@@ -30,15 +30,6 @@ namespace Prinelix.Tests
             return player;
         }
 
-        private static InteractiveObject Give(IPlayer player, string prefabId)
-        {
-            var item = (InteractiveObject)Prefabs.CreatePrefabFromId(prefabId);
-            item.transform.position = player.transform.position;
-            Assert.True(player.Holder.Pickup(item, null, false));
-            Engine.RunFrames(2);
-            return item;
-        }
-
         private static InteractiveObject Hold(IPlayer player, string prefabId)
         {
             InteractiveObject item = Give(player, prefabId);
@@ -53,30 +44,6 @@ namespace Prinelix.Tests
             prefab.transform.position = position;
             Engine.RunFrames(2);
             return prefab.GetComponent<T>();
-        }
-
-        private static void LookAt(IPlayer player, Vector3 point)
-        {
-            Engine.RunFrames(1);
-            player.PlayerCamera.transform.rotation = Quaternion.LookRotation(point - player.PlayerCamera.transform.position);
-            Engine.RunFrames(2);
-        }
-
-        // Crafts the recipe from the given materials and places it where the player looks (down
-        // ahead, or at a point) with the use button; returns the new piece.
-        private static T Build<T>(IPlayer player, string recipe, Vector3? aim, params string[] materials) where T : Component
-        {
-            T[] before = Object.FindObjectsOfType<T>();
-            foreach (string id in materials)
-                Give(player, id);
-            if (aim.HasValue)
-                LookAt(player, aim.Value);
-            else
-                player.PlayerCamera.transform.rotation = Quaternion.Euler(35f, 0f, 0f);
-            player.Crafter.Construct(CraftingCombinations.Combinations.Single(c => c.Name == recipe));
-            Engine.RunFrames(5);
-            Press(KeyCode.Mouse0);
-            return Object.FindObjectsOfType<T>().SingleOrDefault(piece => !before.Contains(piece));
         }
 
         // With the hammer in hand, Tab opens the building recipes: a click on the subcategory, then on

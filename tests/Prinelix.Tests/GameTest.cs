@@ -1,7 +1,9 @@
 using System;
+using System.Linq;
 using System.IO;
 using System.Reflection;
 using Prinelix;
+using Prinelix.Crafting;
 using Prinelix.Serialization;
 using Rewired.StandIn;
 using StrandedMod.Settings;
@@ -86,6 +88,39 @@ namespace Prinelix.Tests
             SaveablePrefab prefab = Prefabs.CreatePrefabFromId(prefabId);
             prefab.transform.position = position;
             return prefab.GetComponent<T>();
+        }
+
+        protected static InteractiveObject Give(IPlayer player, string prefabId)
+        {
+            var item = (InteractiveObject)Prefabs.CreatePrefabFromId(prefabId);
+            item.transform.position = player.transform.position;
+            Assert.True(player.Holder.Pickup(item, null, false));
+            Engine.RunFrames(2);
+            return item;
+        }
+
+        protected static void LookAt(IPlayer player, Vector3 point)
+        {
+            Engine.RunFrames(1);
+            player.PlayerCamera.transform.rotation = Quaternion.LookRotation(point - player.PlayerCamera.transform.position);
+            Engine.RunFrames(2);
+        }
+
+        // Crafts the recipe from the given materials and places it where the player looks (down
+        // ahead, or at a point) with the use button; returns the new piece.
+        protected static T Build<T>(IPlayer player, string recipe, Vector3? aim, params string[] materials) where T : Component
+        {
+            T[] before = UnityEngine.Object.FindObjectsOfType<T>();
+            foreach (string id in materials)
+                Give(player, id);
+            if (aim.HasValue)
+                LookAt(player, aim.Value);
+            else
+                player.PlayerCamera.transform.rotation = Quaternion.Euler(35f, 0f, 0f);
+            player.Crafter.Construct(CraftingCombinations.Combinations.Single(c => c.Name == recipe));
+            Engine.RunFrames(5);
+            Press(KeyCode.Mouse0);
+            return UnityEngine.Object.FindObjectsOfType<T>().SingleOrDefault(piece => !before.Contains(piece));
         }
 
         protected static void Press(KeyCode key, int frames = 2)

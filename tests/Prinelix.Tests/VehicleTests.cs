@@ -14,13 +14,6 @@ namespace Prinelix.Tests
     // Rafts and the gyrocopter, driven as a player drives them.
     public class VehicleTests : GameTest
     {
-        private static void LookAt(IPlayer player, Vector3 target)
-        {
-            Transform view = player.PlayerCamera.transform;
-            view.rotation = Quaternion.LookRotation(target - view.position);
-            Engine.RunFrames(2);
-        }
-
         // Past the short press, so the first action on the looked-at object runs.
         private static void HoldInteract() => HoldKey(KeyCode.E, 0.5f);
 
@@ -128,21 +121,6 @@ namespace Prinelix.Tests
             player.Movement.transform.position = new Vector3(0f, 1.5f, -1f);
             Engine.RunFrames(10);
             return player;
-        }
-
-        // A recipe built as the crafting menu builds it: its materials at hand, aimed, placed with the use button.
-        private static T Build<T>(IPlayer player, string recipe, Vector3 aim, params string[] materials) where T : Constructing
-        {
-            foreach (string id in materials)
-            {
-                Assert.True(player.Holder.Pickup((InteractiveObject)Prefabs.CreatePrefabFromId(id), null, false));
-                Engine.RunFrames(2);
-            }
-            LookAt(player, aim);
-            player.Crafter.Construct(CraftingCombinations.Combinations.Single(c => c.Name == recipe));
-            Engine.RunFrames(2);
-            Press(KeyCode.Mouse0);
-            return Object.FindObjectsOfType<T>().OrderBy(f => f.transform.position.z).LastOrDefault();
         }
 
         private static Construction_RAFT BuildFloat(IPlayer player, Vector3 aim) => Build<Construction_RAFT>(player, "RAFT", aim, "LOG", "LOG", "LASHING");
