@@ -240,8 +240,11 @@ public class PiscusFollower : Singleton<PiscusFollower>, IPersistentSaveable
 		var gridPos = JSerializer.Deserialize<UnityEngine.Vector3>(data.GetField("CenterGridPos"));
         _centerGridPos = gridPos;
 
-        // Builds the grid right away from the loaded center; the world was generated before
-        // saved objects load.
+        if (Singleton<StrandedWorld>.Instance)
+        {
+            Singleton<StrandedWorld>.Instance.WorldGenerated += CreateGrid;
+        }
+        // Builds the grid right away from the loaded center.
         CreateGrid();
 
     }

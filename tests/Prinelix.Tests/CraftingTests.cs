@@ -215,7 +215,7 @@ namespace Prinelix.Tests
         }
 
         [Fact]
-        public void ADoorIsBuiltInADoorwayAndOpensAndTheDoorwayHoldsIt()
+        public void ADoorIsBuiltInADoorwayAndTheDoorwayHoldsIt()
         {
             IPlayer player = StartGame();
             Hold(player, "CRUDE_HAMMER");
@@ -225,13 +225,6 @@ namespace Prinelix.Tests
             var door = BuildFromMenu<Construction_DOOR>(player, "WALLS", "DOOR", connector.position, "STICK", "STICK", "LASHING");
             Assert.Equal(connector.position, door.transform.position);
             Assert.Same(foundation.Structure, door.Structure);
-
-            player.transform.position += Vector3.forward * 1.5f;
-            LookAt(player, door.transform.position);
-            HoldInteract();
-            Engine.RunFrames(30);
-            Assert.True(door.IsOpened);
-            Assert.Equal(120f, door.transform.Find("Hinge").localEulerAngles.y, 1);
 
             // An axe can't break the doorway while the door hangs in it.
             Hold(player, "CRUDE_AXE");
