@@ -148,7 +148,7 @@ namespace Prinelix.Tests
         }
 
         [Fact]
-        public void ASailAndRudderBuiltOnARaftSailItAndSteerItUnderThePlayersInput()
+        public void ASailAndRudderBuiltOnARaftSailItAndSteerItUnderThePlayersInputAndItSailsOnWhenLetGo()
         {
             IPlayer player = StandOnAJetty();
             Construction_RAFT stern = BuildFloat(player, new Vector3(0f, -3f, 4f));
@@ -195,6 +195,14 @@ namespace Prinelix.Tests
             // Turned right, by 10 to 90 degrees.
             Assert.InRange(Vector3.Angle(heading, raft.transform.forward), 10f, 90f);
             Assert.True(Vector3.Cross(heading, raft.transform.forward).y > 0f);
+
+            // The player lets go of the rudder, clear of it, and the raft sails on.
+            LookAt(player, rudder.transform.position);
+            HoldInteract();
+            Assert.Null(player.Movement.Vehicle);
+            start = raft.transform.position;
+            Engine.RunSeconds(1f);
+            Assert.True(Vector3.Distance(start, raft.transform.position) > 1f);
         }
 
         [Fact]
