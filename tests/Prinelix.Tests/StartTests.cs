@@ -1,5 +1,7 @@
+using System.Linq;
 using Prinelix.Crafting;
 using Prinelix.Events;
+using Prinelix.UI;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -18,8 +20,9 @@ namespace Prinelix.Tests
         }
 
         [Fact]
-        public void NewGamePlaysTheIntroWhoseSkipStartsTheShipwreckOnTheLifeRaft()
+        public void NewGamePlaysTheIntroWhoseSkipStartsTheShipwreckOnTheLifeRaftWhoseStorageKeepsWhatIsPutInIt()
         {
+            WriteSettings(s => s.GeneralSettings.QuickSave = true);
             // Seated in the jet; the skip works only after the wake-up.
             IPlayer seated = ClickNewGame();
             Assert.Equal("IntroScene(Clone)", seated.transform.parent.name);
@@ -43,6 +46,21 @@ namespace Prinelix.Tests
             Engine.RunSeconds(1f);
             Assert.True(GameTime.Instance.MilitaryTime > time);
             Assert.Equal(0, PlayerPrefs.GetInt("Completed_Tutorial"));
+
+            // The raft's storage at its bow opens on a hold; a stick stored in it is there after a quick save and Continue.
+            string stick = Give(player, "STICK").ReferenceId;
+            LookAt(player, raft.transform.Find("Storage").position);
+            Assert.Equal("OPEN", player.GameInput.Interacter.InteractionActions.Single().ResultingActionDescription);
+            HoldKey(KeyCode.E, 0.5f);
+            Assert.True(UIInput.Click("StoreButton"));
+            Press(KeyCode.Escape);
+            Press(KeyCode.F5, 30);
+            Restart();
+            player = StartGame("ContinueButton");
+            raft = Object.FindObjectOfType<InteractiveObject_LIFERAFT>();
+            LookAt(player, raft.transform.Find("Storage").position);
+            HoldKey(KeyCode.E, 0.5f);
+            Assert.Equal(stick, player.PlayerUI.GetUIComponent<StorageMenuPresenter>().Storage.Storage.Single().ReferenceId);
         }
 
         [Fact]

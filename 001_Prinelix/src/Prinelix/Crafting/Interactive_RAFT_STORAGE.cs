@@ -5,7 +5,7 @@ namespace Prinelix.Crafting {
     /// <summary>
     /// Raft container whose contents are loaded, or created from starting prefabs, on first open.
     /// </summary>
-    public class Interactive_RAFT_STORAGE : MonoBehaviour, ISlotStorageProvider<IPickupable>, ISaveable {
+    public class Interactive_RAFT_STORAGE : MonoBehaviour, IBase, ISlotStorageProvider<IPickupable>, ISaveable {
         [SerializeField]
         private string _displayName = string.Empty;
         [PREFAB_PROCESSOR_GetComponentAttribute, SerializeField]
