@@ -273,7 +273,7 @@ namespace Prinelix.Tests
         }
 
         [Fact]
-        public void AMissionOnTheMapIsOfferedAcceptedAndCompletedByThePlayer()
+        public void AMissionOnTheMapIsOfferedAcceptedAndCompletedByThePlayerWhoSavesAtItsBedFromTheWater()
         {
             IPlayer player = StartGame();
             // The reward: the motor's recipe, locked until the mission is done.
@@ -290,7 +290,8 @@ namespace Prinelix.Tests
             Assert.False(offer.activeSelf);
             Assert.Equal("Ship's Logbook", mission.MissionGoal.Name);
             // A bed to save at stands on the wreck's deck.
-            Assert.InRange(Object.FindObjectOfType<ConstructionObject_BED>().transform.position.y, 0f, 1f);
+            Transform bed = Object.FindObjectOfType<ConstructionObject_BED>().transform;
+            Assert.InRange(bed.position.y, 0f, 1f);
 
             bool near = false, completed = false;
             mission.EnteredMissionProximity += () => near = true;
@@ -300,6 +301,17 @@ namespace Prinelix.Tests
             Interact();
             Assert.True(completed);
             Assert.False(reward.IsLocked);
+
+            // A swimmer come up to the wreck's end saves at the bed.
+            Teleport(player, Beacon + new Vector3(0f, 0f, 47f));
+            LookAt(player, bed.position);
+            HoldKey(KeyCode.W, 2f);
+            Assert.True(player.Movement.inWater);
+            LookAt(player, bed.position);
+            Interact();
+            Assert.True(UIInput.Click("DeclineButton"));
+            Engine.RunFrames(30);
+            Assert.True(File.Exists(Path.Combine(DataPath, "Saves", "Save.json")));
         }
 
         [Fact]
