@@ -25,7 +25,7 @@ namespace Prinelix.Crafting
 		[SerializeField]
 		private Interactive_SEA_ANCHOR _seaAnchor;
 
-		[PREFAB_PROCESSOR_GetComponentInChildren]
+		[PREFAB_PROCESSOR_GetComponent]
 		[SerializeField]
 		private Interactive_RAFT_STORAGE _raftStorage;
 
