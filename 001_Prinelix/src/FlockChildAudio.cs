@@ -20,9 +20,9 @@ public class FlockChildAudio : MonoBehaviour
 
 	public void Play()
 	{
-		// Starts only when nothing is playing, so repeated calls during a clip don't stack extra
-		// sequences.
-		if (!_audioSource.isPlaying)
+		// Starts only when its sequence isn't running, so repeated calls, also between two clips,
+		// don't stack extra sequences.
+		if (!Timing.IsRunning(_playSequence))
 		{
 			_playSequence = Timing.RunCoroutine(Play_Sequence());
 		}

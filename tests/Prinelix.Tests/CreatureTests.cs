@@ -288,15 +288,16 @@ namespace Prinelix.Tests
     public class CreatureHabitsTests : GameTest
     {
         // The world's gulls call in flight, now and then perch silent on a free landing spot of the
-        // island, and take off again calling.
+        // island, and take off again calling; silent on each perch, over several landings.
         [Fact]
         public void GullsPerchOnALandingSpotAndCallOnlyInFlight()
         {
             StartGame();
             Assert.Equal(4, GameObject.Find("Seagull Flock").transform.childCount);
             LandingSpot spot = null;
+            int landings = 0;
             foreach (LandingSpot each in Object.FindObjectsOfType<LandingSpot>())
-                each.Landed += () => spot ??= each;
+                each.Landed += () => { spot ??= each; landings++; };
             RunUntil(() => spot != null, 60 * 60);
             FlockChild gull = spot.FlockChild;
             AudioSource call = gull.GetComponentInChildren<AudioSource>();
@@ -309,6 +310,12 @@ namespace Prinelix.Tests
             // Call after call, with a short quiet between.
             RunUntil(() => !call.isPlaying, 100);
             RunUntil(() => call.isPlaying, 130);
+
+            FlockChild[] gulls = Object.FindObjectsOfType<FlockChild>();
+            landings = 0;
+            for (int i = 0; i < 60 * 60; i++, Engine.Frame())
+                Assert.DoesNotContain(gulls, g => Equals(FlockChildState.Idle, g.CurrentState) && g.GetComponentInChildren<AudioSource>().isPlaying);
+            Assert.True(landings >= 5, landings + " landings");
         }
 
         // A crab the player comes near flees, then runs to the nearest free hiding spot.

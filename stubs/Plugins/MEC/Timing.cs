@@ -71,7 +71,7 @@ namespace MEC
             return 1;
         }
 
-        private static bool IsRunning(CoroutineHandle handle) => _instance != null && _instance._alive.ContainsKey(handle.Id);
+        public static bool IsRunning(CoroutineHandle handle) => _instance != null && _instance._alive.ContainsKey(handle.Id);
 
         public static float WaitForSeconds(float waitTime) => Time.time + (float.IsNaN(waitTime) ? 0f : waitTime);
 
