@@ -1,5 +1,4 @@
 using Prinelix.Crafting;
-using Prinelix.Events;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -50,14 +49,12 @@ namespace Prinelix.Tests
         {
             // Seated in the cabin with the body hidden; the bundle's props are in.
             IPlayer player = ClickNewGame();
-            string objective = null;
-            EventManager.AddListener<NewObjectiveNotificationEvent>(e => objective = e.Notification.Objective);
+            var notification = Singleton<NotificationSystem>.Instance.GetComponentInChildren<UnityEngine.UI.Text>();
             Assert.False(player.Character.gameObject.activeSelf);
             Assert.True(player.transform.parent.Find("Props").gameObject.activeSelf);
 
-            // After the crash: in the water by the wreck, the body shown, gravity back, then the objective.
-            RunUntil(() => objective != null, 60 * 60);
-            Assert.Contains("Life Raft", objective);
+            // After the crash: in the water by the wreck, the body shown, gravity back, then the objective on screen.
+            RunUntil(() => notification.text.Contains("Life Raft"), 60 * 60);
             Assert.True(player.Movement.inWater);
             Assert.True(player.Character.gameObject.activeSelf);
             Assert.Equal(new Vector3(0f, -9.81f, 0f), Physics.gravity);

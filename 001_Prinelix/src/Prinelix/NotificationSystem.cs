@@ -8,7 +8,7 @@ namespace Prinelix
 {
     // Shows notifications one at a time on a line of screen text, each for its duration in real
     // time; others wait their turn, immediate ones don't. Takes them directly or as
-    // NewNotificationEvents.
+    // NewNotificationEvents, and shows the objective of a NewObjectiveNotificationEvent.
     public class NotificationSystem : Singleton<NotificationSystem>
     {
         private const float DEFAULT_DURATION = 3f;
@@ -30,17 +30,24 @@ namespace Prinelix
             }
             _text.text = string.Empty;
             EventManager.AddListener<NewNotificationEvent>(EventManager_NewNotification);
+            EventManager.AddListener<NewObjectiveNotificationEvent>(EventManager_NewObjectiveNotification);
         }
 
         protected override void OnDestroy()
         {
             EventManager.RemoveListener<NewNotificationEvent>(EventManager_NewNotification);
+            EventManager.RemoveListener<NewObjectiveNotificationEvent>(EventManager_NewObjectiveNotification);
             base.OnDestroy();
         }
 
         private void EventManager_NewNotification(NewNotificationEvent e)
         {
             Show(e.Notification);
+        }
+
+        private void EventManager_NewObjectiveNotification(NewObjectiveNotificationEvent e)
+        {
+            NewNotification(e.Notification.Objective);
         }
 
         public void NewNotification(string message, float duration = DEFAULT_DURATION)
