@@ -324,6 +324,22 @@ namespace Prinelix.Tests
             // The maps cached at death are the process's: given back for the next test.
             player.Input.SetAndCacheMapsEnabled(true);
         }
+
+        // G26: left without water (the mod's clock at ten game hours a second), the player dies of
+        // thirst and the game-over screen shows the cause and the days survived.
+        [Fact]
+        public void DyingOfThirstShowsTheGameOverScreen()
+        {
+            var player = (Player)StartGame();
+            StrandedMod.Settings.ModSettingsManager.ModSettings.WeatherSettings.DayTimeMultiplier = 36000;
+            StrandedMod.Settings.ModSettingsManager.ModSettings.WeatherSettings.NightTimeMultiplier = 36000;
+            var view = player.PlayerUI.GetUIComponent<IGameOverView>();
+            Assert.False(view.Visible);
+            RunUntil(() => view.Visible, 60 * 10);
+            Assert.Equal(("DEHYDRATION", "3"), (Text(player, "GameOver/View/CauseOfDeath"), Text(player, "GameOver/View/DaysSurvived")));
+            // The maps cached at death are the process's: given back for the next test.
+            player.Input.SetAndCacheMapsEnabled(true);
+        }
     }
 
     // G19: the wrist watch.
