@@ -480,6 +480,37 @@ namespace Prinelix.Tests
             Assert.Equal(2, Count("LOG"));
         }
 
+        // The island's yucca is where lashing comes from: cut down, it leaves two, and one makes the
+        // axe with a stick and a rock.
+        [Fact]
+        public void AYuccaOfTheIslandGivesTheLashingForACrudeAxe()
+        {
+            IPlayer player = StartGame();
+            var yucca = Object.FindObjectsOfType<InteractiveObject_HARVESTRESOURCE>().Where(p => p.PrefabId == "YUCCA").OrderBy(p => Vector3.Distance(p.transform.position, player.transform.position)).First();
+            Vector3 foot = yucca.transform.position - Vector3.forward * 1.5f;
+            player.transform.position = new Vector3(foot.x, Singleton<StrandedWorld>.Instance.GetHeight(foot) + 1f, foot.z);
+            Engine.RunFrames(20);
+            Hold(player, "KNIFE");
+            LookAt(player, yucca.transform.position + Vector3.up * 0.5f);
+            Swing(yucca);
+            Assert.False(yucca);
+
+            Engine.RunFrames(60);
+            Assert.Equal(2, Count("LASHING"));
+            LookAt(player, Object.FindObjectsOfType<InteractiveObject>().First(o => o.PrefabId == "LASHING").transform.position);
+            var lashing = (InteractiveObject)player.GameInput.Raycaster.CurrentObject;
+            Press(KeyCode.E, 40);
+            Assert.True(player.Holder.Storage.Has(lashing));
+            Give(player, "STICK");
+            Give(player, "ROCK");
+            Press(KeyCode.H);
+            Press(KeyCode.Tab);
+            Assert.True(UIInput.Click(Object.FindObjectsOfType<CombinationButtonPresenter>().Single(b => b.Combination.Name == "CRUDE AXE").gameObject));
+            Engine.RunFrames(3);
+            Assert.Equal("CRUDE_AXE", ((InteractiveObject)player.Holder.CurrentObject).PrefabId);
+            Assert.False(lashing);
+        }
+
         [Fact]
         public void RockNeedsAPickAndGivesARockPerStageWhilePlantsGiveTheirHarvest()
         {
@@ -632,6 +663,8 @@ namespace Prinelix.Tests
         {
             WriteSettings(s => s.GeneralSettings.QuickSave = true);
             IPlayer player = StartGame();
+            // Clear of the palm that stands ahead of the start.
+            player.transform.position += Vector3.left * 6f;
             var first = Foundation(player);
             Foundation(player, first.transform.position + Vector3.forward * 3f);
             Build<Construction_PANEL>(player, "WALL", first.transform.Find("WallW").position, "STICK", "STICK", "LASHING", "LASHING");

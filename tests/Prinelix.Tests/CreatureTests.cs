@@ -64,7 +64,7 @@ namespace Prinelix.Tests
             IPlayer player = StartGame();
             Fish fish = CastAndWaitForABite(player);
             Vector3 shore = player.transform.position;
-            player.transform.position = new Vector3(shore.x + 4f, -1f, shore.z);
+            player.transform.position = new Vector3(shore.x + 8f, -1f, shore.z);
             RunUntil(() => fish.Renderer.Visible, 120);
 
             // The empty bobber is still out, and comes back without a catch.

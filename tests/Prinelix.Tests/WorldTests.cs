@@ -418,6 +418,13 @@ namespace Prinelix.Tests
             Assert.Equal(new Vector3(0f, 0f, 20f), Cell(spawn, 1, 1).position);
             Assert.Equal(new Vector3(0f, 0f, 40f), Cell(spawn, 1, 0).position);
             Assert.Equal(new Vector3(0f, 0f, 0f), Cell(spawn, 1, 2).position);
+
+            // On at the shore, shells and pebbles lie by the water.
+            InputState.SetKey(KeyCode.W, true);
+            RunUntil(() => player.transform.position.z > 31f, 900);
+            InputState.SetKey(KeyCode.W, false);
+            Engine.RunFrames(5);
+            Assert.Contains(spawn.GetComponentsInChildren<MeshRenderer>(), d => (d.name.StartsWith("Shell") || d.name.StartsWith("Pebbles")) && d.transform.position.y < 2f);
         }
 
         [Fact]

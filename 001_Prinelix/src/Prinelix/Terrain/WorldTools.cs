@@ -62,7 +62,7 @@ namespace Prinelix.Terrain
                     radius = 0f; floor = -90f; peak = -90f; roughness = 10f;
                     break;
                 default:
-                    radius = 0.8f; floor = -40f; peak = 18f; roughness = 12f;
+                    radius = 0.9f; floor = -25f; peak = 8f; roughness = 4f;
                     break;
             }
         }
