@@ -149,12 +149,26 @@ namespace Prinelix.Tests
             Assert.Null(crab.GetComponent<LandCrab>());
         }
 
+        // Moves the player to stand 5 units from the point, on its inland side.
+        private static void StandBefore(IPlayer player, Vector3 point)
+        {
+            Vector3 inland = new Vector3(-point.x, 0f, -point.z).normalized;
+            Vector3 spot = point + inland * 5f;
+            player.transform.position = new Vector3(spot.x, Singleton<StrandedWorld>.Instance.GetHeight(spot) + 1.1f, spot.z);
+            Engine.RunFrames(30);
+        }
+
+        private static T Nearest<T>(IPlayer player) where T : Component =>
+            Object.FindObjectsOfType<T>().OrderBy(t => Vector3.Distance(t.transform.position, player.transform.position)).First();
+
+        // Arrows stick in the island's sand and palms (wood), and break on its rock outcrops (stone).
         [Fact]
-        public void ArrowShotAtTheIslandsGroundSticksInIt()
+        public void ArrowsShotOnTheIslandStickInItsGroundAndPalmsAndBreakOnItsOutcrops()
         {
             IPlayer player = StartGame();
             var bow = Create<Interacting_BOW>("BOW");
-            player.Holder.Storage.Push(Create<Interacting_ARROW>("ARROW"));
+            for (int i = 0; i < 3; i++)
+                player.Holder.Storage.Push(Create<Interacting_ARROW>("ARROW"));
             player.Holder.Pickup(bow, null, false);
             Engine.RunFrames(90);
             var target = new GameObject("Target").transform;
@@ -162,12 +176,24 @@ namespace Prinelix.Tests
             target.position = new Vector3(ahead.x, Singleton<StrandedWorld>.Instance.GetHeight(ahead), ahead.z);
 
             ChargeAndRelease(player, target, 0f);
-            var arrow = Object.FindObjectsOfType<Interacting_ARROW>().Single();
+            var arrow = Object.FindObjectsOfType<Interacting_ARROW>().Single(a => !player.Holder.Storage.Has(a));
             RunUntil(() => arrow.ProjectileMovement.Rigidbody.isKinematic, 120);
             Vector3 stuck = arrow.transform.position;
             Engine.RunFrames(60);
             Assert.Equal(stuck, arrow.transform.position);
             Assert.InRange(stuck.y - Singleton<StrandedWorld>.Instance.GetHeight(stuck), -1f, 1f);
+
+            var palm = Nearest<InteractiveObject_PALM>(player);
+            StandBefore(player, palm.transform.position);
+            ChargeAndRelease(player, palm.transform, 1.5f);
+            RunUntil(() => Object.FindObjectsOfType<Interacting_ARROW>().Any(a => a.ProjectileMovement.Attached == (IBase)palm), 120);
+
+            var outcrop = Nearest<InteractiveObject_MININGROCK>(player);
+            StandBefore(player, outcrop.transform.position);
+            ChargeAndRelease(player, outcrop.transform, 0.5f);
+            Engine.RunFrames(30);
+            Assert.Equal(2, Object.FindObjectsOfType<Interacting_ARROW>().Length);
+            Assert.Single(Object.FindObjectsOfType<Gib>());
         }
 
         [Fact]
