@@ -212,6 +212,10 @@ namespace Prinelix.Tests
             Press(KeyCode.Mouse0);
             Assert.NotNull(Object.FindObjectOfType<Construction_FOUNDATION>());
             Assert.False(ghost.gameObject.activeSelf);
+
+            // A campfire has its ghost too, and the crate's spot is refused to it.
+            Assert.Null(Build<Construction_CAMPFIRE>(player, "CAMPFIRE", spot + Vector3.up * 0.4f, "STICK", "STICK", "ROCK", "ROCK"));
+            Assert.Equal("Campfire", ghost.GetComponent<MeshFilter>().sharedMesh.name);
         }
 
         [Fact]

@@ -136,9 +136,12 @@ namespace Prinelix.Tests
             Assert.Equal(0.4f, first.transform.position.y, 2);
             Engine.RunSeconds(3f);
             Assert.InRange(raft.transform.position.y, -0.5f, 0.5f);
+            // Aimed onto it, a float is refused.
+            Assert.Null(BuildFloat(player, first.transform.position));
+            Press(KeyCode.Escape);
 
             // Aimed at its far edge, the next float joins it, and the raft re-centres between them.
-            Construction_RAFT second = BuildFloat(player, first.transform.position + Vector3.forward * 3f);
+            Construction_RAFT second = Build<Construction_RAFT>(player, "RAFT", first.transform.position + Vector3.forward * 3f);
             Assert.Same(raft, second.Structure);
             Assert.Equal(2, raft.StructureBuoyancy.RaftBuoyancys.Count);
             Vector3 middle = (first.transform.position + second.transform.position) / 2f;
