@@ -437,7 +437,7 @@ namespace Prinelix.Tests
         public void APalmOfTheIslandIsClimbedLikeALadderAndAnAxeFellsItIntoJointedLogsAndDropsItsCoconuts()
         {
             IPlayer player = StartGame();
-            var palm = Object.FindObjectsOfType<InteractiveObject_PALM>().OrderBy(p => Vector3.Distance(p.transform.position, player.transform.position)).First();
+            var palm = Nearest<InteractiveObject_PALM>(player);
             Vector3 foot = palm.transform.position - Vector3.forward * 1.5f;
             player.transform.position = new Vector3(foot.x, Singleton<StrandedWorld>.Instance.GetHeight(foot) + 1f, foot.z);
             player.transform.rotation = Quaternion.identity;
@@ -483,7 +483,7 @@ namespace Prinelix.Tests
         public void AYuccaOfTheIslandGivesTheLashingForACrudeAxe()
         {
             IPlayer player = StartGame();
-            var yucca = Object.FindObjectsOfType<InteractiveObject_HARVESTRESOURCE>().Where(p => p.PrefabId == "YUCCA").OrderBy(p => Vector3.Distance(p.transform.position, player.transform.position)).First();
+            var yucca = Nearest<InteractiveObject_HARVESTRESOURCE>(player, p => p.PrefabId == "YUCCA");
             Vector3 foot = yucca.transform.position - Vector3.forward * 1.5f;
             player.transform.position = new Vector3(foot.x, Singleton<StrandedWorld>.Instance.GetHeight(foot) + 1f, foot.z);
             Engine.RunFrames(20);

@@ -158,9 +158,6 @@ namespace Prinelix.Tests
             Engine.RunFrames(30);
         }
 
-        private static T Nearest<T>(IPlayer player) where T : Component =>
-            Object.FindObjectsOfType<T>().OrderBy(t => Vector3.Distance(t.transform.position, player.transform.position)).First();
-
         // Arrows stick in the island's sand and palms (wood), and break on its rock outcrops (stone).
         [Fact]
         public void ArrowsShotOnTheIslandStickInItsGroundAndPalmsAndBreakOnItsOutcrops()

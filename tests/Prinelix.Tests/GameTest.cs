@@ -90,6 +90,10 @@ namespace Prinelix.Tests
             return prefab.GetComponent<T>();
         }
 
+        // The object of that type (and kind) of the world nearest the player.
+        protected static T Nearest<T>(IPlayer player, Func<T, bool> kind = null) where T : Component =>
+            UnityEngine.Object.FindObjectsOfType<T>().Where(kind ?? (t => true)).OrderBy(t => Vector3.Distance(t.transform.position, player.transform.position)).First();
+
         protected static InteractiveObject Give(IPlayer player, string prefabId)
         {
             var item = (InteractiveObject)Prefabs.CreatePrefabFromId(prefabId);
