@@ -76,14 +76,6 @@ namespace Prinelix.Tests
             Engine.RunFrames(2);
         }
 
-        // Swings the held tool at what the player looks at until it is gone (or 20 swings); a swing
-        // lands as its second-long animation ends.
-        private static void Swing(Object target, int swings = 20)
-        {
-            for (int i = 0; i < swings && target; i++)
-                Press(KeyCode.Mouse0, 70);
-        }
-
         private static int Count(string prefabId) => Object.FindObjectsOfType<SaveablePrefab>().Count(p => p.PrefabId == prefabId);
 
         private static Vector3 Ahead(IPlayer player, float distance)
@@ -213,9 +205,16 @@ namespace Prinelix.Tests
             Assert.NotNull(Object.FindObjectOfType<Construction_FOUNDATION>());
             Assert.False(ghost.gameObject.activeSelf);
 
-            // A campfire has its ghost too, and the crate's spot is refused to it.
+            // A campfire has its ghost too, and the crate's spot is refused to it; a campfire or a still
+            // aimed at the foot of a campfire is refused too, as its ghost reaches down over the campfire.
             Assert.Null(Build<Construction_CAMPFIRE>(player, "CAMPFIRE", spot + Vector3.up * 0.4f, "STICK", "STICK", "ROCK", "ROCK"));
             Assert.Equal("Campfire", ghost.GetComponent<MeshFilter>().sharedMesh.name);
+            Press(KeyCode.Escape);
+            var campfire = Build<Construction_CAMPFIRE>(player, "CAMPFIRE", spot + Vector3.left * 4f, "STICK", "STICK", "ROCK", "ROCK");
+            Vector3 beside = campfire.transform.position - new Vector3(0f, 0.1f, 0.8f);
+            Assert.Null(Build<Construction_CAMPFIRE>(player, "CAMPFIRE", beside, "STICK", "STICK", "ROCK", "ROCK"));
+            Press(KeyCode.Escape);
+            Assert.Null(Build<Constructing_STILL>(player, "WATER STILL", beside, "STICK", "STICK", "LASHING", "LASHING"));
         }
 
         [Fact]
@@ -483,14 +482,8 @@ namespace Prinelix.Tests
         public void AYuccaOfTheIslandGivesTheLashingForACrudeAxe()
         {
             IPlayer player = StartGame();
-            var yucca = Nearest<InteractiveObject_HARVESTRESOURCE>(player, p => p.PrefabId == "YUCCA");
-            Vector3 foot = yucca.transform.position - Vector3.forward * 1.5f;
-            player.transform.position = new Vector3(foot.x, Singleton<StrandedWorld>.Instance.GetHeight(foot) + 1f, foot.z);
-            Engine.RunFrames(20);
             Hold(player, "KNIFE");
-            LookAt(player, yucca.transform.position + Vector3.up * 0.5f);
-            Swing(yucca);
-            Assert.False(yucca);
+            CutTheNearestYucca(player);
 
             Engine.RunFrames(60);
             Assert.Equal(2, Count("LASHING"));

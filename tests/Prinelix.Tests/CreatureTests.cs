@@ -149,22 +149,23 @@ namespace Prinelix.Tests
             Assert.Null(crab.GetComponent<LandCrab>());
         }
 
-        // Moves the player to stand 5 units from the point, on its inland side.
-        private static void StandBefore(IPlayer player, Vector3 point)
+        // Moves the player to stand some units (5 by default) from the point, on its inland side.
+        private static void StandBefore(IPlayer player, Vector3 point, float distance = 5f)
         {
             Vector3 inland = new Vector3(-point.x, 0f, -point.z).normalized;
-            Vector3 spot = point + inland * 5f;
+            Vector3 spot = point + inland * distance;
             player.transform.position = new Vector3(spot.x, Singleton<StrandedWorld>.Instance.GetHeight(spot) + 1.1f, spot.z);
             Engine.RunFrames(30);
         }
 
-        // Arrows stick in the island's sand and palms (wood), and break on its rock outcrops (stone).
+        // Arrows stick in the island's sand and palms (wood), break on its rock outcrops (stone), and
+        // kill a gull perched on a palm top.
         [Fact]
-        public void ArrowsShotOnTheIslandStickInItsGroundAndPalmsAndBreakOnItsOutcrops()
+        public void ArrowsShotOnTheIslandStickInItsGroundAndPalmsAndBreakOnItsOutcropsAndKillAPerchedGull()
         {
             IPlayer player = StartGame();
             var bow = Create<Interacting_BOW>("BOW");
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < 4; i++)
                 player.Holder.Storage.Push(Create<Interacting_ARROW>("ARROW"));
             player.Holder.Pickup(bow, null, false);
             Engine.RunFrames(90);
@@ -191,6 +192,17 @@ namespace Prinelix.Tests
             Engine.RunFrames(30);
             Assert.Equal(2, Object.FindObjectsOfType<Interacting_ARROW>().Length);
             Assert.Single(Object.FindObjectsOfType<Gib>());
+
+            // A gull that has just perched on a palm top, shot from 8 units away.
+            LandingSpot perch = null;
+            foreach (LandingSpot spot in Object.FindObjectsOfType<LandingSpot>().Where(s => s.GetComponentInParent<InteractiveObject_PALM>()))
+                spot.Landed += () => perch ??= spot;
+            RunUntil(() => perch != null, 60 * 60);
+            var gull = perch.FlockChild.GetComponent<Interactive_BIRD>();
+            StandBefore(player, perch.transform.parent.position, 8f);
+            ChargeAndRelease(player, gull.transform, 0f);
+            Engine.RunFrames(30);
+            Assert.False(gull.IsAlive);
         }
 
         [Fact]
@@ -256,6 +268,10 @@ namespace Prinelix.Tests
             var carcass = Object.FindObjectsOfType<InteractiveObject_RAGDOLL>().Single();
             Assert.True(Vector3.Distance(place, carcass.transform.position) < 0.5f);
             Assert.True(carcass.CanSkin);
+            // Left alone, it stays where it fell.
+            place = carcass.transform.position;
+            Engine.RunSeconds(60f);
+            Assert.True(Vector3.Distance(place, carcass.transform.position) < 0.1f);
         }
 
         // The mod's snake setting: 0 real bites, 1 harmless strikes, 2 no snakes.

@@ -133,6 +133,32 @@ namespace Prinelix.Tests
             Engine.RunFrames(frames);
         }
 
+        // Swings the held tool at what the player looks at until it is gone (or 20 swings); a swing
+        // lands as its second-long animation ends.
+        protected static void Swing(UnityEngine.Object target, int swings = 20)
+        {
+            for (int i = 0; i < swings && target; i++)
+                Press(KeyCode.Mouse0, 70);
+        }
+
+        // Moves the player onto the ground 1.5 units short of the point (on its -z side), looking at it.
+        protected static void StepUpTo(IPlayer player, Vector3 point)
+        {
+            Vector3 foot = point - Vector3.forward * 1.5f;
+            player.transform.position = new Vector3(foot.x, Singleton<StrandedWorld>.Instance.GetHeight(foot) + 1f, foot.z);
+            Engine.RunFrames(20);
+            LookAt(player, point);
+        }
+
+        // Stands before the world's yucca nearest the player and cuts it down with the held tool.
+        protected static void CutTheNearestYucca(IPlayer player)
+        {
+            var yucca = Nearest<InteractiveObject_HARVESTRESOURCE>(player, p => p.PrefabId == "YUCCA");
+            StepUpTo(player, yucca.transform.position + Vector3.up * 0.5f);
+            Swing(yucca);
+            Assert.False(yucca);
+        }
+
         protected static void HoldKey(KeyCode key, float seconds)
         {
             InputState.SetKey(key, true);

@@ -46,12 +46,16 @@ namespace Prinelix.Tests
             Assert.True(GameTime.Instance.MilitaryTime > time);
             Assert.Equal(0, PlayerPrefs.GetInt("Completed_Tutorial"));
 
-            // The raft's storage at its bow opens on a hold; a stick stored in it is there after a quick save and Continue.
+            // The raft's storage at its bow opens on a hold with the kit's knife in it, taken into the hands;
+            // a stick stored in it is there after a quick save and Continue.
             string stick = Give(player, "STICK").ReferenceId;
             LookAt(player, raft.transform.Find("Storage").position);
             Assert.Equal("OPEN", player.GameInput.Interacter.InteractionActions.Single().ResultingActionDescription);
             HoldKey(KeyCode.E, 0.5f);
+            Assert.Equal("KNIFE", ((InteractiveObject)player.PlayerUI.GetUIComponent<StorageMenuPresenter>().Storage.Storage.Single()).PrefabId);
             Assert.True(UIInput.Click("StoreButton"));
+            Assert.True(UIInput.Click("StorageSlot0"));
+            Engine.RunFrames(3);
             Press(KeyCode.Escape);
             Press(KeyCode.F5, 30);
             Restart();
@@ -60,6 +64,11 @@ namespace Prinelix.Tests
             LookAt(player, raft.transform.Find("Storage").position);
             HoldKey(KeyCode.E, 0.5f);
             Assert.Equal(stick, player.PlayerUI.GetUIComponent<StorageMenuPresenter>().Storage.Storage.Single().ReferenceId);
+
+            // That knife cuts a yucca of the world.
+            Press(KeyCode.Escape);
+            Assert.Equal("KNIFE", ((InteractiveObject)player.Holder.CurrentObject).PrefabId);
+            CutTheNearestYucca(player);
         }
 
         [Fact]
@@ -94,6 +103,15 @@ namespace Prinelix.Tests
             float ground = world.GetHeight(player.transform.position);
             Assert.InRange(player.transform.position.y - ground, -0.1f, 2f);
             Assert.True(ground > 0f);
+
+            // Crates lie on the island, and the nearest opens on a hold with found items in it.
+            var crates = Object.FindObjectsOfType<Interactive_STORAGE>();
+            Assert.NotEmpty(crates);
+            Assert.All(crates, crate => Assert.InRange(crate.transform.position.y - world.GetHeight(crate.transform.position), 0f, 1f));
+            StepUpTo(player, Nearest<Interactive_STORAGE>(player).transform.position);
+            HoldKey(KeyCode.E, 0.5f);
+            string[] found = { "KNIFE", "SPEAR", "BOW", "ARROW", "FISHING_ROD", "FISHING_BOBBER", "WATER_BOTTLE", "BANDAGE", "AIRTANK", "LANTERN", "COMPASS", "FLARE", "FLAREGUN", "LABEL_MAKER", "TROPHY" };
+            Assert.Contains(player.PlayerUI.GetUIComponent<StorageMenuPresenter>().Storage.Storage, item => found.Contains(((InteractiveObject)item).PrefabId));
         }
     }
 }
