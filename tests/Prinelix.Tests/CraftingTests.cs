@@ -450,11 +450,9 @@ namespace Prinelix.Tests
             Assert.True(player.Movement.isClimbingLadder);
             Assert.Equal(palm.transform.position.y + 8f, player.transform.position.y, 0);
 
-            player.transform.position = new Vector3(foot.x, Singleton<StrandedWorld>.Instance.GetHeight(foot) + 1f, foot.z);
-            Engine.RunFrames(20);
+            StepUpTo(player, palm.transform.position + Vector3.up);
             int coconuts = Object.FindObjectsOfType<InteractiveObject_FOOD>().Count(f => f.PrefabId == "COCONUT_GREEN" && f.IsAttached);
             Give(player, "CRUDE_AXE");
-            LookAt(player, palm.transform.position + Vector3.up);
 
             Swing(palm);
 
