@@ -139,6 +139,10 @@ public class Interacting_FISHINGROD : ConstructionObject, IChargeable, IUseable,
         if (holding == false)
         {
             // Clean up
+            if (_currentFishable != null)
+            {
+                _currentFishable.Hook(false);
+            }
             ResetBobber();
             this._fishingRodIK.gameObject.SetActive(false);
             this._fishingLine.gameObject.SetActive(false);
@@ -771,6 +775,7 @@ public class Interacting_FISHINGROD : ConstructionObject, IChargeable, IUseable,
             // Marks the casting phase so Reel_Line pays line out until the bobber lands, reaches
             // max length, or 5 s pass.
             _castingReel = true;
+            _castingTimer = 0;
             _bobberProxy.gameObject.SetActive(false);
             this._reloaded = false;
         }
