@@ -197,14 +197,15 @@ public class PiscusManager : SaveablePrefab
 		var transform_data = Prinelix.Serialization.Json.JSerializer.Serialize(this.transform);
 		data.AddField(this.transform.GetType().Name, transform_data);
 
+		var savedCounter = _respawnHoursCounter;
 		if(this._piscusChild != null)
 		{
 			// A spawner saved with a live creature gets a counter of 500, so the creature is
 			// respawned after loading.
-			_respawnHoursCounter = 500;
+			savedCounter = 500;
 		}
 
-		data.AddField("respawnCounter", Prinelix.Serialization.Json.JSerializer.Serialize(_respawnHoursCounter));
+		data.AddField("respawnCounter", Prinelix.Serialization.Json.JSerializer.Serialize(savedCounter));
 		data.AddField("spawnDistance", Prinelix.Serialization.Json.JSerializer.Serialize(_spawnDistance));
 
 		return data;
