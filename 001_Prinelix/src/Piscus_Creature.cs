@@ -341,6 +341,10 @@ public class Piscus_Creature : StateMachine<Piscus_Creature>
         if (healthAmount < 0.2f)
         {
             _adjustedSpeed = _maxSpeed;
+            if (_fleeAwayFrom == null)
+            {
+                _fleeAwayFrom = _player;
+            }
             CurrentState = PiscusBehaviour.Flee;
         }
         else
@@ -763,6 +767,8 @@ public class Piscus_Creature : StateMachine<Piscus_Creature>
                 }
 
                 //We touched the raft, so hit it
+                _lastAttack = 0;
+                _attackMetre = 0;
             }
             FinishAttack();
         }
@@ -1039,7 +1045,7 @@ public class Piscus_Creature : StateMachine<Piscus_Creature>
     }
     IEnumerator Flee_EnterState()
     {
-        if (_currentTarget == null)
+        if (_currentTarget == null && _fleeAwayFrom == null)
         {
             CurrentState = PiscusBehaviour.Explore;
             yield break;
@@ -1072,9 +1078,9 @@ public class Piscus_Creature : StateMachine<Piscus_Creature>
             _movementPosition = ClampToBounds(_movementPosition);
         }
 
-        // Fleeing ends once the creature is farther from the threat than the current circle
-        // radius.
-        if ((transform.position - _fleeAwayFrom.position).magnitude > _dynamicCircleRadius)
+        // Fleeing ends once the creature is farther from the threat than the larger of the engage
+        // distance and the current circle radius.
+        if ((transform.position - _fleeAwayFrom.position).magnitude > Mathf.Max(_dynamicCircleRadius, _engagePlayerDistance))
         {
             _fleeAwayFrom = null;
             CurrentState = PiscusBehaviour.Explore;
@@ -1266,6 +1272,7 @@ public class Piscus_Creature : StateMachine<Piscus_Creature>
         {
             cornerTrapTimer = 0;
             transform.Rotate(0,180,0);
+            forward = transform.forward;
             _movementPosition = transform.position + forward * 6;
             // The bounds clamp is skipped here, so the escape point is not pulled back toward the
             // biome.

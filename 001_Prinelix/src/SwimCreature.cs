@@ -428,9 +428,10 @@ public class SwimCreature : StateMachine<SwimCreature>
         if (cornerTrapTimer > 3f)
         {
             cornerTrapTimer = 0;
-            // After 3 seconds trapped, the creature turns around and aims 6 units along its old
+            // After 3 seconds trapped, the creature turns around and aims 6 units along its new
             // forward, clamped in height only.
             transform.Rotate(0, 180, 0);
+            normal = transform.forward;
             _movementPosition = transform.position + normal * 6f;
             _movementPosition = ClampToBounds(_movementPosition, true, false);
         }
