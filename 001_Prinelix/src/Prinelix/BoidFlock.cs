@@ -81,7 +81,7 @@ namespace Prinelix
 
         private IList<Boid> FindNeighbourCells(float posX, float posY)
         {
-            return FindCellContaining(posX, posY);
+            return FindExtended(posX, posY, 1);
         }
 
         public IList<Boid> FindNeighborsNear(float posX, float posY, float influenceRange)
@@ -94,7 +94,7 @@ namespace Prinelix
             }
             else if (influenceRange < _cellWidth)
             {
-                // A range below one cell width searches only the cell containing the position.
+                // A range below one cell width searches the containing cell and its direct neighbours.
                 return FindNeighbourCells(posX, posY);
             }
 
