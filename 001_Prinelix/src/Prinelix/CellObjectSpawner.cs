@@ -138,8 +138,29 @@ namespace Prinelix
             }
 
             var currentCenterCellIndex = 4;
-            // This also returns early when no cell contained the camera and the centre slot is
-            // null; otherwise the grid is left as it is.
+            // No cell contains the camera, so it moved past the grid: move the centre cell to the
+            // camera's cell and rebuild every cell around it.
+            if (centerCell == null)
+            {
+                var oldCenterCell = _cells[currentCenterCellIndex];
+                int cellsX = Mathf.RoundToInt((cameraPosition.x - oldCenterCell.Position.x) / CELL_WIDTH);
+                int cellsZ = Mathf.RoundToInt((cameraPosition.z - oldCenterCell.Position.z) / CELL_WIDTH);
+                if (cellsX == 0 && cellsZ == 0)
+                {
+                    return;
+                }
+
+                oldCenterCell.Position = new Vector3(oldCenterCell.Position.x + cellsX * CELL_WIDTH, 0, oldCenterCell.Position.z + cellsZ * CELL_WIDTH);
+                for (int i = 0; i < _cells.Length; ++i)
+                {
+                    _cells[i].Generated = false;
+                    _cells[i].Loaded = false;
+                }
+
+                UpdateCellPositions();
+                return;
+            }
+
             if (centerCell == _cells[currentCenterCellIndex])
             {
                 return;
