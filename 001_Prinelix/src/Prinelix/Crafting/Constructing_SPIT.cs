@@ -203,6 +203,7 @@ namespace Prinelix.Crafting
                 Food.Detached -= Food_Detached;
                 Food            =  null;
                 CanInteract     =  true;
+                OnDetached();
             }
         }
 
