@@ -21,6 +21,10 @@ namespace Prinelix.Crafting
         /// Static, so every bed shares one sleep cooldown.
         /// </summary>
         private static DateTime _LastTimeSlept;
+        /// <summary>
+        /// The game clock _LastTimeSlept belongs to; each new game makes a new clock.
+        /// </summary>
+        private static GameTime _LastTimeSleptClock;
 
         private ICheckBounds _boundsChecker;
         private CursorLockMode _cursorLockMode;
@@ -43,9 +47,13 @@ namespace Prinelix.Crafting
             base.Start();
             ICheckBounds boundsChecker = Singleton<StrandedWorld>.Instance;
             _boundsChecker  = boundsChecker ?? NullObject<NullCheckBounds>.Instance;
-            // Moves the last sleep back by the minimum gap, so sleep is allowed at once after
-            // start; a loaded save replaces this.
-            _LastTimeSlept  = DateTimeTools.RemoveHours(GameTime.Now, MINIMUM_HOURS_BETWEEN_SLEEP);
+            // The first bed of a game moves the last sleep back by the minimum gap, so sleep is
+            // allowed at once after start; later beds keep it, and a loaded save replaces it.
+            if (_LastTimeSleptClock != GameTime.Instance)
+            {
+                _LastTimeSleptClock = GameTime.Instance;
+                _LastTimeSlept  = DateTimeTools.RemoveHours(GameTime.Now, MINIMUM_HOURS_BETWEEN_SLEEP);
+            }
             if (CanPickUp && LodGroup != null)
             {
                 LodGroup.ForceLOD(1);
@@ -231,6 +239,7 @@ namespace Prinelix.Crafting
             // kept.
             var lastTimeSleptData = data.GetField("LastTimeSlept");
             _LastTimeSlept              = JSerializer.Deserialize<DateTime>(lastTimeSleptData);
+            _LastTimeSleptClock         = GameTime.Instance;
             var canDrag = data.GetField("canDrag");
             if (canDrag != null)
             {
