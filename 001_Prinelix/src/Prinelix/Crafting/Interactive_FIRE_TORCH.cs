@@ -36,8 +36,8 @@ namespace Prinelix.Crafting
         private bool _isAttached;
 
         /// <summary>
-        /// Captured in Start as the full-fuel reference for the fuel percentage and the texture
-        /// blend.
+        /// Captured in Start, or in Load if that runs first, as the full-fuel reference for the
+        /// fuel percentage and the texture blend.
         /// </summary>
         private float _originalFuelHours;
         #endregion
@@ -117,7 +117,10 @@ namespace Prinelix.Crafting
         {
             base.Start();
 
-            _originalFuelHours = _fuelHours;
+            if (_originalFuelHours <= 0f)
+            {
+                _originalFuelHours = _fuelHours;
+            }
 
             // During a level load, Initialize runs from Load or OnCustomMapLoaded instead, so the
             // hour handler is subscribed there.
@@ -338,6 +341,10 @@ namespace Prinelix.Crafting
         public override void Load(JObject data)
         {
             base.Load(data);
+            if (_originalFuelHours <= 0f)
+            {
+                _originalFuelHours = _fuelHours;
+            }
             _fuelHours = data.GetField("FuelHours").GetValue<float>();
             _isBurning = data.GetField("IsBurning").GetValue<bool>();
 
