@@ -85,12 +85,10 @@ namespace Prinelix.Crafting {
                 orA[0] = Vector3.Dot(OUBR, axes[i]);
                 orA[1] = Vector3.Dot(OUBL, axes[i]);
 
-                // The axis separates only when the centre gap exceeds all four paired projections.
+                // The axis separates only when the centre gap exceeds the sum of each box's largest corner projection.
                 // Any overlap moves on to the next axis.
-                if (Mathf.Abs(R) > Mathf.Abs(TxD[0]) + Mathf.Abs(rA[0]) &&
-                    Mathf.Abs(R) > Mathf.Abs(TxD[1]) + Mathf.Abs(rA[1]) &&
-                    Mathf.Abs(R) > Mathf.Abs(rB[0]) + Mathf.Abs(orA[0]) &&
-                    Mathf.Abs(R) > Mathf.Abs(rB[1]) + Mathf.Abs(orA[1]))
+                if (Mathf.Abs(R) > Mathf.Max(Mathf.Abs(TxD[0]), Mathf.Abs(TxD[1]), Mathf.Abs(rB[0]), Mathf.Abs(rB[1])) +
+                    Mathf.Max(Mathf.Abs(rA[0]), Mathf.Abs(rA[1]), Mathf.Abs(orA[0]), Mathf.Abs(orA[1])))
                 {
                     return false;
                 }
