@@ -54,7 +54,8 @@ namespace Prinelix.Crafting
         public void Poll()
         {
             _plantModel.Poll();
-            _plantFruit.Poll();
+            if (!_plantModel.Dead)
+                _plantFruit.Poll();
         }
 
         public void Kill()
