@@ -44,7 +44,7 @@ namespace Prinelix.Crafting
 
                 _deadStage.SetActive(true);
             }
-            else if (_deadStage.activeSelf)
+            else if (!_dead && _deadStage.activeSelf)
             {
                 _deadStage.SetActive(false);
             }
