@@ -136,7 +136,13 @@ namespace Prinelix.Crafting
 
             PlantData plantData = _plantDataProvider.RetrieveDataFor(_plantType);
 
-            // Plants from a dead crop are not destroyed here.
+            // Plants from a dead crop are destroyed before the new crop is made.
+            for (int i = 0; i < _plants.Count; i++)
+            {
+                _plants[i].Clear();
+                _plantFactory.DestroyPlant(_plants[i]);
+            }
+
             _plants.Clear();
 
             for (int i = 0; i < plantData.Quantity; i++)
@@ -181,6 +187,7 @@ namespace Prinelix.Crafting
 
             _water = 0;
             _growing = false;
+            _plantType = PlantType.NONE;
 
             return true;
         }
