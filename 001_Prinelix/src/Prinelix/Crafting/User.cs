@@ -49,9 +49,8 @@ namespace Prinelix.Crafting
 
         public void SetEnabled(bool enabled)
         {
-            // The flag is inverted, so SetEnabled(true) stops polling and SetEnabled(false)
-            // resumes it.
-            _poll = !enabled;
+            // SetEnabled(true) resumes polling and SetEnabled(false) stops it.
+            _poll = enabled;
         }
 
         #region IGameInputHandler Members
