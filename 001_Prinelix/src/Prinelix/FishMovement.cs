@@ -62,6 +62,7 @@ namespace Prinelix
 			_fish.Hooked -= Fish_Hooked;
 
 			FixedTicker.Instance?.Remove(this);
+			PlayerProximityManager.Instance?.Unsubscribe(this);
 		}
 
 		void IFixedTick.FixedTick()
