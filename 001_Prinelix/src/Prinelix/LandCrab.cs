@@ -253,8 +253,8 @@ public class LandCrab : LandAnimal
 		if (sqrMagnitude < PrinelixMath.Sqr(1f) && _lastAttack > 0.5f)
 		{
 			_lastAttack = 0f;
-			// Damage goes to the local player, not the nearest player checked above.
-			PlayerRegistry.LocalPlayer.Statistics.ApplyDamage(5f, base.transform.position, "Crab");
+			// Damage goes to the nearest player checked above.
+			player.Statistics.ApplyDamage(5f, base.transform.position, "Crab");
 			Singleton<AudioManager>.Instance.PlaySound(_attackSounds[UnityEngine.Random.Range(0, _attackSounds.Length)], 0.7f);
 			if (anim != null)
 			{
