@@ -94,8 +94,8 @@ namespace Prinelix
 
 			CreateMarker();
 
-			// Load() also calls Initialize, so a loaded instance can run Initialize_Sequence
-			// twice. Each run subscribes the loader events again and creates another trigger.
+			// An instance restored from a save runs Initialize from Load instead; ZoneLoader calls
+			// one or the other.
 			Initialize();
 		}
 
@@ -147,9 +147,8 @@ namespace Prinelix
 			foreach (var billboardable in lodControllerInChildren)
 			{
 				var generatedObject = new BillboardGeneratedObject();
-				// The marker offset is added to the given position without rotating it by the
-				// given rotation.
-				generatedObject.Position = position + _missionMarkerPosition.position;
+				// The marker offset is rotated by the given rotation and added to the given position.
+				generatedObject.Position = position + rotation * _missionMarkerPosition.position;
 				generatedObject.Rotation = rotation * _missionMarkerPosition.rotation;
 				generatedObject.BillboardController = billboardable;
 				generatedObjects.Add(generatedObject);
