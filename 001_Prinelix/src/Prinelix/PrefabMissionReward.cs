@@ -21,8 +21,11 @@ namespace Prinelix
 
 		public override void DoReward()
 		{
-			// Spawns exactly one instance no matter what _quantity is.
-			var reward = Instantiate(_rewardPrefab);
+			// Spawns one instance per unit of _quantity, and at least one.
+			for (int i = 0; i < Mathf.Max(1, _quantity); i++)
+			{
+				var reward = Instantiate(_rewardPrefab);
+			}
 		}
 	}
 }
