@@ -18,7 +18,7 @@ namespace Prinelix
                 return true;
 
             float wavesHeight = Ceto.Ocean.Instance.QueryWaves(placement.Position.x, placement.Position.z);
-            float terrainHeight = terrain.SampleHeight(placement.Position);
+            float terrainHeight = terrain.SampleHeight(placement.Position) + terrain.transform.position.y;
 
             return wavesHeight > (terrainHeight + settings.Size.y);
         }

@@ -14,7 +14,7 @@ namespace Prinelix
             if (terrain == null)
                 return false;
 
-            float terrainHeight = terrain.SampleHeight(placement.Position);
+            float terrainHeight = terrain.SampleHeight(placement.Position) + terrain.transform.position.y;
             return terrainHeight > 0.5F;
         }
     }

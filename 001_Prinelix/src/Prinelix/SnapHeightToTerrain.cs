@@ -13,7 +13,7 @@ namespace Prinelix
             if (terrain == null)
                 return;
             
-            placement.Position.y = terrain.SampleHeight(placement.Position);
+            placement.Position.y = terrain.SampleHeight(placement.Position) + terrain.transform.position.y;
         }
     }
 }
