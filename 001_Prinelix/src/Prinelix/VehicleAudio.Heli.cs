@@ -41,9 +41,10 @@ namespace Prinelix
 			base.VehicleMovement_Operated(active);
 			if (!active)
 			{
-				// Leaving the seat cancels any pending warning tween and stops the alarm, so the
-				// completion callback does not run later.
+				// Leaving the seat cancels any pending warning tween, so its completion callback
+				// does not run later; the light and the alarm are turned off here instead.
 				LeanTween.cancel(gameObject);
+				HUD_WarningLight.enabled = false;
 				_audioWarning.Stop();
 			}
 		}
