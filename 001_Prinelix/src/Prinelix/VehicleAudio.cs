@@ -47,6 +47,9 @@ namespace Prinelix
 
         protected virtual void OnDestroy()
         {
+            Timing.KillCoroutines(_startSequence);
+            Timing.KillCoroutines(_stopSequence);
+            Timing.KillCoroutines(_runSequence);
             if (_vehicleMovement != null)
             {
                 _vehicleMovement.Operated -= VehicleMovement_Operated;
@@ -81,6 +84,9 @@ namespace Prinelix
 
         private void StopVehicle()
         {
+            Timing.KillCoroutines(_startSequence);
+            Timing.KillCoroutines(_runSequence);
+
             // If the engine still reports running, the stop sequence keeps following engine load
             // until it stops; otherwise the stop clip plays at once.
             if (_vehicleMovement.EngineIsRunning())
