@@ -1,4 +1,5 @@
 using MEC;
+using Prinelix.Utilities;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -223,6 +224,15 @@ namespace Prinelix
 
         protected virtual void OnDestroy()
         {
+            // A live operator is let out; the loops end with the vehicle even when he is already
+            // gone, as on a scene unload.
+            if (!Operator.IsNullOrDestroyed())
+            {
+                StopOperating(Operator);
+            }
+            Timing.KillCoroutines(_inputSequence);
+            Timing.KillCoroutines(_movingSequence);
+
             // Drops all subscribers so nothing keeps referencing a destroyed vehicle.
             Operated = null;
             Using = null;
