@@ -214,6 +214,7 @@ namespace Prinelix
         {
             Timing.KillCoroutines(_startSequence);
             Timing.KillCoroutines(_stopSequence);
+            CancelInvoke("DelayedStartEvent");
 
             _startedTime = GameTime.Now;
             _startSequence = Timing.RunCoroutine(StartEvent_Sequence());
@@ -224,6 +225,7 @@ namespace Prinelix
         {
             Timing.KillCoroutines(_startSequence);
             Timing.KillCoroutines(_stopSequence);
+            CancelInvoke("DelayedStartEvent");
 
             _stopSequence = Timing.RunCoroutine(StopEvent_Sequence());
         }
