@@ -240,10 +240,10 @@ public class ProjectileMovement : BaseBehavior
         else if (penetration == PhysicMaterialPenetration.BREAK_DAMAGE)
         {
             var momentum = Rigidbody.mass * Rigidbody.velocity;
-            // Unlike the stick branch, this dereferences rigidbody without a null check, so
-            // BREAK_DAMAGE expects a rigidbody on the hit.
-            rigidbody.AddForce(momentum, ForceMode.Impulse);
-            var shootable = rigidbody.GetComponent<Shootable>();
+            // Force and damage apply only when the hit has a rigidbody; the projectile breaks
+            // either way.
+            rigidbody?.AddForce(momentum, ForceMode.Impulse);
+            var shootable = rigidbody != null ? rigidbody.GetComponent<Shootable>() : null;
             if (shootable) { shootable.OnShot?.Invoke(_projectileDamage); }
 
             if (_gib != null)
