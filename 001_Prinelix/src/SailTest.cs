@@ -42,7 +42,8 @@ public class SailTest : MonoBehaviour
 
         sailDir *= directionalFactor;
         float dir = keelDir * sailDir * headWind;
-        Vector3 forward = transform.forward * Mathf.Cos(Rudder.localRotation.y) - transform.right * Mathf.Sin(Rudder.localRotation.y);
+        float rudderAngle = Rudder.localEulerAngles.y * Mathf.Deg2Rad;
+        Vector3 forward = transform.forward * Mathf.Cos(rudderAngle) - transform.right * Mathf.Sin(rudderAngle);
 
         float force = 30f * dir;
         force *= 5;
