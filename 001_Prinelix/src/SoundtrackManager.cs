@@ -98,9 +98,9 @@ public class SoundtrackManager : Prinelix.Singleton<SoundtrackManager> {
         if (Prinelix.Game.State == Prinelix.GameState.InGame || Prinelix.Game.State == Prinelix.GameState.Outro)
         {
             bool danger = false;
-            // Once the danger track is playing, no new check is made, so danger stays false on
-            // every later tick.
-            if (_currentTrackType != TrackType.INGAME_DANGER)
+            // The check is made on every tick, so danger stays true while a creature keeps
+            // targeting the local player.
+            if (!danger)
             {
                 if (Prinelix.Singleton<PiscusInspectionManager>.Instance)
                 {
@@ -128,6 +128,7 @@ public class SoundtrackManager : Prinelix.Singleton<SoundtrackManager> {
                 if (_currentTrackType != TrackType.INGAME_DANGER)
                 {
                     _currentTrackType = TrackType.INGAME_DANGER;
+                    StopAllCoroutines();
                     StartCoroutine("TransitionMusic", _tracks[_currentTrackType]);
                     our_source.loop = true;
                 }
@@ -139,9 +140,10 @@ public class SoundtrackManager : Prinelix.Singleton<SoundtrackManager> {
                 // ambience plays again.
                 if (_lastAmbienceTime > 1800)
                 {
-                    if (_currentTrackType != TrackType.INGAME_AMBIENCE)
+                    if (_currentTrackType != TrackType.INGAME_AMBIENCE || !our_source.isPlaying)
                     {
                         _currentTrackType = TrackType.INGAME_AMBIENCE;
+                        StopAllCoroutines();
                         StartCoroutine("TransitionMusic", _tracks[_currentTrackType]);
                         our_source.loop = false;
                         _lastAmbienceTime = 0;
@@ -149,8 +151,10 @@ public class SoundtrackManager : Prinelix.Singleton<SoundtrackManager> {
                 }
                 else
                 {
-                    if (our_source.volume > 0)
+                    if (our_source.volume > 0 && _currentTrackType != TrackType.INGAME_AMBIENCE && _currentTrackType != TrackType.NONE)
                     {
+                        _currentTrackType = TrackType.NONE;
+                        StopAllCoroutines();
                         StartCoroutine(FadeOutSource());
                     }
                 }
@@ -173,19 +177,20 @@ public class SoundtrackManager : Prinelix.Singleton<SoundtrackManager> {
         our_source.Play();
         while (true)
         {
-            // This loop never yields, so it runs within a single frame until the volume reaches 1.
+            // This loop yields once per frame until the volume reaches 1.
             our_source.volume += 0.01f * Time.deltaTime;
             if (our_source.volume >= 1)
             {
                 yield break;
             }
+            yield return null;
         }
     }
 
     IEnumerator TransitionMusic(AudioClip clip)
     {
         bool transitioned = false;
-        // Like IntroduceMusic, this loop has no yield, so the fade runs within one frame.
+        // Like IntroduceMusic, this loop yields once per frame, so the fade runs over time.
         while (true)
         {
             if (!transitioned)
@@ -206,6 +211,7 @@ public class SoundtrackManager : Prinelix.Singleton<SoundtrackManager> {
                     yield break;
                 }
             }
+            yield return null;
         }
     }
 

@@ -357,7 +357,8 @@ namespace Prinelix.Tests
             Boot();
             Engine.RunFrames(2);
             AudioSource music = Object.FindObjectOfType<SoundtrackManager>().GetComponent<AudioSource>();
-            Assert.Equal(("menu_ambience", true, 1f), (music.clip.name, music.isPlaying, music.volume));
+            Assert.Equal(("menu_ambience", true), (music.clip.name, music.isPlaying));
+            Assert.InRange(music.volume, 0.0001f, 0.001f); // fading in, 0.01 a second
             PlayerPrefs.SetInt("Completed_Tutorial", 1); // past the intro, as in StartGame
             Assert.True(UIInput.Click("NewGameButton"));
             RunUntil(() => Game.State == GameState.InGame);
