@@ -86,7 +86,9 @@ public class StrandedWorld : Singleton<StrandedWorld>, IDynamicParentProvider, I
 	}
 	public Vector3 GetNormal(Vector3 worldPosition)
 	{
-		return CurrentZone.Terrain.terrainData.GetInterpolatedNormal(worldPosition.x, worldPosition.z);
+		Terrain terrain = CurrentZone.Terrain;
+		Vector3 local = worldPosition - terrain.transform.position;
+		return terrain.terrainData.GetInterpolatedNormal(local.x / terrain.terrainData.size.x, local.z / terrain.terrainData.size.z);
 	}
 	#endregion
 	#region IBOUNDSCHECKER
@@ -438,9 +440,9 @@ public class StrandedWorld : Singleton<StrandedWorld>, IDynamicParentProvider, I
 			{
 				if (_currentZone != zone)
 				{
-					OnBiomeChanged();
 					_currentBiome = zone.Biome;
 					_currentZone = zone;
+					OnBiomeChanged();
 				}
 
 				if (!zone.Loaded)
