@@ -38,9 +38,11 @@ namespace StrandedMod
                 Type = (InteractiveType)(interactiveTypes.Count + 1);
                 typeId = Type.ToString();
                 // Copies the clips of an existing type so the new type plays the same sounds.
-                // interactiveType must already have an audio combo.
+                // A type with no audio combo gets none.
                 var audioCombo =
                     Singleton<AudioManager>.Instance.Combos.Find(m => m.Type == interactiveType);
+                if (audioCombo == null)
+                    return;
 
                 var newAudioCombo = new AudioManager.AudioCombo
                 {

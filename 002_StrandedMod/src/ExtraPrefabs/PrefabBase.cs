@@ -61,6 +61,8 @@ namespace StrandedMod.ExtraPrefabs
             {
                 return m.Type == current.InteractiveType;
             });
+            if (find == null)
+                return obj;
             newCombo.Combos = find.Combos;
             newCombo.SplitClip = find.SplitClip;
             newCombo.Type = current.InteractiveType;
