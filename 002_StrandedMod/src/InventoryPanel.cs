@@ -116,7 +116,7 @@ namespace StrandedMod
             // Input is handled before the change check, so the keys still work on frames where the
             // bar is not rebuilt.
             SetupInput();
-            if (Pickupables.Count <= 0 || ListMatch)
+            if (ListMatch)
                 return;
             // Keeps this snapshot so that ListMatch in later frames compares against it.
             pickupables2 = new List<IPickupable>();
