@@ -600,7 +600,11 @@ namespace Prinelix.Tests
                 Assert.DoesNotContain(Object.FindObjectsOfType<InteractiveObject_FOOD>(), f => f.PrefabId == "POTATO" && f.IsAttached);
                 Assert.All(plot.GetComponentsInChildren<Plant>(), plant => Assert.True(plant.transform.Find("Dead").gameObject.activeSelf));
 
-                // The dead crop is hoed away and the plot takes a new seed.
+                // A seed on the dead crop takes its plants' place; that crop is hoed away and the
+                // plot takes a new seed.
+                Hold(player, "POTATO");
+                HoldInteract();
+                Assert.Equal(2, plot.GetComponentsInChildren<Plant>().Length);
                 Hold(player, "CRUDE_HOE");
                 HoldInteract();
                 Assert.Empty(plot.GetComponentsInChildren<Plant>());
@@ -657,9 +661,21 @@ namespace Prinelix.Tests
             Foundation(player, first.transform.position + Vector3.forward * 3f);
             Build<Construction_PANEL>(player, "WALL", first.transform.Find("WallW").position, "STICK", "STICK", "LASHING", "LASHING");
             player.transform.position += Vector3.left * 6f;
-            Campfire(player).Ignite();
+            Construction_CAMPFIRE fire = Campfire(player);
+            fire.Ignite();
+            // A torch lit at the fire burns half down and goes into the backpack.
+            Hold(player, "FIRE_TORCH");
+            LookAt(player, fire.transform.position);
+            HoldInteract();
+            GameTime.Instance.MilitaryTime += 1f;
+            Press(KeyCode.H);
             player.transform.position += Vector3.left * 4f;
             PlantAPotato(player);
+            // A hoed plot stays empty.
+            player.transform.position += Vector3.left * 4f;
+            PlantAPotato(player);
+            Hold(player, "CRUDE_HOE");
+            HoldInteract();
             Press(KeyCode.F5, 30);
 
             Restart();
@@ -674,7 +690,8 @@ namespace Prinelix.Tests
             Assert.Same(foundations[0].Structure, wall.Structure);
             Assert.Equal(2, wall.transform.Cast<Transform>().Count(child => child.name.StartsWith("Cap")));
             Assert.True(Object.FindObjectOfType<Construction_CAMPFIRE>().IsBurning);
-            Assert.Equal(2, Object.FindObjectOfType<Farming_PLOT>().GetComponentsInChildren<Plant>().Length);
+            Assert.Equal(0.5f, PlayerRegistry.LocalPlayer.Holder.Storage.Storage.OfType<Interactive_FIRE_TORCH>().Single().GetHealthUnits(), 1);
+            Assert.Equal(new[] { 0, 2 }, Object.FindObjectsOfType<Farming_PLOT>().Select(plot => plot.GetComponentsInChildren<Plant>().Length).OrderBy(n => n));
             Assert.Equal(2, CraftingCombinations.Combinations.Single(c => c.Name == "FOUNDATION").CraftedCount);
         }
     }

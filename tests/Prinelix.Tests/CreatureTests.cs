@@ -431,6 +431,14 @@ namespace Prinelix.Tests
             // One bite of the shark's: a nudge (20) or a grab (35).
             float bite = (health - player.Statistics.HealthPercent) * Statistics.MAX_STAT;
             Assert.True(Mathf.Abs(bite - 20f) < 0.1f || Mathf.Abs(bite - 35f) < 0.1f, "bite " + bite);
+
+            // The danger music keeps up while the shark hunts the swimmer.
+            AudioSource music = Object.FindObjectOfType<SoundtrackManager>().GetComponent<AudioSource>();
+            RunUntil(() => music.clip?.name == "ingame_danger", 60 * 20);
+            float volume = music.volume;
+            Engine.RunSeconds(20f);
+            Assert.Equal("ingame_danger", music.clip?.name);
+            Assert.True(music.volume > volume);
         }
 
         // A shark kept by no manager, in a territory round its parent.

@@ -379,6 +379,9 @@ namespace Prinelix.Tests
             Assert.False(WindowOpen);
             Vector3 at = player.transform.position;
             Assert.True(new Vector2(at.x - zone.WorldPosition.x, at.z - zone.WorldPosition.z).magnitude < 1f);
+            // The fish cells follow him there.
+            Engine.RunFrames(12);
+            Assert.Contains(UnityEngine.Object.FindObjectOfType<FishSpawner>().transform.Cast<Transform>(), cell => Mathf.Abs(cell.position.x - at.x) < 10f && Mathf.Abs(cell.position.z - at.z) < 10f);
         }
 
         [Fact]

@@ -486,6 +486,8 @@ namespace Prinelix.Tests
             Assert.InRange((GameTime.Now - start).TotalHours, 9.0, 9.3);
             Assert.False(player.Movement.IsBusy);
 
+            // Another bed shares the cooldown.
+            Create<ConstructionObject_BED>("BED_SHELTER", new Vector3(3f, 0.2f, 1.5f));
             // The offer is made as the bed comes into view.
             Look(20, (int)RewiredManager.Actions.Look_Vertical, 1f);
             Look(20);
