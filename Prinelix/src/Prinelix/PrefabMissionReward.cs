@@ -24,7 +24,7 @@ namespace Prinelix
 			// Spawns one instance per unit of _quantity, and at least one.
 			for (int i = 0; i < Mathf.Max(1, _quantity); i++)
 			{
-				var reward = Instantiate(_rewardPrefab);
+				Instantiate(_rewardPrefab);
 			}
 		}
 	}
