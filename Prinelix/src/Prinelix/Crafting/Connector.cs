@@ -239,8 +239,8 @@ namespace Prinelix.Crafting
             }
             else
             {
-                bool _isMultistory = data.GetField("IsMultistory").GetValue<bool>();
-                if (_isMultistory)
+                bool isMultistory = data.GetField("IsMultistory").GetValue<bool>();
+                if (isMultistory)
                 {
                     _type = ConnectorType.FLOOR;
                 }

@@ -337,7 +337,7 @@ namespace Prinelix.Crafting
 
         protected virtual IList<Connector> GetConnectorsAtPlacement()
         {
-            return PrinelixPhysics.GetComponentsInBounds<Connector>(this._colliders, (int)this._connectorLayerMask);
+            return PrinelixPhysics.GetComponentsInBounds<Connector>(this._colliders, this._connectorLayerMask);
         }
 
         protected virtual void DoPlace(IList<Connector> connectors)

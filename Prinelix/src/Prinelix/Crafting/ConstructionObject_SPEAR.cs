@@ -213,7 +213,7 @@ namespace Prinelix.Crafting
 
         public override JObject Save()
         {
-            JObject Data = base.Save();
+            JObject data = base.Save();
 
             // When the spear sits in storage the catch is saved whole as a prefab; otherwise only
             // its reference id is kept, as it stays in the scene.
@@ -222,15 +222,15 @@ namespace Prinelix.Crafting
                 if(PlayerRegistry.LocalPlayer.Holder.Storage.Has(this))
                 {
                     JObject childData = _attachedChild.SavePrefabToJObject();
-                    Data.AddField("AttachedChildData", childData);
+                    data.AddField("AttachedChildData", childData);
                 }
                 else
                 {
-                    Data.AddField("AttachedChild", JSerializer.Serialize(_attachedChild.ReferenceId));
+                    data.AddField("AttachedChild", JSerializer.Serialize(_attachedChild.ReferenceId));
                 }
             }
 
-            return Data;
+            return data;
         }
 
         public override void Load(JObject data)
@@ -246,12 +246,12 @@ namespace Prinelix.Crafting
 
             if (childData)
             {
-                string prefab = childData.GetField("prefab").GetValue<string>();
-                var prefabId = Prefabs.CreatePrefabFromId(prefab);
-                if(prefabId)
+                string prefabId = childData.GetField("prefab").GetValue<string>();
+                var prefab = Prefabs.CreatePrefabFromId(prefabId);
+                if(prefab)
                 {
 
-                    InteractiveObject interactive = prefabId.GetComponent<InteractiveObject>();
+                    InteractiveObject interactive = prefab.GetComponent<InteractiveObject>();
                     if (SavingUtilities.Load(interactive, childData))
                     {
                         StabObject(interactive);

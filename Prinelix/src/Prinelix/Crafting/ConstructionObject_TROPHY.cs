@@ -20,7 +20,7 @@ namespace Prinelix.Crafting
 
         public bool IsAttached { get; protected set; }
 
-        public IAttachingAnchor AttachingAnchor { get => (IAttachingAnchor)_attachingAnchor; }
+        public IAttachingAnchor AttachingAnchor { get => _attachingAnchor; }
 
         public event AttachableEventHandler<IAttachable> Detached;
 

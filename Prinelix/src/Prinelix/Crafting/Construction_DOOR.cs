@@ -48,7 +48,7 @@ namespace Prinelix.Crafting
         /// </summary>
         float IHaveAttribute.GetValue()
         {
-            return ((BaseObject)this).HealthPoints / MaximumHealthPoints;
+            return HealthPoints / MaximumHealthPoints;
         }
         #endregion
 
@@ -82,7 +82,7 @@ namespace Prinelix.Crafting
         {
             // Only container-type doors toggle the wall collider around placement, mirroring the
             // arch so checks can see it.
-            if (((BaseObject)this).CraftingType.AttributeType == AttributeType.Container)
+            if (CraftingType.AttributeType == AttributeType.Container)
             {
                 _wallCollider.enabled = true;
                 base.Place();
@@ -98,7 +98,7 @@ namespace Prinelix.Crafting
         {
             // For container doors the wall collider is re-enabled before destruction; other doors
             // ignore it.
-            if (((BaseObject)this).CraftingType.AttributeType == AttributeType.Container)
+            if (CraftingType.AttributeType == AttributeType.Container)
             {
                 _wallCollider.enabled = true;
                 base.Destroy();
@@ -112,7 +112,7 @@ namespace Prinelix.Crafting
         #region Interacting
         public bool Interact(IPlayer player)
         {
-            ((IDoor)this).Open();
+            this.Open();
 
             return true;
         }

@@ -60,9 +60,9 @@ namespace Prinelix.Crafting
                     var neighbors = PrinelixPhysics.GetComponentsInSphere<Construction_FLOOR>(connector.transform.position, 0.3f, 1 << Layers.CONSTRUCTIONS);
                     foreach (var floor in neighbors)
                     {
-                        var components = PrinelixPhysics.GetComponentRaycastAll<Construction_FOUNDATION>(new Ray(floor.GeometryCenter.position, Vector3.down), 3f, 1 << Layers.CONSTRUCTIONS);
+                        var foundationBelow = PrinelixPhysics.GetComponentRaycastAll<Construction_FOUNDATION>(new Ray(floor.GeometryCenter.position, Vector3.down), 3f, 1 << Layers.CONSTRUCTIONS);
                         // A neighbour counts only when the piece under it has more than one wall.
-                        if (components != null && components.Walls > 1)
+                        if (foundationBelow != null && foundationBelow.Walls > 1)
                             return true;
                     }
                 }

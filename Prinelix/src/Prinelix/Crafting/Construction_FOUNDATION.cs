@@ -18,7 +18,7 @@ namespace Prinelix.Crafting
 
         float IHaveAttribute.GetValue()
         {
-            return (float)((BaseObject)this).HealthPoints / MaximumHealthPoints;
+            return HealthPoints / MaximumHealthPoints;
         }
 
         public Transform GeometryCenter
@@ -29,7 +29,7 @@ namespace Prinelix.Crafting
                 // it.
                 if (!_geometryCenter)
                 {
-                    _geometryCenter = ((BaseObject)this).transform;
+                    _geometryCenter = transform;
                 }
                 return _geometryCenter;
             }

@@ -25,7 +25,7 @@ namespace Prinelix.Crafting
 
         float IHaveAttribute.GetValue()
         {
-            return (float)((BaseObject)this).HealthPoints / MaximumHealthPoints;
+            return HealthPoints / MaximumHealthPoints;
         }
 
         protected override IList<Connector> GetConnectorsAtPlacement()

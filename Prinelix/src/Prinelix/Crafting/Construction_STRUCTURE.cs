@@ -48,7 +48,7 @@ namespace Prinelix.Crafting
 
 		public override JObject Save()
 		{
-			JObject _jsonObject = base.Save();
+			JObject data = base.Save();
 			JObject constructionsArray = new JObject();
 
 			for (int i = 0; i < _constructions.Count; i++)
@@ -60,9 +60,9 @@ namespace Prinelix.Crafting
 				constructionsArray.AddField("[" + i + "]" + construction.name, construction.ReferenceId);
 			}
 
-			_jsonObject.AddField("Constructions", constructionsArray);
+			data.AddField("Constructions", constructionsArray);
 
-			return _jsonObject;
+			return data;
 		}
 
 		public override void Load(JObject data)

@@ -26,7 +26,7 @@ namespace Prinelix.Crafting
 
 		float IHaveAttribute.GetValue()
 		{
-			return (float)Constructions.Count / (float)_piecesRequired;
+			return (float)Constructions.Count / _piecesRequired;
 		}
 
 		public override void AddConstruction(Constructing constructing)

@@ -110,14 +110,14 @@ namespace Prinelix.Crafting
 
 		public override JObject Save()
 		{
-			JObject _jsonObject = base.Save();
+			JObject data = base.Save();
 
 			JObject jsonRigidbody = JSerializer.Serialize(rigidbody);
 
 			// Rigidbody state is stored under the key "Rigidbody".
-			_jsonObject.AddField(typeof(Rigidbody).Name, jsonRigidbody);
+			data.AddField(typeof(Rigidbody).Name, jsonRigidbody);
 
-			return _jsonObject;
+			return data;
 		}
 
 		public override void Load(JObject data)

@@ -151,25 +151,20 @@ namespace Prinelix.Crafting
 
         public void Load(JObject data)
         {
-            var name = data.GetField("Name").GetValue<string>();
-            Name = name;
+            Name = data.GetField("Name").GetValue<string>();
 
-            var description = data.GetField("Description").GetValue<string>();
-            Description = description;
+            Description = data.GetField("Description").GetValue<string>();
 
-            var prefabpath = data.GetField("PrefabAssetPath").GetValue<string>();
-            PrefabAssetPath = prefabpath;
+            PrefabAssetPath = data.GetField("PrefabAssetPath").GetValue<string>();
 
-            var spritepath = data.GetField("SpriteAssetPath").GetValue<string>();
-            SpriteAssetPath = spritepath;
+            SpriteAssetPath = data.GetField("SpriteAssetPath").GetValue<string>();
             if (!string.IsNullOrEmpty(SpriteAssetPath))
             {
                 // Resources.Load expects a path under a Resources folder.
                 Sprite = Resources.Load<Sprite>(SpriteAssetPath);
             }
 
-            var isextension = data.GetField("IsExtension").GetValue<bool>();
-            IsExtension = isextension;
+            IsExtension = data.GetField("IsExtension").GetValue<bool>();
 
             var lockable = data.GetField("Lockable");
             // Lockable, Unlocked and Limit are optional, so older data keeps the defaults.

@@ -138,11 +138,11 @@ namespace Prinelix.Crafting
 
 		public override string ToString()
 		{
-			string mattributeDescription = AttributeType.GetDescriptionAttribute();
+			string attributeDescription = AttributeType.GetDescriptionAttribute();
 			string interactiveDescription = InteractiveType.GetDescriptionAttribute();
 
 			// Trim removes the separating space when one description is empty.
-			return string.Format("{0} {1}", mattributeDescription, interactiveDescription).Trim();
+			return string.Format("{0} {1}", attributeDescription, interactiveDescription).Trim();
 		}
 
 		public JObject Save()
@@ -150,12 +150,12 @@ namespace Prinelix.Crafting
 			JObject interactiveTypeJson = JSerializer.Serialize(InteractiveType);
 			JObject attributeTypeJson = JSerializer.Serialize(AttributeType);
 
-			JObject _jsonObject = new JObject();
+			JObject data = new JObject();
 			// Saved under the keys "IType" and "MType".
-			_jsonObject.AddField("IType", interactiveTypeJson);
-			_jsonObject.AddField("MType", attributeTypeJson);
+			data.AddField("IType", interactiveTypeJson);
+			data.AddField("MType", attributeTypeJson);
 
-			return _jsonObject;
+			return data;
 		}
 
 		public void Load(JObject data)
@@ -176,13 +176,13 @@ namespace Prinelix.Crafting
 				}
 			}
 
-			JObject masteryTypeJson = data.GetField("MType");
+			JObject attributeTypeJson = data.GetField("MType");
 
-			if (masteryTypeJson != null)
+			if (attributeTypeJson != null)
 			{
 				try
 				{
-					AttributeType = (AttributeType)Enum.Parse(typeof(AttributeType), masteryTypeJson.GetValue<string>());
+					AttributeType = (AttributeType)Enum.Parse(typeof(AttributeType), attributeTypeJson.GetValue<string>());
 				}
 				catch (ArgumentException)
 				{

@@ -100,14 +100,14 @@ namespace Prinelix.Crafting
 
             _player.Character.PlayIdleAnimation("FIRE_IDLE");
 
-            EventManager.RaiseEvent(new NewNotificationEvent(new Notification($"Press {_player.Input.GetActionElementName(7).FormatColor("FFE400")} repeatedly to start a fire.", 12f, true)));
+            EventManager.RaiseEvent(new NewNotificationEvent(new Notification($"Press {_player.Input.GetActionElementName(ActionType.CTRL_ActionPrimary).FormatColor("FFE400")} repeatedly to start a fire.", 12f, true)));
 
             bool end = false;
             while (!end)
             {
                 timer += Time.deltaTime;
 
-                if (_player.Input.GetButtonDown(7))
+                if (_player.Input.GetButtonDown(ActionType.CTRL_ActionPrimary))
                 {
                     UnityEngine.Random.seed = DateTime.Now.Millisecond;
                     // Presses must come within one second of each other; a longer gap restarts the
@@ -141,7 +141,7 @@ namespace Prinelix.Crafting
 
                 // Either cancel button ends the sequence without lighting; the cleanup below still
                 // runs.
-                if (_player.Input.GetButtonDown(39) || _player.Input.GetButtonDown(4))
+                if (_player.Input.GetButtonDown((int)RewiredManager.Actions.Quit) || _player.Input.GetButtonDown((int)RewiredManager.Actions.Jump))
                 {
                     end = true;
                 }

@@ -116,15 +116,15 @@ namespace Prinelix.Crafting
                 return;
             }
 
-            if (_player.Input.GetButtonDown(29))
+            if (_player.Input.GetButtonDown((int)RewiredManager.Actions.Switch_Item))
             {
                 SwitchCurrent();
             }
-            else if (_player.Input.GetButtonDown(10))
+            else if (_player.Input.GetButtonDown((int)RewiredManager.Actions.Drop))
             {
                 DropCurrent();
             }
-            else if (_player.Input.GetButtonDown(17))
+            else if (_player.Input.GetButtonDown((int)RewiredManager.Actions.Hands))
             {
                 SelectHands();
             }
@@ -402,13 +402,13 @@ namespace Prinelix.Crafting
 
         public JObject Save()
         {
-            JObject o = new JObject();
+            JObject data = new JObject();
             if (!_currentObject.IsNullOrDestroyed())
             {
                 JObject prefab = SavingUtilities.SavePrefabToJObject(_currentObject);
                 if (prefab != null)
                 {
-                    o.AddField("CurrentObject", prefab);
+                    data.AddField("CurrentObject", prefab);
                 }
                 else
                 {
@@ -416,7 +416,7 @@ namespace Prinelix.Crafting
                 }
             }
 
-            return o;
+            return data;
         }
 
         public void Load(JObject data)

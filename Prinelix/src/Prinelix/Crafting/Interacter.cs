@@ -69,9 +69,9 @@ namespace Prinelix.Crafting
         */
         public event System.Action<IBase> GetInteractionActions;
 
-        protected virtual void OnGetInteractionActions(IBase pickupable)
+        protected virtual void OnGetInteractionActions(IBase obj)
         {
-            GetInteractionActions?.Invoke(pickupable);
+            GetInteractionActions?.Invoke(obj);
         }
 
         #endregion
@@ -140,7 +140,7 @@ namespace Prinelix.Crafting
                 OnInteractingUpdated(_timer);
                 // Holding past 0.35 seconds runs the first action; releasing sooner counts as a
                 // tap and falls through to pickup.
-                if (_timer > .35f || !_player.Input.GetButton(9))
+                if (_timer > .35f || !_player.Input.GetButton((int)RewiredManager.Actions.Interact))
                 {
                     _time = false;
                     if(_timer < 0.35f)
@@ -157,7 +157,7 @@ namespace Prinelix.Crafting
                     }
                 }
             }
-            else if (_player.Input.GetButtonDown(9))
+            else if (_player.Input.GetButtonDown((int)RewiredManager.Actions.Interact))
             {
 
                 if (_interactionActions.Count > 0)

@@ -90,7 +90,7 @@ namespace Prinelix.Crafting
         /// </summary>
         public bool ValidateSecondary(IBase obj)
         {
-            var arrow = ((IStorage<IPickupable>)PlayerRegistry.LocalPlayer.Holder.Storage).Get<Interacting_ARROW>(_arrowPrefab.CraftingType);
+            var arrow = PlayerRegistry.LocalPlayer.Holder.Storage.Get<Interacting_ARROW>(_arrowPrefab.CraftingType);
             if (arrow != null)
             {
                 _arrowProxy.MeshFilter.sharedMesh = arrow.Proxy.MeshFilter.sharedMesh;
@@ -111,7 +111,7 @@ namespace Prinelix.Crafting
 
         public void UseSecondary()
         {
-            var arrow = ((IStorage<IPickupable>)PlayerRegistry.LocalPlayer.Holder.Storage).Get<Interacting_ARROW>(_arrowPrefab.CraftingType);
+            var arrow = PlayerRegistry.LocalPlayer.Holder.Storage.Get<Interacting_ARROW>(_arrowPrefab.CraftingType);
             if (arrow != null)
             {
                 // The arrow is removed from storage and placed at the proxy before firing.

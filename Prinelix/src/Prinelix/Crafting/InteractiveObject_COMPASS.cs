@@ -19,7 +19,7 @@ namespace Prinelix.Crafting
         [SerializeField] private Transform compassPointer;
         [SerializeField] private Transform _waypoint;
 
-        private Vector3 waypointPositionOffset;
+        private Vector3 waypointPosition;
 
         /// <summary>
         /// Lerp by deltaTime * turnSpeed moves the needle a fraction of the remaining angle each
@@ -62,7 +62,7 @@ namespace Prinelix.Crafting
             if (display)
             {
                 _waypoint.gameObject.SetActive(true);
-                _waypoint.position = waypointPositionOffset;
+                _waypoint.position = waypointPosition;
             }
             else
             {
@@ -74,7 +74,7 @@ namespace Prinelix.Crafting
         {
             // Stored as an absolute world position, and DisplayWaypoint places the marker exactly
             // there.
-            waypointPositionOffset = PlayerRegistry.LocalPlayer.Movement.transform.position;
+            waypointPosition = PlayerRegistry.LocalPlayer.Movement.transform.position;
             base.Use(player);
         }
     }

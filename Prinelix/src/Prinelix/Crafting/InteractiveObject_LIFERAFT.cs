@@ -37,9 +37,9 @@ namespace Prinelix.Crafting
 		{
 			// Using a paddle means operating; any other object or bare hands means riding as a
 			// passenger.
-			var get = obj as Interactive_PADDLE;
+			var paddle = obj as Interactive_PADDLE;
 
-			if (get == null)
+			if (paddle == null)
 			{
 				// The local player's own seat is checked first so a seated player is offered to
 				// leave.
@@ -51,8 +51,8 @@ namespace Prinelix.Crafting
 				else
 				{
 					// A seat looked up under id -1 decides whether riding along is offered.
-					var driverSeat = this._vehicleMovement.GetPassengerSeat(-1);
-					if (driverSeat != null)
+					var freeSeat = this._vehicleMovement.GetPassengerSeat(-1);
+					if (freeSeat != null)
 					{
 						return "RIDE ALONG";
 					}
@@ -122,9 +122,9 @@ namespace Prinelix.Crafting
 
 		public override bool InteractWithObject(IPlayer player, IBase obj)
 		{
-			var get = obj as Interactive_PADDLE;
+			var paddle = obj as Interactive_PADDLE;
 
-			if (get == null)
+			if (paddle == null)
 			{
 				// behave like a passenger vehicle
 				return Interact(player);

@@ -12,9 +12,9 @@ namespace Prinelix.Crafting
             // Sum up all the individual weights
             var weightsum = 0f;
 
-            foreach (var weight in Items)
+            foreach (var item in Items)
             {
-                weightsum += weight.Weight;
+                weightsum += item.Weight;
             }
 
             // Run the dice!

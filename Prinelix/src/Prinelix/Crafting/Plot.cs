@@ -326,8 +326,8 @@ namespace Prinelix.Crafting
 
 			// Extra rain over the zone's rain since the save counts as watering and keeps the plot
 			// full; the refusal of water on a full plot leaves it at MAX_WATER.
-			int water = AtmosphereStorm.Instance.Rain - StrandedWorld.Instance.CurrentZone.Rain;
-			if (water > 0)
+			int extraRain = AtmosphereStorm.Instance.Rain - StrandedWorld.Instance.CurrentZone.Rain;
+			if (extraRain > 0)
 			{
 				WaterCrop(MAX_WATER, false);
 			}

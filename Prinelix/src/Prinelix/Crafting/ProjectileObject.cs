@@ -143,7 +143,7 @@ namespace Prinelix.Crafting
 
                     if (attached)
                     {
-                        _projectileMovement.Attached = (InteractiveObject)attached;
+                        _projectileMovement.Attached = attached;
 
                         JObject parentName = attachedData.GetField("Parent");
                         Transform parent = attached.transform.FindNestedChild(parentName.GetValue<string>());

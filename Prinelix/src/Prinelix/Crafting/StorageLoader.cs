@@ -32,7 +32,7 @@ namespace Prinelix.Crafting
 
         private static void Load(SlotStorage storage, JObject data)
         {
-            var _loader = LevelLoader.CurrentLoader;
+            var previousLoader = LevelLoader.CurrentLoader;
             var loader = new StorageLoader();
             // The storage loader is swapped in so objects loaded from storage queue their
             // callbacks here instead of on the level loader.
@@ -41,21 +41,21 @@ namespace Prinelix.Crafting
             storage.Load(data);
             // Deferred, post and physical callbacks run in that order, each group only after all
             // storage data has loaded.
-            foreach (var de in loader.DeferredLoading)
+            foreach (var deferred in loader.DeferredLoading)
             {
-                de?.Invoke();
+                deferred?.Invoke();
             }
             foreach (var post in loader.PostLoading)
             {
                 post?.Invoke();
             }
-            foreach (var po in loader.PhysicalLoading)
+            foreach (var physical in loader.PhysicalLoading)
             {
-                po?.Invoke();
+                physical?.Invoke();
             }
 
             // The previous loader comes back after the storage callbacks finish.
-            LevelLoader.CurrentLoader = _loader;
+            LevelLoader.CurrentLoader = previousLoader;
         }
 
         #endregion

@@ -292,11 +292,10 @@ namespace Prinelix.Crafting
             var clip = _player.Character.Animater.GetAnimation(type);
             if (clip != null)
             {
-                var startPercentage = percentage;
-                var chargeDuration = clip.length * startPercentage / _zoomSpeed;
-                var zoomRoutine = StartCoroutine(ZoomOut_Sequence(chargeDuration, startPercentage));
+                var chargeDuration = clip.length * percentage / _zoomSpeed;
+                var zoomRoutine = StartCoroutine(ZoomOut_Sequence(chargeDuration, percentage));
                 // A negative speed plays the clip backward from the charged point.
-                var animRoutine = _player.Character.Animater.Play(type, null, -_zoomSpeed, startPercentage);
+                var animRoutine = _player.Character.Animater.Play(type, null, -_zoomSpeed, percentage);
                 var interrupted = false;
 
                 var timer = 0f;

@@ -162,17 +162,17 @@ namespace Prinelix.UI.Crafting
 			if (!_view.Visible)
 				return;
 
-			if (_player.Input.GetButtonDown(31) || _player.Input.GetButtonDown(39))
+			if (_player.Input.GetButtonDown((int)RewiredManager.Actions.Cancel_Inventory) || _player.Input.GetButtonDown((int)RewiredManager.Actions.Quit))
 			{
 				Hide(true);
 			}
 
-			if (_player.Input.GetButtonDown(35))
+			if (_player.Input.GetButtonDown((int)RewiredManager.Actions.Previous_Category))
 			{
 				PreviousCategoryButton_Click(null);
 			}
 
-			if (_player.Input.GetButtonDown(36))
+			if (_player.Input.GetButtonDown((int)RewiredManager.Actions.Next_Category))
 			{
 				NextCategoryButton_Click(null);
 			}
@@ -282,8 +282,8 @@ namespace Prinelix.UI.Crafting
 			// changes while open skip this, and Hide reverses exactly these steps.
 			if (!_view.Visible)
 			{
-				_player.Input.SetAndCacheMapsEnabled(false, 0);
-                _player.Input.SetAndCacheMapsEnabled(true, 4);
+				_player.Input.SetAndCacheMapsEnabled(false, (int)ControllerMapPriority.Default);
+                _player.Input.SetAndCacheMapsEnabled(true, (int)RewiredUtilities.ActionCategory.Menu);
 				_player.PlayerCamera.MouseLook.Freeze(true);
 				_player.PlayerUI.Refresh(RefreshUIMode.Hide);
 				
@@ -295,8 +295,8 @@ namespace Prinelix.UI.Crafting
 			// Does nothing when already hidden, so the maps and mouse look aren't restored twice.
 			if (_view.Visible)
 			{
-                _player.Input.SetAndCacheMapsEnabled(true, 0);
-                _player.Input.SetAndCacheMapsEnabled(false, 4);
+                _player.Input.SetAndCacheMapsEnabled(true, (int)ControllerMapPriority.Default);
+                _player.Input.SetAndCacheMapsEnabled(false, (int)RewiredUtilities.ActionCategory.Menu);
 				_player.PlayerCamera.MouseLook.Freeze(false);
 
 				if (refresh)
@@ -452,8 +452,7 @@ namespace Prinelix.UI.Crafting
 			{
 				// _nextCategory is read when the fade-out ends, not at the click. Show updates it
 				// again through PopulateCategoryButtons.
-				CraftingCategory category = _nextCategory;
-				Show(category);
+				Show(_nextCategory);
 				FadeIn(FadeCategoryCanvasGroup_OnUpdate, FadeCategoryCanvasGroup_OnComplete, FADE_TIME);
 			}, FADE_TIME);
 
@@ -465,8 +464,7 @@ namespace Prinelix.UI.Crafting
             FadeCategoryCanvasGroup_OnBegin();
 			FadeOut(FadeCategoryCanvasGroup_OnUpdate, () =>
 			{
-				CraftingCategory category = _previousCategory;
-				Show(category);
+				Show(_previousCategory);
 				FadeIn(FadeCategoryCanvasGroup_OnUpdate, FadeCategoryCanvasGroup_OnComplete, FADE_TIME);
 			}, FADE_TIME);
 
