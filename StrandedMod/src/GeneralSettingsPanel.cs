@@ -171,14 +171,14 @@ namespace StrandedMod
 
                 // A for-loop variable is shared across iterations, so each listener needs its own
                 // copy of the index.
-                var i1 = i;
+                var toggleIndex = i;
                 sharkSettingsHolder.GetComponentsInChildren<Toggle>()[i].onValueChanged
                     .AddListener(value =>
                     {
                         // Only the toggle being switched on writes the value, so a toggle turning
                         // off never overwrites the choice.
                         if (value)
-                            ModSettingsManager.ModSettings.GeneralSettings.SharkSettings = i1;
+                            ModSettingsManager.ModSettings.GeneralSettings.SharkSettings = toggleIndex;
                     });
             }
 
@@ -192,12 +192,12 @@ namespace StrandedMod
                 [ModSettingsManager.ModSettings.GeneralSettings.SnakeSettings]
                 .isOn = true;
 
-                var i1 = i;
+                var toggleIndex = i;
                 snakeSettingsHolder.GetComponentsInChildren<Toggle>()[i].onValueChanged
                     .AddListener(value =>
                     {
                         if (value)
-                            ModSettingsManager.ModSettings.GeneralSettings.SnakeSettings = i1;
+                            ModSettingsManager.ModSettings.GeneralSettings.SnakeSettings = toggleIndex;
                     });
             }
         }

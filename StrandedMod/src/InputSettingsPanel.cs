@@ -18,7 +18,7 @@ namespace StrandedMod
         /// Maps each toggle to a single-entry dictionary of action name to KeyCode value. Update
         /// reads the name from it, so each inner dictionary must hold exactly one entry.
         /// </summary>
-        private readonly Dictionary<Toggle, Dictionary<string, int>> dict =
+        private readonly Dictionary<Toggle, Dictionary<string, int>> toggleBindings =
             new Dictionary<Toggle, Dictionary<string, int>>();
 
         private Toggle[] toggles;
@@ -30,39 +30,39 @@ namespace StrandedMod
             // at least nine toggles in this order or the indexing below throws.
             toggles = GetComponentsInChildren<Toggle>();
 
-            dict.Add(toggles[0], new Dictionary<string, int>
+            toggleBindings.Add(toggles[0], new Dictionary<string, int>
             {
                 {"Mod Settings", ModSettingsManager.ModSettings.InputSettings.ModSettingsKey}
             });
-            dict.Add(toggles[1], new Dictionary<string, int>
+            toggleBindings.Add(toggles[1], new Dictionary<string, int>
             {
                 {"Player Hud", ModSettingsManager.ModSettings.InputSettings.PlayerHudKey}
             });
-            dict.Add(toggles[2], new Dictionary<string, int>
+            toggleBindings.Add(toggles[2], new Dictionary<string, int>
             {
                 {"Tool Tweaks", ModSettingsManager.ModSettings.InputSettings.ToolTweaksKey}
             });
-            dict.Add(toggles[3], new Dictionary<string, int>
+            toggleBindings.Add(toggles[3], new Dictionary<string, int>
             {
                 {"Player Tweaks", ModSettingsManager.ModSettings.InputSettings.PlayerTweaksKey}
             });
-            dict.Add(toggles[4], new Dictionary<string, int>
+            toggleBindings.Add(toggles[4], new Dictionary<string, int>
             {
                 {"Quick Save", ModSettingsManager.ModSettings.InputSettings.QuickSaveKey}
             });
-            dict.Add(toggles[5], new Dictionary<string, int>
+            toggleBindings.Add(toggles[5], new Dictionary<string, int>
             {
                 {"Fast Travel", ModSettingsManager.ModSettings.InputSettings.FastTravelKey}
             });
-            dict.Add(toggles[6], new Dictionary<string, int>
+            toggleBindings.Add(toggles[6], new Dictionary<string, int>
             {
                 {"Hud Coloring", ModSettingsManager.ModSettings.InputSettings.HudColoringKey}
             });
-            dict.Add(toggles[7], new Dictionary<string, int>
+            toggleBindings.Add(toggles[7], new Dictionary<string, int>
             {
                 {"Spawn Menu", ModSettingsManager.ModSettings.InputSettings.SpawnMenuKey}
             });
-            dict.Add(toggles[8], new Dictionary<string, int>
+            toggleBindings.Add(toggles[8], new Dictionary<string, int>
             {
                 {"Weather", ModSettingsManager.ModSettings.InputSettings.WeatherKey}
             });
@@ -112,44 +112,44 @@ namespace StrandedMod
 
         /// <summary>
         /// Adds the default bindings, F1 to F7, T and N. Dictionary.Add throws if a toggle is
-        /// already a key, so this only works while dict is empty, which it is not once Awake has
-        /// run.
+        /// already a key, so this only works while toggleBindings is empty, which it is not once
+        /// Awake has run.
         /// </summary>
         private void LoadDefault()
         {
-            dict.Add(toggles[0], new Dictionary<string, int>
+            toggleBindings.Add(toggles[0], new Dictionary<string, int>
             {
                 {"Mod Settings", (int) KeyCode.F1}
             });
-            dict.Add(toggles[1], new Dictionary<string, int>
+            toggleBindings.Add(toggles[1], new Dictionary<string, int>
             {
                 {"Player Hud", (int) KeyCode.F2}
             });
-            dict.Add(toggles[2], new Dictionary<string, int>
+            toggleBindings.Add(toggles[2], new Dictionary<string, int>
             {
                 {"Tool Tweaks", (int) KeyCode.F3}
             });
-            dict.Add(toggles[3], new Dictionary<string, int>
+            toggleBindings.Add(toggles[3], new Dictionary<string, int>
             {
                 {"Player Tweaks", (int) KeyCode.F4}
             });
-            dict.Add(toggles[4], new Dictionary<string, int>
+            toggleBindings.Add(toggles[4], new Dictionary<string, int>
             {
                 {"Quick Save", (int) KeyCode.F5}
             });
-            dict.Add(toggles[5], new Dictionary<string, int>
+            toggleBindings.Add(toggles[5], new Dictionary<string, int>
             {
                 {"Fast Travel", (int) KeyCode.F6}
             });
-            dict.Add(toggles[6], new Dictionary<string, int>
+            toggleBindings.Add(toggles[6], new Dictionary<string, int>
             {
                 {"Hud Coloring", (int) KeyCode.F7}
             });
-            dict.Add(toggles[7], new Dictionary<string, int>
+            toggleBindings.Add(toggles[7], new Dictionary<string, int>
             {
                 {"Spawn Menu", (int) KeyCode.T}
             });
-            dict.Add(toggles[8], new Dictionary<string, int>
+            toggleBindings.Add(toggles[8], new Dictionary<string, int>
             {
                 {"Weather", (int) KeyCode.N}
             });
@@ -171,21 +171,21 @@ namespace StrandedMod
         private void Update()
         {
             // Does nothing unless some toggle is waiting and a key went down this frame.
-            if (!dict.Keys.Any(t => t.isOn) || !Input.anyKeyDown) return;
+            if (!toggleBindings.Keys.Any(t => t.isOn) || !Input.anyKeyDown) return;
             Toggle toggle = null;
-            var dict_b = (Dictionary<string, int>) null;
-            var x = string.Empty;
+            Dictionary<string, int> binding = null;
+            var actionName = string.Empty;
             // If more than one toggle is on, the last one in enumeration order wins.
-            foreach (var kv in dict)
+            foreach (var kv in toggleBindings)
                 if (kv.Key.isOn)
                 {
                     toggle = kv.Key;
-                    dict_b = kv.Value;
+                    binding = kv.Value;
                 }
 
-            if (dict_b == null) return;
+            if (binding == null) return;
             // Takes the action name from the single-entry inner dictionary.
-            foreach (var kv in dict_b) x = kv.Key;
+            foreach (var kv in binding) actionName = kv.Key;
             if (toggle == null) return;
 
             // Escape cancels the capture and is never bound. The check further down rejects it for
@@ -199,38 +199,38 @@ namespace StrandedMod
             // currentEvent is set in OnGUI. It stays null until OnGUI has run, and reading isKey
             // before then throws. Mouse presses also set anyKeyDown, and this check skips them.
             if (!currentEvent.isKey) return;
-            var e = KeyCode.Escape;
-            // Scans every KeyCode for the first one pressed this frame. If none matches, e stays
+            var key = KeyCode.Escape;
+            // Scans every KeyCode for the first one pressed this frame. If none matches, key stays
             // Escape and the press is rejected as unassignable.
             foreach (int i in Enum.GetValues(typeof(KeyCode)))
                 if (Input.GetKeyDown((KeyCode) i))
                 {
-                    e = (KeyCode) i;
+                    key = (KeyCode) i;
                     break;
                 }
 
             // Bindings must stay unique. The check covers every action, including the one being
             // rebound, so pressing its own current key is also refused.
-            if (KeyBindings.AssignedKeys.ContainsValue(e) || e == KeyCode.Escape)
+            if (KeyBindings.AssignedKeys.ContainsValue(key) || key == KeyCode.Escape)
             {
                 transform.SearchTransform("Footer").GetComponent<Text>().text =
-                    "This key (<color=ff><size=16>" + e + "</size></color>) is already in use or cannot be assigned! " +
+                    "This key (<color=ff><size=16>" + key + "</size></color>) is already in use or cannot be assigned! " +
                     "\n<size=12>Press a key to assign it! " +
                     "\nPress (<color=ff><size=16>Escape</size></color>) to cancel.</size>";
                 return;
             }
 
-            if (KeyBindings.AssignedKeys.ContainsKey(x))
-                KeyBindings.AssignedKeys[x] = e;
+            if (KeyBindings.AssignedKeys.ContainsKey(actionName))
+                KeyBindings.AssignedKeys[actionName] = key;
             else
-                KeyBindings.AssignedKeys.Add(x, e);
+                KeyBindings.AssignedKeys.Add(actionName, key);
 
             // Swaps in a new inner dictionary so the toggle keeps exactly one name-to-key entry.
-            dict[toggle] = new Dictionary<string, int>
+            toggleBindings[toggle] = new Dictionary<string, int>
             {
-                {x, (int) e}
+                {actionName, (int) key}
             };
-            toggle.gameObject.transform.SearchTransform("ButtonText").GetComponent<Text>().text = e.ToString();
+            toggle.gameObject.transform.SearchTransform("ButtonText").GetComponent<Text>().text = key.ToString();
             // Save runs before the toggle turns off, so the settings are written even if a
             // listener on the toggle throws.
             Save();

@@ -18,23 +18,23 @@ namespace StrandedMod
         {
             // Every child whose name contains "Holder" becomes a slot, in hierarchy order. There
             // must be at least as many slots as occupied backpack slots.
-            foreach (var transform in gameObject.GetComponentsInChildren<RectTransform>())
+            foreach (var child in gameObject.GetComponentsInChildren<RectTransform>())
             {
-                if (transform.name.Contains("Holder"))
-                    list.Add(transform.gameObject);
+                if (child.name.Contains("Holder"))
+                    slots.Add(child.gameObject);
             }
             // The panel hides itself, so Update only runs once something else activates it.
             gameObject.SetActive(false);
         }
 
-        readonly List<GameObject> list = new List<GameObject>();
-        private static IList<IPickupable> pickupables2 = new List<IPickupable>();
+        readonly List<GameObject> slots = new List<GameObject>();
+        private static IList<IPickupable> shownPickupables = new List<IPickupable>();
 
         /// <summary>
         /// Compares the item lists in order, by reference.
         /// </summary>
         static bool ListMatch =>
-            Pickupables.Count == pickupables2.Count && !Pickupables.Where((t, i) => t != pickupables2[i]).Any();
+            Pickupables.Count == shownPickupables.Count && !Pickupables.Where((t, i) => t != shownPickupables[i]).Any();
 
         /// <summary>
         /// Returns an empty list rather than null in every not-ready state. Empty slots are
@@ -67,43 +67,43 @@ namespace StrandedMod
         {
             
             // Hides every slot first, then shows only as many as there are items.
-            foreach (var g in list)
+            foreach (var slot in slots)
             {
-                if (g.gameObject.activeSelf)
+                if (slot.gameObject.activeSelf)
                 {
-                    g.gameObject.SetActive(false);
+                    slot.gameObject.SetActive(false);
                 }
             }
 
-            if (pickupables2.Count > 0)
+            if (shownPickupables.Count > 0)
             {
-                for (var s = 0; s < pickupables2.Count; s++)
+                for (var s = 0; s < shownPickupables.Count; s++)
                 {
-                    list[s].gameObject.SetActive(s <= pickupables2.Count - 1);
+                    slots[s].gameObject.SetActive(s <= shownPickupables.Count - 1);
 
 
-                    if (s <= pickupables2.Count - 1 && pickupables2.Count > s)
+                    if (s <= shownPickupables.Count - 1 && shownPickupables.Count > s)
                     {
                         // GetComponentsInChildren includes the holder itself, so index 1 is the
                         // second Image found, not the holder's first child image.
-                        var img = list[s].GetComponentsInChildren<Image>()[1];
-                        var icon = Icons.GetMediumIcon(pickupables2[s].CraftingType.AttributeType,
-                            pickupables2[s].CraftingType.InteractiveType);
+                        var img = slots[s].GetComponentsInChildren<Image>()[1];
+                        var icon = Icons.GetMediumIcon(shownPickupables[s].CraftingType.AttributeType,
+                            shownPickupables[s].CraftingType.InteractiveType);
 
                         // Falls back to the small icon when no medium icon exists for the type.
                         if (icon == null)
                         {
-                            icon = Icons.GetSmallIcon(pickupables2[s].CraftingType.AttributeType,
-                                pickupables2[s].CraftingType.InteractiveType);
+                            icon = Icons.GetSmallIcon(shownPickupables[s].CraftingType.AttributeType,
+                                shownPickupables[s].CraftingType.InteractiveType);
                         }
 
                         img.sprite = icon;
                     }
                 }
             }
-            if (pickupables2.Count == 0)
+            if (shownPickupables.Count == 0)
             {
-                list[0].gameObject.SetActive(false);
+                slots[0].gameObject.SetActive(false);
             }
         }
 
@@ -119,8 +119,8 @@ namespace StrandedMod
             if (ListMatch)
                 return;
             // Keeps this snapshot so that ListMatch in later frames compares against it.
-            pickupables2 = new List<IPickupable>();
-            pickupables2 = Pickupables;
+            shownPickupables = new List<IPickupable>();
+            shownPickupables = Pickupables;
             PickupablesListChanged();
         }
 

@@ -129,20 +129,20 @@ namespace StrandedMod
                 // of preserving its world position.
                 modSettings.transform.SetParent(optionsButton.transform.parent, false);
                 modSettings.GetComponent<TMPLabelButtonViewAdapter>().Text = "MOD SETTINGS";
-                modSettings.GetComponent<TMPLabelButtonViewAdapter>().Click += (Action<object>) (i =>
+                modSettings.GetComponent<TMPLabelButtonViewAdapter>().Click += sender =>
                 {
                     // This toggles the window directly instead of through Show. In the main menu
                     // Show would only activate it anyway.
                     modContainerPanel.gameObject.SetActive(!modContainerPanel.gameObject.activeSelf);
-                });
+                };
             }
 
             // A new game resets the time multipliers before the gameplay helpers are loaded.
-            Singleton<UMainMenuViewAdapter>.Instance.NewGameButton.Click += (Action<object>)(i =>
+            Singleton<UMainMenuViewAdapter>.Instance.NewGameButton.Click += sender =>
             {
                 ResetTimeScale();
                 Init();
-            });
+            };
 
             // Continue is hooked only if it is visible when Start runs. If it becomes visible
             // later, it gets no handler here.
@@ -150,10 +150,10 @@ namespace StrandedMod
             {
                 if(Singleton<UMainMenuViewAdapter>.Instance.ContinueButton.Visible)
                 {
-                    Singleton<UMainMenuViewAdapter>.Instance.ContinueButton.Click += (Action<object>)(i =>
+                    Singleton<UMainMenuViewAdapter>.Instance.ContinueButton.Click += sender =>
                     {
                         Init();
-                    });
+                    };
                 }
             }
         }
@@ -365,8 +365,8 @@ namespace StrandedMod
             modContainerPanel.gameObject.SetActive(true);
             if (Game.State == GameState.MainMenu) return;
             
-            RewiredUtilities.SetAndCacheMapsEnabled(Singleton<DeveloperMode>.Instance.Player.Input, false, 0);
-            RewiredUtilities.SetAndCacheMapsEnabled(Singleton<DeveloperMode>.Instance.Player.Input, true, 4);
+            RewiredUtilities.SetAndCacheMapsEnabled(Singleton<DeveloperMode>.Instance.Player.Input, false, (int)ControllerMapPriority.Default);
+            RewiredUtilities.SetAndCacheMapsEnabled(Singleton<DeveloperMode>.Instance.Player.Input, true, (int)RewiredUtilities.ActionCategory.Menu);
             Singleton<DeveloperMode>.Instance.Player.PlayerCamera.MouseLook.Freeze(true);
         }
         /// <summary>
@@ -379,8 +379,8 @@ namespace StrandedMod
             modContainerPanel.gameObject.SetActive(false);
             if (Game.State == GameState.MainMenu) return;
 
-            RewiredUtilities.SetAndCacheMapsEnabled(Singleton<DeveloperMode>.Instance.Player.Input, true, 0);
-            RewiredUtilities.SetAndCacheMapsEnabled(Singleton<DeveloperMode>.Instance.Player.Input, false, 4);
+            RewiredUtilities.SetAndCacheMapsEnabled(Singleton<DeveloperMode>.Instance.Player.Input, true, (int)ControllerMapPriority.Default);
+            RewiredUtilities.SetAndCacheMapsEnabled(Singleton<DeveloperMode>.Instance.Player.Input, false, (int)RewiredUtilities.ActionCategory.Menu);
             Singleton<DeveloperMode>.Instance.Player.PlayerCamera.MouseLook.Freeze(false);
         }
     }

@@ -85,8 +85,8 @@ namespace StrandedMod
                 // the window without calling it.
                 if (Game.State == GameState.InGame || Game.State == GameState.Develop)
                 {
-                    RewiredUtilities.SetAndCacheMapsEnabled(Singleton<DeveloperMode>.Instance.Player.Input, true, 0);
-                    RewiredUtilities.SetAndCacheMapsEnabled(Singleton<DeveloperMode>.Instance.Player.Input, false, 4);
+                    RewiredUtilities.SetAndCacheMapsEnabled(Singleton<DeveloperMode>.Instance.Player.Input, true, (int)ControllerMapPriority.Default);
+                    RewiredUtilities.SetAndCacheMapsEnabled(Singleton<DeveloperMode>.Instance.Player.Input, false, (int)RewiredUtilities.ActionCategory.Menu);
                     Singleton<DeveloperMode>.Instance.Player.PlayerCamera.MouseLook.Freeze(false);
                 }
                 ModSettingsManager.Save();

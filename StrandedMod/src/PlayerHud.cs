@@ -34,32 +34,32 @@ namespace StrandedMod
 
         private void Update()
         {
-            var game = Game.State;
+            var state = Game.State;
 
             // Updates only while playing or paused, so the bars keep their last values in menus.
-            if (game != GameState.InGame && game != GameState.Pause) return;
+            if (state != GameState.InGame && state != GameState.Pause) return;
 
-            var player = DeveloperMode.Instance;
+            var developerMode = DeveloperMode.Instance;
 
-            if (player == null || player.Player == null) return;
+            if (developerMode == null || developerMode.Player == null) return;
             
-            healthUi.GetComponent<Image>().fillAmount = player.Player.Statistics.HealthPercent;
+            healthUi.GetComponent<Image>().fillAmount = developerMode.Player.Statistics.HealthPercent;
             // "#" prints nothing for zero, so 0 health shows as just "%". A value of 0.456 shows
             // as "46%".
             healthUi.GetComponentInChildren<Text>().text =
-                (player.Player.Statistics.HealthPercent * 100).ToString("#") + "%";
+                (developerMode.Player.Statistics.HealthPercent * 100).ToString("#") + "%";
 
-            foodUi.GetComponent<Image>().fillAmount = player.Player.Statistics.CaloriesPercent;
+            foodUi.GetComponent<Image>().fillAmount = developerMode.Player.Statistics.CaloriesPercent;
             foodUi.GetComponentInChildren<Text>().text =
-                (player.Player.Statistics.CaloriesPercent * 100).ToString("#") + "%";
+                (developerMode.Player.Statistics.CaloriesPercent * 100).ToString("#") + "%";
 
-            thirstUi.GetComponent<Image>().fillAmount = player.Player.Statistics.FluidsPercent;
+            thirstUi.GetComponent<Image>().fillAmount = developerMode.Player.Statistics.FluidsPercent;
             thirstUi.GetComponentInChildren<Text>().text =
-                (player.Player.Statistics.FluidsPercent * 100).ToString("#") + "%";
+                (developerMode.Player.Statistics.FluidsPercent * 100).ToString("#") + "%";
 
             // Sleep is read from a private field by reflection and divided by 7, so a value of 350
             // fills the 0-100 slider to 50. If the field is renamed this breaks at runtime.
-            sleepUi.GetComponent<Slider>().value = (float)player.Player.Statistics.GetPrivateFieldValue("_sleep") / 7f;
+            sleepUi.GetComponent<Slider>().value = (float)developerMode.Player.Statistics.GetPrivateFieldValue("_sleep") / 7f;
 
             // Sun exposure time is scaled by 100 before going to the slider. Values above the
             // slider's max are clamped by Unity.

@@ -140,11 +140,11 @@ namespace StrandedMod
         /// example, is bottom right. The anchoredPosition is left unchanged, so any offset carries
         /// over.
         /// </summary>
-        private static void HudPivot(RectTransform rect0, float x, float y)
+        private static void HudPivot(RectTransform hudRect, float x, float y)
         {
-            rect0.anchorMin = new Vector2(x, y);
-            rect0.anchorMax = new Vector2(x, y);
-            rect0.pivot = new Vector2(x, y);
+            hudRect.anchorMin = new Vector2(x, y);
+            hudRect.anchorMax = new Vector2(x, y);
+            hudRect.pivot = new Vector2(x, y);
         }
     }
 }

@@ -22,7 +22,7 @@ namespace StrandedMod
         /// Set once the deferred wiring in Update has finished. From then on, Update returns at once
         /// and OnEnable shows the player's conditions on the toggles.
         /// </summary>
-        bool initialize;
+        bool initialized;
         RectTransform playerStats;
         RectTransform speedStats;
         RectTransform statusEffects;
@@ -161,7 +161,7 @@ namespace StrandedMod
 
             if (PlayerRegistry.LocalPlayer.Statistics == null) return;
 
-            if (!initialize) return;
+            if (!initialized) return;
 
             if (poison != null)
             {
@@ -363,14 +363,14 @@ namespace StrandedMod
 
             if (PlayerRegistry.LocalPlayer.Statistics == null) return;
 
-            if (initialize) return;
+            if (initialized) return;
 
             InitializeStatusEffects();
             InitializeSpeedStats();
 
             // Set only after every step has run. The steps add components and listeners, so
             // running them a second time would duplicate them.
-            initialize = true;
+            initialized = true;
         }
 
         void InitializeSpeedStats()

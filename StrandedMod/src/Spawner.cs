@@ -48,15 +48,15 @@ namespace StrandedMod
                 {
                     // Spawns 1 unit ahead. A Rigidbody gets a 2 unit/s forward push; anything else
                     // is moved to 2 units ahead.
-                    GameObject gameObject = Instantiate(CachedObject, PlayerRegistry.LocalPlayer.PlayerCamera.transform.position + PlayerRegistry.LocalPlayer.PlayerCamera.transform.forward * 1f, Quaternion.identity);
+                    GameObject spawned = Instantiate(CachedObject, PlayerRegistry.LocalPlayer.PlayerCamera.transform.position + PlayerRegistry.LocalPlayer.PlayerCamera.transform.forward * 1f, Quaternion.identity);
 
-                    if (gameObject.GetComponent<Rigidbody>())
+                    if (spawned.GetComponent<Rigidbody>())
                     {
-                        gameObject.GetComponent<Rigidbody>().AddForce(PlayerRegistry.LocalPlayer.PlayerCamera.transform.forward * 2f, ForceMode.VelocityChange);
+                        spawned.GetComponent<Rigidbody>().AddForce(PlayerRegistry.LocalPlayer.PlayerCamera.transform.forward * 2f, ForceMode.VelocityChange);
                     }
                     else
                     {
-                        gameObject.transform.position = PlayerRegistry.LocalPlayer.PlayerCamera.transform.position + PlayerRegistry.LocalPlayer.PlayerCamera.transform.forward * 2f;
+                        spawned.transform.position = PlayerRegistry.LocalPlayer.PlayerCamera.transform.position + PlayerRegistry.LocalPlayer.PlayerCamera.transform.forward * 2f;
                     }
 
                     isOver = false;
@@ -80,7 +80,7 @@ namespace StrandedMod
                     {
                         var prefab = (IConstructable)Crafter.FindPrefab(CachedBuildingObject);
 
-                        float maxHealth = ((IBase)prefab).gameObject.GetComponent<Constructing>().MaximumHealthPoints;
+                        float maxHealth = prefab.gameObject.GetComponent<Constructing>().MaximumHealthPoints;
 
                         prefab.HealthPoints = MaxHealthDict[CachedBuildingObject] && maxHealth > 0 ? maxHealth : 0;
                     }

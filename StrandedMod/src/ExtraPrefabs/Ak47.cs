@@ -33,7 +33,7 @@ namespace StrandedMod.ExtraPrefabs
         /// <summary>
         /// Shows the magazine size and the rounds left, e.g. "Ak-47 30/(12)".
         /// </summary>
-        public override string GetDisplayName() => DisplayName + " 30/(" + bullets + ")";
+        public override string GetDisplayName() => DisplayName + " " + MaxBullets + "/(" + bullets + ")";
         public override string GetHealth() => "Invincible";
 
         private float nextFire;
@@ -83,7 +83,7 @@ namespace StrandedMod.ExtraPrefabs
 
             #region Replics
 
-            typeof(InteractiveObject).SetPrivateFieldValue(this, "_classification", 5);
+            typeof(InteractiveObject).SetPrivateFieldValue(this, "_classification", InteractiveObjectClassification.Awesome);
             typeof(InteractiveObject).SetPrivateFieldValue(this, "_invincible", true);
             typeof(InteractiveObject).SetPrivateFieldValue(this, "_description", "Avtomat Kalashnikova");
             typeof(InteractiveObject).SetPrivateFieldValue(this, "_originalDurabilityPoints", DurabilityPoints);
@@ -154,9 +154,9 @@ namespace StrandedMod.ExtraPrefabs
 
             // This ray checks terrain only. A hit at or below y -0.4 counts as under water, and
             // the splash goes at the wave height above that point.
-            if (Physics.Raycast(new Ray(Cameras.AllCameras[0].Camera.transform.position, Cameras.AllCameras[0].Camera.transform.forward), out RaycastHit fishTouch, float.PositiveInfinity, 1 << Layers.TERRAIN) && fishTouch.point.y <= -0.4f)
+            if (Physics.Raycast(new Ray(Cameras.AllCameras[0].Camera.transform.position, Cameras.AllCameras[0].Camera.transform.forward), out RaycastHit terrainHit, float.PositiveInfinity, 1 << Layers.TERRAIN) && terrainHit.point.y <= -0.4f)
             {
-                Vector3 point = fishTouch.point;
+                Vector3 point = terrainHit.point;
                 point.y = Ceto.Ocean.Instance.QueryWaves(point.x, point.z);
 
                 ParticleManager.CreateParticle(Singleton<ParticleManager>.Instance.waterSplash_Small, point);
@@ -361,19 +361,19 @@ namespace StrandedMod.ExtraPrefabs
         /// </summary>
         private void Awake()
         {
-            GameObject gameObject = PrefabHolder.Ak47GameObject;
-            if (gameObject == null)
+            GameObject prefab = PrefabHolder.Ak47GameObject;
+            if (prefab == null)
                 return;
 
-            SaveablePrefab saveable = gameObject.AddComponent<Ak47>();
+            SaveablePrefab saveable = prefab.AddComponent<Ak47>();
             // Must equal the PrefabId that Ak47.Awake sets.
             saveable.PrefabId = "12345678-1234-5678-1234-123456789012";
 
             // Registers the prefab reference only once, so a second Awake adds no duplicate.
-            if (!Prefabs.PrefabReferences.Contains(gameObject.GetPrefabReferences()))
-                Prefabs.PrefabReferences.Add(gameObject.AddPrefabReferences("12345678-1234-5678-1234-123456789012"));
+            if (!Prefabs.PrefabReferences.Contains(prefab.GetPrefabReferences()))
+                Prefabs.PrefabReferences.Add(prefab.AddPrefabReferences("12345678-1234-5678-1234-123456789012"));
 
-            Obj = gameObject;
+            Obj = prefab;
         }
     }
 }

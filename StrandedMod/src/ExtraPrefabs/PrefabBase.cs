@@ -43,28 +43,28 @@ namespace StrandedMod.ExtraPrefabs
 
             // Reaches the static icon caches by field name. If a field is renamed, the lookup
             // gives null and ContainsKey throws.
-            Dictionary<CraftingType, Sprite> _smallIcons = (Dictionary<CraftingType, Sprite>)PrivateFieldValue(typeof(Icons), typeof(Icons), "_smallIcons");
+            Dictionary<CraftingType, Sprite> smallIcons = (Dictionary<CraftingType, Sprite>)PrivateFieldValue(typeof(Icons), typeof(Icons), "_smallIcons");
             // One sprite serves as both the small and the medium icon. Existing keys are left
             // alone, so repeat calls don't throw.
-            if (!_smallIcons.ContainsKey(current.CraftingType))
-                _smallIcons.Add(current.CraftingType, current.Icon);
+            if (!smallIcons.ContainsKey(current.CraftingType))
+                smallIcons.Add(current.CraftingType, current.Icon);
 
-            Dictionary<CraftingType, Sprite> _mediumIcons = (Dictionary<CraftingType, Sprite>)PrivateFieldValue(typeof(Icons), typeof(Icons), "_mediumIcons");
-            if (!_mediumIcons.ContainsKey(current.CraftingType))
-                _mediumIcons.Add(current.CraftingType, current.Icon);
+            Dictionary<CraftingType, Sprite> mediumIcons = (Dictionary<CraftingType, Sprite>)PrivateFieldValue(typeof(Icons), typeof(Icons), "_mediumIcons");
+            if (!mediumIcons.ContainsKey(current.CraftingType))
+                mediumIcons.Add(current.CraftingType, current.Icon);
 
             obj.transform.SetLayerRecursively(Layers.INTERACTIVE_OBJECTS);
 
             AudioManager.AudioCombo newCombo = new AudioManager.AudioCombo();
             // Copies the clips of the game's existing combo for the same InteractiveType.
-            AudioManager.AudioCombo find = Singleton<AudioManager>.Instance.Combos.Find(delegate (AudioManager.AudioCombo m)
+            AudioManager.AudioCombo existingCombo = Singleton<AudioManager>.Instance.Combos.Find(delegate (AudioManager.AudioCombo m)
             {
                 return m.Type == current.InteractiveType;
             });
-            if (find == null)
+            if (existingCombo == null)
                 return obj;
-            newCombo.Combos = find.Combos;
-            newCombo.SplitClip = find.SplitClip;
+            newCombo.Combos = existingCombo.Combos;
+            newCombo.SplitClip = existingCombo.SplitClip;
             newCombo.Type = current.InteractiveType;
 
             if (!Singleton<AudioManager>.Instance.Combos.Contains(newCombo))
