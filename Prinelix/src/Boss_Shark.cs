@@ -289,7 +289,7 @@ public class Boss_Shark : SwimCreature
 		bool clear = true;
 		RaycastHit hit;
 		Vector3 vel = pos - transform.position;
-		if (Physics.SphereCast(transform.position, _colliderWidth, vel, out hit, vel.magnitude, (int)ColisionMask, QueryTriggerInteraction.Ignore))
+		if (Physics.SphereCast(transform.position, _colliderWidth, vel, out hit, vel.magnitude, ColisionMask, QueryTriggerInteraction.Ignore))
 		{
 			// Hits on the player or on the shark itself do not block the path.
 			if (hit.collider.gameObject.transform != Player.transform && hit.collider.gameObject.transform != transform)

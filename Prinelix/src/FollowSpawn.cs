@@ -200,7 +200,7 @@ public class FollowSpawn : MonoBehaviour
 
         if (newPosition != _spawnGrids[1, 1])
         {
-            SpawnGrid[,] newGrid = new SpawnGrid[3, 3];
+            SpawnGrid[,] newGrid = new SpawnGrid[GRID_SIZE, GRID_SIZE];
             for (int i = 0; i < GRID_SIZE; i++)
             {
                 for (int g = 0; g < GRID_SIZE; g++)
@@ -262,14 +262,14 @@ public class FollowSpawn : MonoBehaviour
     {
         // The first index steps along x and the second steps along -z, with the centre cell as the
         // reference.
-        _spawnGrids[0, 0].Grid.position = new Vector3(_spawnGrids[1, 1].Grid.position.x - 20, transform.position.y, _spawnGrids[1, 1].Grid.position.z + 20);
-        _spawnGrids[0, 1].Grid.position = new Vector3(_spawnGrids[1, 1].Grid.position.x - 20, transform.position.y, _spawnGrids[1, 1].Grid.position.z);
-        _spawnGrids[0, 2].Grid.position = new Vector3(_spawnGrids[1, 1].Grid.position.x - 20, transform.position.y, _spawnGrids[1, 1].Grid.position.z - 20);
-        _spawnGrids[1, 0].Grid.position = new Vector3(_spawnGrids[1, 1].Grid.position.x, transform.position.y, _spawnGrids[1, 1].Grid.position.z + 20);
-        _spawnGrids[1, 2].Grid.position = new Vector3(_spawnGrids[1, 1].Grid.position.x, transform.position.y, _spawnGrids[1, 1].Grid.position.z - 20);
-        _spawnGrids[2, 0].Grid.position = new Vector3(_spawnGrids[1, 1].Grid.position.x + 20, transform.position.y, _spawnGrids[1, 1].Grid.position.z + 20);
-        _spawnGrids[2, 1].Grid.position = new Vector3(_spawnGrids[1, 1].Grid.position.x + 20, transform.position.y, _spawnGrids[1, 1].Grid.position.z);
-        _spawnGrids[2, 2].Grid.position = new Vector3(_spawnGrids[1, 1].Grid.position.x + 20, transform.position.y, _spawnGrids[1, 1].Grid.position.z - 20);
+        _spawnGrids[0, 0].Grid.position = new Vector3(_spawnGrids[1, 1].Grid.position.x - GRID_DIMENSION, transform.position.y, _spawnGrids[1, 1].Grid.position.z + GRID_DIMENSION);
+        _spawnGrids[0, 1].Grid.position = new Vector3(_spawnGrids[1, 1].Grid.position.x - GRID_DIMENSION, transform.position.y, _spawnGrids[1, 1].Grid.position.z);
+        _spawnGrids[0, 2].Grid.position = new Vector3(_spawnGrids[1, 1].Grid.position.x - GRID_DIMENSION, transform.position.y, _spawnGrids[1, 1].Grid.position.z - GRID_DIMENSION);
+        _spawnGrids[1, 0].Grid.position = new Vector3(_spawnGrids[1, 1].Grid.position.x, transform.position.y, _spawnGrids[1, 1].Grid.position.z + GRID_DIMENSION);
+        _spawnGrids[1, 2].Grid.position = new Vector3(_spawnGrids[1, 1].Grid.position.x, transform.position.y, _spawnGrids[1, 1].Grid.position.z - GRID_DIMENSION);
+        _spawnGrids[2, 0].Grid.position = new Vector3(_spawnGrids[1, 1].Grid.position.x + GRID_DIMENSION, transform.position.y, _spawnGrids[1, 1].Grid.position.z + GRID_DIMENSION);
+        _spawnGrids[2, 1].Grid.position = new Vector3(_spawnGrids[1, 1].Grid.position.x + GRID_DIMENSION, transform.position.y, _spawnGrids[1, 1].Grid.position.z);
+        _spawnGrids[2, 2].Grid.position = new Vector3(_spawnGrids[1, 1].Grid.position.x + GRID_DIMENSION, transform.position.y, _spawnGrids[1, 1].Grid.position.z - GRID_DIMENSION);
     }
     private void GenerateObjects()
     {

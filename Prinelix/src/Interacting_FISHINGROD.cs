@@ -547,19 +547,19 @@ public class Interacting_FISHINGROD : ConstructionObject, IChargeable, IUseable,
                 if (_fishProxy != null)
                 {
 
-                    Vector3 t = _activeBobber.rigidbody.velocity;
-                    t.y = 0;
-                    t.Normalize();
-                    Vector3 b = _activeBobber.transform.position - calfPos;
-                    b.y = 0;
-                    b.Normalize();
+                    Vector3 heading = _activeBobber.rigidbody.velocity;
+                    heading.y = 0;
+                    heading.Normalize();
+                    Vector3 awayFromPlayer = _activeBobber.transform.position - calfPos;
+                    awayFromPlayer.y = 0;
+                    awayFromPlayer.Normalize();
 
                     // Maps direction to 0–1: 1 when the bobber moves away from the player, 0 when
                     // it moves toward. The fish is then drawn 1.7 units ahead of the bobber when
                     // fleeing and 1.7 behind when being reeled.
-                    float dot = Vector3.Dot(t, b) * 0.5f + 0.5f;
+                    float dot = Vector3.Dot(heading, awayFromPlayer) * 0.5f + 0.5f;
 
-                    Vector3 offset = t;
+                    Vector3 offset = heading;
                     offset *= Mathf.Lerp(-1.7f, 1.7f, dot);
                     Vector3 pos = _activeBobber.transform.position + offset + FISH_PROXY_BOBBER_Y_OFFSET;
 
@@ -607,14 +607,14 @@ public class Interacting_FISHINGROD : ConstructionObject, IChargeable, IUseable,
                 idealPitch = 0f;
             }
             _reelAudio.pitch = Mathf.Lerp(_reelAudio.pitch, idealPitch, Time.deltaTime * 2);
-            float reelScale2 = Mathf.Clamp(bobberSpeed * 0.5f, 0, 1);
+            float reelSpin = Mathf.Clamp(bobberSpeed * 0.5f, 0, 1);
             if (applyTension)
             {
-                _fishingReel.transform.Rotate(-(reelScale2 * 10), 0, 0.0f);
+                _fishingReel.transform.Rotate(-(reelSpin * 10), 0, 0.0f);
             }
             else if (reel && !_fishPulling)
             {
-                _fishingReel.transform.Rotate((reelScale2 * 5), 0, 0.0f);
+                _fishingReel.transform.Rotate((reelSpin * 5), 0, 0.0f);
             }
         }
     }

@@ -257,7 +257,7 @@ public class Piscus_Creature : StateMachine<Piscus_Creature>
             // point in the square of half-width BiomeSize around the current position, 50 units
             // up, and casts a 4-unit sphere straight down.
             var _position = transform.position + new Vector3(Random.Range(-BiomeSize, BiomeSize), 50, Random.Range(-BiomeSize, BiomeSize));
-            if (Physics.SphereCast(_position, 4f, -Vector3.up, out RaycastHit hit, Mathf.Infinity, (int) _attackingCollisionLayermask))
+            if (Physics.SphereCast(_position, 4f, -Vector3.up, out RaycastHit hit, Mathf.Infinity, _attackingCollisionLayermask))
             {
                 // Only a hit below -5 is accepted. Shallower hits, or no hit at all, count as a
                 // failed attempt.

@@ -87,10 +87,9 @@ namespace Prinelix
 				// at peak 1.5 × deltaTime sideways.
 				Vector3 steerInfluence = transform.right * (Mathf.PingPong(Time.time * (_currentSpeed * .5f), 2) - 1) * 1.5f * Time.deltaTime;
 
-				Vector3 velocity = (dir * _currentSpeed) + steerInfluence;
-				velocity.y = 0;
+				Vector3 targetVelocity = (dir * _currentSpeed) + steerInfluence;
+				targetVelocity.y = 0;
 
-				Vector3 targetVelocity = velocity;
 				// Only the horizontal difference from the current velocity is applied, so gravity
 				// and slopes keep control of vertical motion.
 				Vector3 deltaVelocity = targetVelocity - _rigidbody.velocity;

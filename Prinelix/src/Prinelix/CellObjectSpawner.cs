@@ -302,7 +302,7 @@ namespace Prinelix
                 // Spreads the instances on a square lattice, capped at 8 per side. For example, 16
                 // instances give a spacing of 20 / 4 = 5, with slots at 2.5, 7.5, 12.5 and 17.5;
                 // 100 instances are capped at 2.5 spacing, which is 64 slots.
-                float instanceSize = (float)CELL_WIDTH / Mathf.Min(CELL_RESOLUTION, Mathf.Sqrt(cellObjectSettings.MaximumInstances));
+                float instanceSize = CELL_WIDTH / Mathf.Min(CELL_RESOLUTION, Mathf.Sqrt(cellObjectSettings.MaximumInstances));
                 float instanceSizeHalf = instanceSize / 2F;
 
                 for (float x = instanceSizeHalf; x < CELL_WIDTH; x += instanceSize)

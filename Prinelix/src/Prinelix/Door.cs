@@ -58,17 +58,17 @@ namespace Prinelix
 		private void Awake()
 		{
 			// In flips the axis so the same positive angle swings the other way.
-			int num = ((_direction != Direction.In) ? 1 : (-1));
+			int sign = ((_direction != Direction.In) ? 1 : (-1));
 			switch (_doorHingeAxis)
 			{
 			case DoorHingeAxis.X:
-				_axis = new Vector3(1 * num, 0f, 0f);
+				_axis = new Vector3(1 * sign, 0f, 0f);
 				break;
 			case DoorHingeAxis.Y:
-				_axis = new Vector3(0f, 1 * num, 0f);
+				_axis = new Vector3(0f, 1 * sign, 0f);
 				break;
 			case DoorHingeAxis.Z:
-				_axis = new Vector3(0f, 0f, 1 * num);
+				_axis = new Vector3(0f, 0f, 1 * sign);
 				break;
 			}
 		}

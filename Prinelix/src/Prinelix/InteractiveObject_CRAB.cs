@@ -114,7 +114,7 @@ namespace Prinelix
 		public void Kill()
 		{
 			_isAlive = false;
-			if ((bool)_crab)
+			if (_crab)
 			{
 				_crab.Kill();
 			}
@@ -138,18 +138,18 @@ namespace Prinelix
 		{
 			JObject jObject = base.Save();
 			jObject.AddField("IsAlive", _isAlive);
-			JObject field = this.SaveSkinnable();
-			jObject.AddField("Skinnable", field);
+			JObject skinnable = this.SaveSkinnable();
+			jObject.AddField("Skinnable", skinnable);
 			return jObject;
 		}
 
 		public override void Load(JObject data)
 		{
 			base.Load(data);
-			JObject field = data.GetField("IsAlive");
-			if ((bool)field)
+			JObject isAlive = data.GetField("IsAlive");
+			if (isAlive)
 			{
-				_isAlive = field.GetValue<bool>();
+				_isAlive = isAlive.GetValue<bool>();
 			}
 			// Redoes the death state without firing OnKilled or unparenting again.
 			if (!_isAlive)
@@ -160,10 +160,10 @@ namespace Prinelix
 				CanPickUp = true;
 				IsDamageable = false;
 			}
-			JObject field2 = data.GetField("Skinnable");
-			if (field2 != null)
+			JObject skinnable = data.GetField("Skinnable");
+			if (skinnable != null)
 			{
-				this.LoadSkinnable(field2);
+				this.LoadSkinnable(skinnable);
 			}
 		}
 	}

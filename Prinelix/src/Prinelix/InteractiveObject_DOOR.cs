@@ -68,11 +68,11 @@ namespace Prinelix
 		public override void Load(JObject data)
 		{
 			base.Load(data);
-			bool value = data.GetField("firstOpen").GetValue<bool>();
-			_firstOpen = value;
-			bool value2 = data.GetField("opened").GetValue<bool>();
+			bool firstOpen = data.GetField("firstOpen").GetValue<bool>();
+			_firstOpen = firstOpen;
+			bool opened = data.GetField("opened").GetValue<bool>();
 			// Only the opened state is replayed; a closed save leaves the door as spawned.
-			if (value2)
+			if (opened)
 			{
 				this.Open();
 			}

@@ -15,12 +15,12 @@ namespace Prinelix
     public class InteractiveObject_FOOD : InteractiveObject, ISmokable, IAttachable, IPickupable, IAnimatablePrimary, ICraftingDisplayableStorable, IDisplayableStorable, IStorable, IBase, global::ISaveablePrefab, global::ISaveableReference, global::ISaveable, IPhysical, ISplittable
     {
         /// <summary>
-        /// Matches the literal 1f in CheckSpoiled; changing one without the other splits the rule.
+        /// Game days after TimePicked past which food spoils in CheckSpoiled.
         /// </summary>
         protected const float DAYS_TO_SPOIL = 1f;
 
         /// <summary>
-        /// Matches the literal 5f in Load, past which saved spoiled food is removed.
+        /// Game days after TimePicked past which saved spoiled food is removed in Load.
         /// </summary>
         protected const float DAYS_TO_DESTROY = 5f;
 
@@ -265,7 +265,7 @@ namespace Prinelix
 
         private void Holder_Pickup()
         {
-            if ((bool)_pickSound)
+            if (_pickSound)
             {
                 AudioManager.Instance.PlaySound(_pickSound, 1f);
             }
@@ -280,7 +280,7 @@ namespace Prinelix
             {
                 float daysSince = GameTime.GetDaysSince(TimePicked);
                 // Spoils after more than one game day since TimePicked.
-                if (daysSince > 1f)
+                if (daysSince > DAYS_TO_SPOIL)
                 {
                     Spoil();
                 }
@@ -328,33 +328,33 @@ namespace Prinelix
             if (_servings > 0)
             {
                 CheckSpoiled();
-                float num = _vomitChance;
+                float vomitChance = _vomitChance;
                 if (Cooking != null)
                 {
-                    num = Cooking.GetCookingProgress();
+                    vomitChance = Cooking.GetCookingProgress();
                 }
                 if (_smoking != null && _smoking.Smoked)
                 {
-                    num = 0f;
+                    vomitChance = 0f;
                 }
                 if (_isPoisonous || _spoiled)
                 {
-                    num = 100f;
+                    vomitChance = 100f;
                 }
                 if (_isPoisonous)
                 {
                     player.Statistics.ApplyStatusEffect(StatusEffect.POISON);
                 }
-                bool flag = false;
+                bool diarrhoea = false;
                 if (_diarrhoeaType != DiarrhoeaType.None)
                 {
                     // Raw diarrhoea is caused only while no cooking component says the food is
                     // cooked.
-                    flag = _diarrhoeaType == DiarrhoeaType.Raw && (Cooking == null || !Cooking.Cooked);
+                    diarrhoea = _diarrhoeaType == DiarrhoeaType.Raw && (Cooking == null || !Cooking.Cooked);
                 }
                 // Per-serve values are floored at 0 so a negative inspector value cannot take from
                 // the player.
-                player.Statistics.Eat(CraftingType.InteractiveType, Mathf.Max(0, _caloriesPerServe), Mathf.Max(0, _hydrationPerServe), num, flag);
+                player.Statistics.Eat(CraftingType.InteractiveType, Mathf.Max(0, _caloriesPerServe), Mathf.Max(0, _hydrationPerServe), vomitChance, diarrhoea);
                 base.Use(player);
                 // Decremented after Eat, so the last serving is eaten before the item is released
                 // and destroyed.
@@ -464,7 +464,7 @@ namespace Prinelix
         /// </summary>
         public override float GetHealthUnits()
         {
-            return Mathf.Clamp01((float)_servings / (float)OriginalServings);
+            return Mathf.Clamp01((float)_servings / OriginalServings);
         }
 
         public override JObject Save()
@@ -477,13 +477,13 @@ namespace Prinelix
             jObject.AddField("Spoiled", JSerializer.Serialize(_spoiled));
             if (_cooking != null)
             {
-                JObject data = _cooking.Save();
-                jObject.AddField("Cooking", data);
+                JObject cookingData = _cooking.Save();
+                jObject.AddField("Cooking", cookingData);
             }
             if (_smoking != null)
             {
-                JObject data2 = _smoking.Save();
-                jObject.AddField("Smoking", data2);
+                JObject smokingData = _smoking.Save();
+                jObject.AddField("Smoking", smokingData);
             }
             return jObject;
         }
@@ -493,20 +493,20 @@ namespace Prinelix
         /// </summary>
         public override void Load(JObject data)
         {
-            bool value = data.GetField("isAttached").GetValue<bool>();
-            if (value)
+            bool isAttached = data.GetField("isAttached").GetValue<bool>();
+            if (isAttached)
             {
                 Attach(new StaticAttachingAnchor(transform.position, transform.rotation));
             }
-            JObject field = data.GetField("Spoilable");
-            _spoilable = field.GetValue<bool>();
-            JObject field2 = data.GetField("TimePicked");
-            if ((bool)field2)
+            JObject spoilable = data.GetField("Spoilable");
+            _spoilable = spoilable.GetValue<bool>();
+            JObject timePicked = data.GetField("TimePicked");
+            if (timePicked)
             {
-                TimePicked = JSerializer.Deserialize<DateTime>(field2);
+                TimePicked = JSerializer.Deserialize<DateTime>(timePicked);
                 CheckSpoiled();
                 // Spoiled food older than five days is removed after loading unless it is held.
-                if (_spoiled && GameTime.GetDaysSince(TimePicked) > 5f)
+                if (_spoiled && GameTime.GetDaysSince(TimePicked) > DAYS_TO_DESTROY)
                 {
                     LevelLoader.CurrentLoader.DeferredLoading.Add(delegate
                     {
@@ -520,14 +520,14 @@ namespace Prinelix
             // Servings are read after base.Load, so the saved count overrides anything base.Load
             // sets.
             base.Load(data);
-            int value2 = data.GetField("servings").GetValue<int>();
-            _servings = value2;
-            JObject field3 = data.GetField("Spoiled");
+            int servings = data.GetField("servings").GetValue<int>();
+            _servings = servings;
+            JObject spoiled = data.GetField("Spoiled");
             // Saves without the Spoiled field restart the spoil clock at load time.
-            if (field3 != null)
+            if (spoiled != null)
             {
-                bool value3 = field3.GetValue<bool>();
-                if (value3)
+                bool isSpoiled = spoiled.GetValue<bool>();
+                if (isSpoiled)
                 {
                     Spoil();
                 }
@@ -537,13 +537,13 @@ namespace Prinelix
                 TimePicked = GameTime.Now;
             }
             // Fruit saved on a palm is re-hung by the tree's reference id.
-            JObject field4 = data.GetField("tree");
-            if (field4 != null)
+            JObject tree = data.GetField("tree");
+            if (tree != null)
             {
-                InteractiveObject_PALM interactiveObject_PALM = SavingUtilities.FindObjectByReferenceIdOfType<InteractiveObject_PALM>(field4.GetValue<string>());
-                if ((bool)interactiveObject_PALM)
+                InteractiveObject_PALM palm = SavingUtilities.FindObjectByReferenceIdOfType<InteractiveObject_PALM>(tree.GetValue<string>());
+                if (palm)
                 {
-                    interactiveObject_PALM.AttachFruit(this, transform);
+                    palm.AttachFruit(this, transform);
                 }
                 else
                 {
@@ -558,13 +558,13 @@ namespace Prinelix
             }
             if (_cooking != null)
             {
-                JObject field5 = data.GetField("Cooking");
-                _cooking.Load(field5);
+                JObject cookingData = data.GetField("Cooking");
+                _cooking.Load(cookingData);
             }
             if (_smoking != null)
             {
-                JObject field6 = data.GetField("Smoking");
-                _smoking.Load(field6);
+                JObject smokingData = data.GetField("Smoking");
+                _smoking.Load(smokingData);
             }
         }
     }
@@ -797,22 +797,22 @@ namespace Prinelix
             {
                 return;
             }
-            int num = _splittingPrefabs.Sum((SplittingPrefab prefab) => prefab.Quantity);
-            Quaternion quaternion = ((_splittingAxisSpace == SplittingAxisSpace.Local) ? base.transform.rotation : Quaternion.identity);
+            int pieceCount = _splittingPrefabs.Sum((SplittingPrefab prefab) => prefab.Quantity);
+            Quaternion axisRotation = ((_splittingAxisSpace == SplittingAxisSpace.Local) ? base.transform.rotation : Quaternion.identity);
             // Inverts the axis components to get an offset across it: axis (0,1,0) gives (1,0,1).
-            Vector3 lhs = new Vector3(1f - Mathf.Clamp01(_splittingAxis.x), 1f - Mathf.Clamp01(_splittingAxis.y), 1f - Mathf.Clamp01(_splittingAxis.z));
-            int num2 = 0;
+            Vector3 radialOffset = new Vector3(1f - Mathf.Clamp01(_splittingAxis.x), 1f - Mathf.Clamp01(_splittingAxis.y), 1f - Mathf.Clamp01(_splittingAxis.z));
+            int pieceIndex = 0;
             for (int i = 0; i < _splittingPrefabs.Length; i++)
             {
                 for (int j = 0; j < _splittingPrefabs[i].Quantity;j++)
                 {
                     // Pieces are spread evenly by angle: four pieces sit at 0, 90, 180 and 270
                     // degrees.
-                    float p = 360f / (float)num * (float)(num2++);
-                    Vector3 position = quaternion * (Quaternion.AngleAxis(p, _splittingAxis) * lhs * _splittingDistance);
-                    Vector3 position2 = base.transform.position + position;
-                    InteractiveObject interactiveObject = UnityEngine.Object.Instantiate(_splittingPrefabs[i].Prefab, position2, Quaternion.identity);
-                    interactiveObject.transform.forward = ((_splittingPrefabForward == SplittingPrefabForward.Parent) ? base.transform.forward : (base.transform.position - position2).normalized);
+                    float angle = 360f / pieceCount * pieceIndex++;
+                    Vector3 offset = axisRotation * (Quaternion.AngleAxis(angle, _splittingAxis) * radialOffset * _splittingDistance);
+                    Vector3 spawnPosition = base.transform.position + offset;
+                    InteractiveObject interactiveObject = UnityEngine.Object.Instantiate(_splittingPrefabs[i].Prefab, spawnPosition, Quaternion.identity);
+                    interactiveObject.transform.forward = ((_splittingPrefabForward == SplittingPrefabForward.Parent) ? base.transform.forward : (base.transform.position - spawnPosition).normalized);
                     if (_logAxisFix)
                     {
                         interactiveObject.transform.forward = Quaternion.FromToRotation(base.transform.forward, base.transform.up) * base.transform.forward;
@@ -824,14 +824,14 @@ namespace Prinelix
                         {
                             // Several pieces are pushed out and up, weaker farther out, none at or
                             // past the explosion radius.
-                            if (num > 1)
+                            if (pieceCount > 1)
                             {
-                                Vector3 vector = interactiveObject.transform.position - base.transform.position;
-                                Vector3 normalized = (Vector3.up + vector).normalized;
-                                float magnitude = vector.magnitude;
-                                if (magnitude < _explosionRadius)
+                                Vector3 fromCentre = interactiveObject.transform.position - base.transform.position;
+                                Vector3 pushDirection = (Vector3.up + fromCentre).normalized;
+                                float distance = fromCentre.magnitude;
+                                if (distance < _explosionRadius)
                                 {
-                                    interactiveObject.rigidbody.AddForce(normalized * impulse * (1f - magnitude / _explosionRadius), ForceMode.Impulse);
+                                    interactiveObject.rigidbody.AddForce(pushDirection * impulse * (1f - distance / _explosionRadius), ForceMode.Impulse);
                                 }
                             }
                             else

@@ -41,7 +41,7 @@ public class LandCrab : LandAnimal
 	private void Awake()
 	{
 		Setup();
-		if ((bool)anim)
+		if (anim)
 		{
 			anim.wrapMode = WrapMode.Loop;
 			anim["Death"].wrapMode = WrapMode.Once;
@@ -71,16 +71,15 @@ public class LandCrab : LandAnimal
 			CheckBounds();
 			SteerAvoidance();
 			MatchGroundNormal();
-			Vector3 normalized2 = _waypointPosition - base.transform.position;
-			normalized2.Normalize();
-			Vector3 vector2 = normalized2 * _currentSpeed;
-			vector2.y = 0f;
-			Vector3 vector3 = vector2;
+			Vector3 direction = _waypointPosition - base.transform.position;
+			direction.Normalize();
+			Vector3 targetVelocity = direction * _currentSpeed;
+			targetVelocity.y = 0f;
 			// Velocity change needed to reach the desired horizontal velocity in one step; y is
 			// zeroed so gravity alone drives vertical motion.
-			Vector3 vector4 = vector3 - _rigidbody.velocity;
-			vector4.y = 0f;
-			_rigidbody.AddForce(vector4, ForceMode.VelocityChange);
+			Vector3 deltaVelocity = targetVelocity - _rigidbody.velocity;
+			deltaVelocity.y = 0f;
+			_rigidbody.AddForce(deltaVelocity, ForceMode.VelocityChange);
 		}
 		// Gravity applied every step, whether or not the crab is moving.
 		_rigidbody.AddForce(Physics.gravity, ForceMode.Acceleration);
@@ -122,7 +121,7 @@ public class LandCrab : LandAnimal
 		float sqrMagnitude = (player.transform.position - base.transform.position).sqrMagnitude;
 		// Sqr compares squared distances and avoids a square root; a player within 5 units wakes
 		// the crab.
-		if (sqrMagnitude < PrinelixMath.Sqr(5f))
+		if (sqrMagnitude < PrinelixMath.Sqr(_distance_AvoidPlayer))
 		{
 			CurrentState = LandAnimalState.Explore;
 		}
@@ -130,9 +129,9 @@ public class LandCrab : LandAnimal
 
 	private IEnumerator Explore_EnterState()
 	{
-		NewExploreWaypoint(5f);
+		NewExploreWaypoint(_exploreRange);
 		_canMove = true;
-		_adjustedSpeed = 0.35f;
+		_adjustedSpeed = walkSpeed;
 		_stuckWaypointTime = 0f;
 
 		yield break;
@@ -140,19 +139,19 @@ public class LandCrab : LandAnimal
 
 	private void Explore_Update()
 	{
-		_adjustedSpeed = 0.35f;
+		_adjustedSpeed = walkSpeed;
 		MatchGroundNormal();
 		IPlayer player = FindClosestPlayer(base.transform.position);
 		float sqrMagnitude = (player.transform.position - base.transform.position).sqrMagnitude;
 		// Inside 5 units the crab backs off faster; inside 3.5 units it switches to Flee.
-		if (sqrMagnitude < PrinelixMath.Sqr(5f))
+		if (sqrMagnitude < PrinelixMath.Sqr(_distance_AvoidPlayer))
 		{
-			_adjustedSpeed = 0.6f;
+			_adjustedSpeed = avoidSpeed;
 			if (CheckWaypointDist(0.75f))
 			{
 				NewAvoidWaypoint(2f, 1f);
 			}
-			if (sqrMagnitude < PrinelixMath.Sqr(3.5f))
+			if (sqrMagnitude < PrinelixMath.Sqr(_distance_FleePlayer))
 			{
 				CurrentState = LandAnimalState.Flee;
 				return;
@@ -165,7 +164,7 @@ public class LandCrab : LandAnimal
 			float value = UnityEngine.Random.value;
 			if (value < 0.25f)
 			{
-				NewExploreWaypoint(5f);
+				NewExploreWaypoint(_exploreRange);
 				return;
 			}
 			if (value < 0.45f && CollectHidingSpot(40f))
@@ -182,7 +181,7 @@ public class LandCrab : LandAnimal
 	{
 		NewHideWaypoint();
 		_canMove = true;
-		_adjustedSpeed = 1.1f;
+		_adjustedSpeed = fleeSpeed;
 		_stuckWaypointTime = 0f;
 		_hidingTimer = 0f;
 		yield break;
@@ -191,7 +190,7 @@ public class LandCrab : LandAnimal
 	private void Hide_Update()
 	{
 		MatchGroundNormal();
-		if ((bool)_hidingspot)
+		if (_hidingspot)
 		{
 			// Arrival uses horizontal distance only, so height differences on slopes don't block
 			// it.
@@ -220,7 +219,7 @@ public class LandCrab : LandAnimal
 	private IEnumerator Hide_ExitState()
 	{
 		// Releases the spot so other animals can claim it.
-		if ((bool)_hidingspot)
+		if (_hidingspot)
 		{
 			_hidingspot.HideChild = null;
 			_hidingspot.Occupied = false;
@@ -235,7 +234,7 @@ public class LandCrab : LandAnimal
 		_canMove = true;
 		// Starts above the 0.5 second cooldown so the first nip can land at once.
 		_lastAttack = 100f;
-		_adjustedSpeed = 1.1f;
+		_adjustedSpeed = fleeSpeed;
 		_stuckWaypointTime = 0f;
 		yield break;
 	}

@@ -123,10 +123,10 @@ namespace Prinelix
             foreach (var controllerMapData in jsonData)
             {
                 var xmlDocument = JsonConvert.DeserializeXmlNode(controllerMapData);
-                var xmlData2 = xmlDocument.OuterXml;
-                if (!string.IsNullOrEmpty(xmlData2))
+                var mapXml = xmlDocument.OuterXml;
+                if (!string.IsNullOrEmpty(mapXml))
                 {
-                    xmlData.Add(xmlData2);
+                    xmlData.Add(mapXml);
                 }
             }
 

@@ -84,19 +84,18 @@ public class Snake : LandAnimal
 			CheckBounds();
 			SteerAvoidance();
 			MatchGroundNormal();
-			Vector3 normalized2 = _waypointPosition - base.transform.position;
-			normalized2.Normalize();
+			Vector3 direction = _waypointPosition - base.transform.position;
+			direction.Normalize();
 			// Side-to-side sway along the snake's right axis: PingPong over 0..2 minus 1 gives
 			// -1..1, scaled by 1.5 and the step time.
-			Vector3 vector = base.transform.right * (Mathf.PingPong(Time.time * (_currentSpeed * 0.5f), 2f) - 1f) * 1.5f * Time.deltaTime;
-			Vector3 vector2 = normalized2 * _currentSpeed;
-			vector2.y = 0f;
-			Vector3 vector3 = vector2 + vector;
-			vector3.y = 0f;
-			Vector3 vector4 = vector3;
-			Vector3 vector5 = vector4 - _rigidbody.velocity;
-			vector5.y = 0f;
-			_rigidbody.AddForce(vector5, ForceMode.VelocityChange);
+			Vector3 sway = base.transform.right * (Mathf.PingPong(Time.time * (_currentSpeed * 0.5f), 2f) - 1f) * 1.5f * Time.deltaTime;
+			Vector3 forwardVelocity = direction * _currentSpeed;
+			forwardVelocity.y = 0f;
+			Vector3 targetVelocity = forwardVelocity + sway;
+			targetVelocity.y = 0f;
+			Vector3 deltaVelocity = targetVelocity - _rigidbody.velocity;
+			deltaVelocity.y = 0f;
+			_rigidbody.AddForce(deltaVelocity, ForceMode.VelocityChange);
 		}
 		_rigidbody.AddForce(Physics.gravity, ForceMode.Acceleration);
 		_controllerVelocity = CalculateTrueVelocity();
@@ -139,7 +138,7 @@ public class Snake : LandAnimal
 		IPlayer player = FindClosestPlayer(base.transform.position);
 		float sqrMagnitude = (player.transform.position - base.transform.position).sqrMagnitude;
 		// A player within 6.5 units puts an idle snake straight into the attack stance.
-		if (sqrMagnitude < PrinelixMath.Sqr(6.5f))
+		if (sqrMagnitude < PrinelixMath.Sqr(_distance_AttackStance))
 		{
 			CurrentState = LandAnimalState.AttackStance;
 		}
@@ -147,9 +146,9 @@ public class Snake : LandAnimal
 
 	private IEnumerator Explore_EnterState()
 	{
-		NewExploreWaypoint(20f);
+		NewExploreWaypoint(_exploreRange);
 		_canMove = true;
-		_adjustedSpeed = 0.5f;
+		_adjustedSpeed = walkSpeed;
 		_stuckWaypointTime = 0f;
 
 		yield break;
@@ -157,11 +156,11 @@ public class Snake : LandAnimal
 
 	private void Explore_Update()
 	{
-		_adjustedSpeed = 0.5f;
+		_adjustedSpeed = walkSpeed;
 		MatchGroundNormal();
 		IPlayer player = FindClosestPlayer(base.transform.position);
 		float sqrMagnitude = (player.transform.position - base.transform.position).sqrMagnitude;
-		if (sqrMagnitude < PrinelixMath.Sqr(10f))
+		if (sqrMagnitude < PrinelixMath.Sqr(_distance_AvoidPlayer))
 		{
 			// Between 8 and 10 units the snake creeps away slowly; inside 8 it flees.
 			_adjustedSpeed = 0.1f;
@@ -169,7 +168,7 @@ public class Snake : LandAnimal
 			{
 				NewAvoidWaypoint(4f, 0f);
 			}
-			if (sqrMagnitude < PrinelixMath.Sqr(8f))
+			if (sqrMagnitude < PrinelixMath.Sqr(_distance_FleePlayer))
 			{
 				CurrentState = LandAnimalState.Flee;
 				return;
@@ -180,7 +179,7 @@ public class Snake : LandAnimal
 			float value = UnityEngine.Random.value;
 			if (value < 0.25f)
 			{
-				NewExploreWaypoint(20f);
+				NewExploreWaypoint(_exploreRange);
 				return;
 			}
 			if (value < 0.45f && CollectHidingSpot(40f))
@@ -197,7 +196,7 @@ public class Snake : LandAnimal
 	{
 		NewHideWaypoint();
 		_canMove = true;
-		_adjustedSpeed = 2.1f;
+		_adjustedSpeed = fleeSpeed;
 		_stuckWaypointTime = 0f;
 		_hidingTimer = 0f;
 		yield break;
@@ -206,7 +205,7 @@ public class Snake : LandAnimal
 	private void Hide_Update()
 	{
 		MatchGroundNormal();
-		if ((bool)_hidingspot)
+		if (_hidingspot)
 		{
 			if ((new Vector2(_hidingspot.transform.position.x, _hidingspot.transform.position.z) - new Vector2(base.transform.position.x, base.transform.position.z)).magnitude < 0.75f)
 			{
@@ -231,7 +230,7 @@ public class Snake : LandAnimal
 
 	private IEnumerator Hide_ExitState()
 	{
-		if ((bool)_hidingspot)
+		if (_hidingspot)
 		{
 			_hidingspot.HideChild = null;
 			_hidingspot.Occupied = false;
@@ -242,10 +241,10 @@ public class Snake : LandAnimal
 
 	private IEnumerator Chase_EnterState()
 	{
-		IPlayer ipl = FindClosestPlayer(base.transform.position);
-		NewChaseWaypoint(ipl.transform.position);
+		IPlayer player = FindClosestPlayer(base.transform.position);
+		NewChaseWaypoint(player.transform.position);
 		_canMove = true;
-		_adjustedSpeed = 2.1f;
+		_adjustedSpeed = fleeSpeed;
 		_stuckWaypointTime = 0f;
 		_chaseTimer = 0f;
 		yield break;
@@ -261,14 +260,14 @@ public class Snake : LandAnimal
 			return;
 		}
 		MatchGroundNormal();
-		IPlayer ipl2 = FindClosestPlayer(base.transform.position);
+		IPlayer player = FindClosestPlayer(base.transform.position);
 		if (CheckWaypointDist(0.75f))
 		{
-			NewChaseWaypoint(ipl2.transform.position);
+			NewChaseWaypoint(player.transform.position);
 		}
-		float sqrMagnitude = (ipl2.transform.position - base.transform.position).sqrMagnitude;
+		float sqrMagnitude = (player.transform.position - base.transform.position).sqrMagnitude;
 		// Within striking range the stance state does the actual bite.
-		if (sqrMagnitude < PrinelixMath.Sqr(2.5f))
+		if (sqrMagnitude < PrinelixMath.Sqr(_distance_Attack))
 		{
 			CurrentState = LandAnimalState.AttackStance;
 		}
@@ -279,7 +278,7 @@ public class Snake : LandAnimal
 	{
 		NewAvoidWaypoint(4f, 0f);
 		_canMove = true;
-		_adjustedSpeed = 2.1f;
+		_adjustedSpeed = fleeSpeed;
 		_stuckWaypointTime = 0f;
 		yield break;
 	}
@@ -292,15 +291,15 @@ public class Snake : LandAnimal
 			NewAvoidWaypoint(4f, 0f);
 		}
 		fleeTime += Time.deltaTime;
-		IPlayer ipl2 = FindClosestPlayer(base.transform.position);
-		float sqrMagnitude = (ipl2.transform.position - base.transform.position).sqrMagnitude;
+		IPlayer player = FindClosestPlayer(base.transform.position);
+		float sqrMagnitude = (player.transform.position - base.transform.position).sqrMagnitude;
 		// Stops fleeing after 10 seconds once beyond 20 units, or after 30 seconds regardless.
 		if ((sqrMagnitude > PrinelixMath.Sqr(20f) && fleeTime > 10f) || fleeTime > 30f)
 		{
 			fleeTime = 0f;
 			CurrentState = ((!CollectHidingSpot(40f)) ? LandAnimalState.Idle : LandAnimalState.Hide);
 		}
-		else if (sqrMagnitude < PrinelixMath.Sqr(6.5f) && _lastAttackTime > _attackCooldownSeconds && sqrMagnitude < PrinelixMath.Sqr(6.5f))
+		else if (sqrMagnitude < PrinelixMath.Sqr(_distance_AttackStance) && _lastAttackTime > _attackCooldownSeconds && sqrMagnitude < PrinelixMath.Sqr(_distance_AttackStance))
 		{
 			CurrentState = LandAnimalState.AttackStance;
 		}
@@ -336,7 +335,7 @@ public class Snake : LandAnimal
 	{
 		IPlayer player = FindClosestPlayer(base.transform.position);
 		float sqrMagnitude = (player.transform.position - base.transform.position).sqrMagnitude;
-		if (sqrMagnitude < PrinelixMath.Sqr(6.5f))
+		if (sqrMagnitude < PrinelixMath.Sqr(_distance_AttackStance))
 		{
 			PlayRattleNoise();
 		}
@@ -344,7 +343,7 @@ public class Snake : LandAnimal
 		{
 			CurrentState = LandAnimalState.Idle;
 		}
-		if (sqrMagnitude < PrinelixMath.Sqr(2.5f) && _lastAttackTime > _attackCooldownSeconds)
+		if (sqrMagnitude < PrinelixMath.Sqr(_distance_Attack) && _lastAttackTime > _attackCooldownSeconds)
 		{
 			// Setting value 0 enables real bites; otherwise the snake only goes through the motion
 			// and flees.

@@ -25,9 +25,9 @@ namespace Prinelix
 			var localEx = base.transform.forward * Mathf.Cos(fA) - Rigidbody.transform.right * Mathf.Sin(fA);
 			Rigidbody.AddForce(localEx * _engineForce * Throttle);
 			// Turning torque grows with forward speed, so a boat standing still cannot turn.
-			var num3 = Vector3.Dot(Rigidbody.velocity, base.transform.forward);
+			var forwardSpeed = Vector3.Dot(Rigidbody.velocity, base.transform.forward);
 
-			Rigidbody.AddTorque(base.transform.up * num3 * _rudderDeflection * Steering);
+			Rigidbody.AddTorque(base.transform.up * forwardSpeed * _rudderDeflection * Steering);
 
 			OperatingPosition.transform.rotation = PlayerRegistry.LocalPlayer.Character.PlayerCharacterPosition.rotation;
 			OnUsing();

@@ -36,11 +36,11 @@ namespace Prinelix
 			var angle = ((-60.0f * _rudderInput) / 2.0f + fA) % 360.0f;
 			_rudder.localEulerAngles = new Vector3(0.0f, angle, 0.0f);
 
-			var num3 = Vector3.Dot(Rigidbody.velocity, base.transform.forward);
+			var forwardSpeed = Vector3.Dot(Rigidbody.velocity, base.transform.forward);
 
 			// Torque uses the rudder position rather than the raw input, so turning builds and
 			// fades with the rudder, and grows with forward speed.
-			Rigidbody.AddTorque(base.transform.up * num3 * _rudderDeflection * _rudderInput);
+			Rigidbody.AddTorque(base.transform.up * forwardSpeed * _rudderDeflection * _rudderInput);
 
 			OperatingPosition.transform.rotation = PlayerRegistry.LocalPlayer.Character.PlayerCharacterPosition.rotation;
 			OnUsing();

@@ -139,26 +139,26 @@ namespace Prinelix
 
         private void SolveDistanceConstraint(VParticle particleA, VParticle particleB, float distance)
         {
-            Vector3 vector = particleB.Position - particleA.Position;
-            float vectorMagnitude = vector.magnitude;
+            Vector3 gap = particleB.Position - particleA.Position;
+            float gapLength = gap.magnitude;
             // Fraction of the current gap that is excess; positive when stretched and negative
             // when compressed, pulling both ways.
-            float vectorNormalized = (vectorMagnitude - distance) / vectorMagnitude;
+            float excessFraction = (gapLength - distance) / gapLength;
 
             if (particleA.Free && particleB.Free)
             {
                 // Two free particles each take half the correction; a pinned neighbour makes the
                 // free one take it all.
-                particleA.Position += vectorNormalized * 0.5f * vector;
-                particleB.Position -= vectorNormalized * 0.5f * vector;
+                particleA.Position += excessFraction * 0.5f * gap;
+                particleB.Position -= excessFraction * 0.5f * gap;
             }
             else if (particleA.Free)
             {
-                particleA.Position += vectorNormalized * vector;
+                particleA.Position += excessFraction * gap;
             }
             else if (particleB.Free)
             {
-                particleB.Position -= vectorNormalized * vector;
+                particleB.Position -= excessFraction * gap;
             }
         }
     }

@@ -564,9 +564,8 @@ namespace Prinelix.Terrain {
             }
         }
 
-        private void CreateGeneratedPrefab(GeneratedObject obj,
+        private void CreateGeneratedPrefab(GeneratedObject generatedObject,
                                            Zone zone) {
-            var generatedObject = obj;
             var generatedPrefab = Object.Instantiate(generatedObject.Prefab,
                                                      generatedObject.Position,
                                                      generatedObject.Rotation);

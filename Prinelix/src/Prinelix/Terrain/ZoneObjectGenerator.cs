@@ -27,11 +27,11 @@ namespace Prinelix.Terrain {
         public static GenerationPoints[,] GenerateGridData(this Zone zone,
                                                            int seed) {
             // Spreads 256 points across a 250 unit terrain, roughly 0.977 units apart.
-            var scale = 250f / 256f;
+            var scale = 250f / INDEX_SIZE;
 
             var points = new GenerationPoints[INDEX_SIZE, INDEX_SIZE];
 
-            var task = zone.Terrain;
+            var terrain = zone.Terrain;
             var terrainData = zone.Terrain.terrainData;
             var heightMap = zone.Terrain.terrainData.GetHeights(0,
                                                                 0,
@@ -51,16 +51,16 @@ namespace Prinelix.Terrain {
                                                 x] +
                                -100f;
 
-                    var v = new Vector3(task.transform.position.x +
-                                        scale * x,
-                                        posY,
-                                        task.transform.position.z +
-                                        scale * z);
+                    var position = new Vector3(terrain.transform.position.x +
+                                               scale * x,
+                                               posY,
+                                               terrain.transform.position.z +
+                                               scale * z);
 
                     // Normalized 0 to 1 coordinates, the form GetInterpolatedNormal and
                     // GetSteepness expect.
-                    var normalX = (v.x - task.transform.position.x) / 250f;
-                    var normalZ = (v.z - task.transform.position.z) / 250f;
+                    var normalX = (position.x - terrain.transform.position.x) / 250f;
+                    var normalZ = (position.z - terrain.transform.position.z) / 250f;
 
                     var normal = Quaternion.EulerAngles(terrainData.GetInterpolatedNormal(normalX,
                                                                                           normalZ));
@@ -69,7 +69,7 @@ namespace Prinelix.Terrain {
                                                              normalZ);
 
                     points[z,
-                           x] = new GenerationPoints(v,
+                           x] = new GenerationPoints(position,
                                                      normal,
                                                      false,
                                                      steepness,
