@@ -132,18 +132,12 @@ namespace Prinelix.Crafting
 
         private void CreateCrop(PlantType plantType)
         {
+            // Plants from a dead crop are cleared away before the new crop is made.
+            ClearCrop();
+
             _plantType = plantType;
 
             PlantData plantData = _plantDataProvider.RetrieveDataFor(_plantType);
-
-            // Plants from a dead crop are destroyed before the new crop is made.
-            for (int i = 0; i < _plants.Count; i++)
-            {
-                _plants[i].Clear();
-                _plantFactory.DestroyPlant(_plants[i]);
-            }
-
-            _plants.Clear();
 
             for (int i = 0; i < plantData.Quantity; i++)
             {
