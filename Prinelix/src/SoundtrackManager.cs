@@ -100,22 +100,19 @@ public class SoundtrackManager : Prinelix.Singleton<SoundtrackManager> {
             bool danger = false;
             // The check is made on every tick, so danger stays true while a creature keeps
             // targeting the local player.
-            if (!danger)
+            if (Prinelix.Singleton<PiscusInspectionManager>.Instance)
             {
-                if (Prinelix.Singleton<PiscusInspectionManager>.Instance)
+                foreach (Piscus_Creature p in Prinelix.Singleton<PiscusInspectionManager>.Instance.piscuses)
                 {
-                    foreach (Piscus_Creature p in Prinelix.Singleton<PiscusInspectionManager>.Instance.piscuses)
+                    if (p != null)
                     {
-                        if (p != null)
+                        if (!danger)
                         {
-                            if (!danger)
+                            if (p.gameObject.activeSelf == true && p.CurrentTarget != null && p.AttackHumans == true)
                             {
-                                if (p.gameObject.activeSelf == true && p.CurrentTarget != null && p.AttackHumans == true)
+                                if (p.CurrentTarget.transform == Prinelix.PlayerRegistry.LocalPlayer.Movement.transform)
                                 {
-                                    if (p.CurrentTarget.transform == Prinelix.PlayerRegistry.LocalPlayer.Movement.transform)
-                                    {
-                                        danger = true;
-                                    }
+                                    danger = true;
                                 }
                             }
                         }
