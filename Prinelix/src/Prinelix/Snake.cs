@@ -244,7 +244,7 @@ public class Snake : LandAnimal
 		IPlayer player = FindClosestPlayer(base.transform.position);
 		NewChaseWaypoint(player.transform.position);
 		_canMove = true;
-		_adjustedSpeed = fleeSpeed;
+		_adjustedSpeed = 2.1f;
 		_stuckWaypointTime = 0f;
 		_chaseTimer = 0f;
 		yield break;
