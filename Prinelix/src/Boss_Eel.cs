@@ -26,6 +26,8 @@ public class Boss_Eel : SwimCreature
     private float _raftAttackTimer = 100f;
     private PiscusBait _currentAttackTarget;
     private bool _jumped;
+    // Set when the eel breaks the surface on the way up, so each jump plays its two sounds once.
+    private bool _jumpSurfaced;
     private float _jumpTimer;
     private Vector3 _jumpPosition;
     [SerializeField] private Transform _mouthPosition;
@@ -394,6 +396,7 @@ public class Boss_Eel : SwimCreature
         PlayerTarget.beingPursude = true;
         _currentAttackTarget = PlayerTarget;
         _jumped = false;
+        _jumpSurfaced = false;
         _jumpTimer = 0f;
         MovementPosition = NewJumpWaypoint();
         yield break;
@@ -413,13 +416,15 @@ public class Boss_Eel : SwimCreature
                 AnimatorController.SetTrigger("Attack");
             }
         }
-        if (!_jumped && transform.position.y > 0f)
+        if (!_jumped && !_jumpSurfaced && transform.position.y > 0f)
         {
+            _jumpSurfaced = true;
             PlayerRegistry.LocalPlayer.Audio.PlaySound(_jumpEnterAudio);
 
         }
-        else if (_jumped && transform.position.y < 0f)
+        else if (_jumped && _jumpSurfaced && transform.position.y < 0f)
         {
+            _jumpSurfaced = false;
             PlayerRegistry.LocalPlayer.Audio.PlaySound(_jumpEndAudio);
 
         }

@@ -30,6 +30,8 @@ public class Boss_Shark : SwimCreature
 	#endregion
 	#region Jump Attack Variables
 	private bool _jumped;
+	// Set when the shark breaks the surface on the way up, so each jump plays its two sounds once.
+	private bool _jumpSurfaced;
 	private float _jumpTimer = 0;
 	private Vector3 _jumpPosition;
 	#endregion
@@ -120,7 +122,8 @@ public class Boss_Shark : SwimCreature
 
 		if(setupIntro){
 
-			if(_Intro)
+			// The intro clip plays once, on its first frame, while the shark still waits at speed 0.
+			if(_Intro && CurrentSpeed == 0)
 				GetComponent<AudioSource>().PlayOneShot(_Intro);
 
 			if(_IntroBloodParticle != null){
@@ -436,6 +439,7 @@ public class Boss_Shark : SwimCreature
 		PlayerTarget.beingPursude = true;
 		_currentAttackTarget = PlayerTarget;
 		_jumped = false;
+		_jumpSurfaced = false;
 		_jumpTimer = 0;
 
 		MovementPosition = NewJumpWaypoint();
@@ -460,13 +464,14 @@ public class Boss_Shark : SwimCreature
 			}
 		}
 
-        // Sounds play on every frame the condition holds, not just once.
-        if (!_jumped && transform.position.y > 0)
+        if (!_jumped && !_jumpSurfaced && transform.position.y > 0)
         {
+        	_jumpSurfaced = true;
         	PlayerRegistry.LocalPlayer.Audio.PlaySound(_jumpEnterAudio);
         }
-		else if (_jumped && transform.position.y < 0)
+		else if (_jumped && _jumpSurfaced && transform.position.y < 0)
         {
+			_jumpSurfaced = false;
 			PlayerRegistry.LocalPlayer.Audio.PlaySound(_jumpEndAudio);
         }
 

@@ -274,6 +274,7 @@ public class Boss_Squid : SwimCreature
 		{
 			if (hit.collider)
 			{
+				return false;
 			}
 		}
 		

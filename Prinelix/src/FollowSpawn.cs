@@ -211,8 +211,9 @@ public class FollowSpawn : MonoBehaviour
                     int newZ = g + xZ;
 
                     // A cell pushed off one edge is recycled to the opposite edge, so its objects
-                    // are returned to the pool and it is flagged for regeneration.
-                    if (newX < 0 || newX > 2 || newZ < 0 || newZ > 2)
+                    // are returned to the pool and it is flagged for regeneration. With the player
+                    // outside all nine cells, every cell is recycled in place.
+                    if (newPosition == null || newX < 0 || newX > 2 || newZ < 0 || newZ > 2)
                     {
                         // The count is read once and child 0 is read on every pass, so each pass
                         // depends on the previous child having been removed.
@@ -250,6 +251,12 @@ public class FollowSpawn : MonoBehaviour
                 }
             }
             _spawnGrids = newGrid;
+            if (newPosition == null)
+            {
+                // The centre moves by whole cells onto the player, so each cell keeps the spots (and seeds) it had.
+                Vector3 centre = _spawnGrids[1, 1].Grid.position;
+                _spawnGrids[1, 1].Grid.position = centre + new Vector3(Mathf.Round((playerPos.x - centre.x) / GRID_DIMENSION) * GRID_DIMENSION, 0, Mathf.Round((playerPos.z - centre.z) / GRID_DIMENSION) * GRID_DIMENSION);
+            }
             // The new positions must be set before generation, because the raycasts start from
             // each cell's position.
             UpdateGridPositions();
@@ -309,6 +316,11 @@ public class FollowSpawn : MonoBehaviour
                     continue;
                 }
                 if (biome == BiomeType.MISSION && gridItem._biome != BiomeType.MISSION)
+                {
+                    continue;
+                }
+                // Elsewhere an entry is used in its own biome, or in every biome when allBiomes is set.
+                if (biome != BiomeType.MISSION && !gridItem.allBiomes && gridItem._biome != biome)
                 {
                     continue;
                 }

@@ -544,5 +544,32 @@ namespace Prinelix.Tests
             Assert.True(eel);
             RunUntil(() => !eel, 100);
         }
+
+        // Out of the water the squid swipes its tentacle at the player, but not through the island.
+        [Fact]
+        public void TheSquidSwipesAtAPlayerOnADockButNotThroughTheIsland()
+        {
+            var dock = new GameObject("Dock");
+            dock.AddComponent<BoxCollider>().size = new Vector3(4f, 1f, 4f);
+            dock.transform.position = new Vector3(0f, 0.5f, 30f);
+            var rock = new GameObject("Rock");
+            rock.layer = Layers.TERRAIN;
+            rock.AddComponent<BoxCollider>().size = new Vector3(200f, 30f, 2f);
+            rock.transform.position = new Vector3(0f, 0f, 36f);
+            IPlayer player = CreatureHelpers.Spawn(new Vector3(0f, 1.1f, 30f));
+            var squid = Create<Boss_Squid>("BOSS_SQUID", new Vector3(0f, -3f, 70f));
+            var tentacle = squid.transform.Find("Tentacle").GetComponent<SkinnedMeshRenderer>();
+            Engine.RunFrames(10);
+            squid.GetComponent<Shootable>().OnShot.Invoke(1f);
+            for (int i = 0; i < 60 * 45; i++)
+            {
+                Engine.Frame();
+                Assert.False(tentacle.enabled);
+            }
+            Assert.False(player.Movement.inWater);
+
+            Object.Destroy(rock);
+            RunUntil(() => tentacle.enabled, 60 * 30);
+        }
     }
 }

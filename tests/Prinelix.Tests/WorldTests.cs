@@ -463,6 +463,11 @@ namespace Prinelix.Tests
             Transform[] again = SouthRow();
             Assert.Equal(layout, Layout(again));
             Assert.Subset(new HashSet<Transform>(south), new HashSet<Transform>(again));
+            // A teleport past all nine cells brings the grid along, and one back lays the same details out again.
+            MoveTo(100f);
+            Assert.Equal(new Vector3(0f, 0f, 100f), Cell(spawn, 1, 1).position);
+            MoveTo(0f);
+            Assert.Equal(layout, Layout(SouthRow()));
 
             try
             {
