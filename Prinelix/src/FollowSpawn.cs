@@ -253,7 +253,7 @@ public class FollowSpawn : MonoBehaviour
             _spawnGrids = newGrid;
             if (newPosition == null)
             {
-                // The centre moves by whole cells onto the player, so each cell keeps the spots (and seeds) it had.
+                // The centre moves by whole cells onto the player, so the cells stay on the spots (and seeds) a walk there would give.
                 Vector3 centre = _spawnGrids[1, 1].Grid.position;
                 _spawnGrids[1, 1].Grid.position = centre + new Vector3(Mathf.Round((playerPos.x - centre.x) / GRID_DIMENSION) * GRID_DIMENSION, 0, Mathf.Round((playerPos.z - centre.z) / GRID_DIMENSION) * GRID_DIMENSION);
             }
